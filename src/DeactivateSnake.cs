@@ -1,0 +1,26 @@
+using UnityEngine;
+
+public class DeactivateSnake : MonoBehaviour {
+	public Snake[] snakes;
+
+	/// <summary>
+	/// Any collider leaving switches every snake off, since no tag is checked.
+	/// </summary>
+	void OnTriggerExit(Collider collider){
+		for (int i = 0; i < snakes.Length; i++){
+			snakes[i].gameObject.SetActive(false);
+		}
+	}
+
+	void OnTriggerEnter(Collider collider){
+		for (int i = 0; i < snakes.Length; i++){
+			Snake snake = snakes[i];
+			snake.gameObject.SetActive(true);
+			snake.configureSegments();
+			if(snake.wiggleWhileResting){
+				StartCoroutine(snake.wiggle());
+			}
+		}
+	}
+	
+}
