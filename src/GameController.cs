@@ -602,7 +602,7 @@ public class GameController : MonoBehaviour {
 			localPlayer.scoredText.transform.position = new Vector3(localPlayer.transform.position.x, localPlayer.transform.position.y, -5f);
 		}
 
-		if(gameType == GameType.Normal || gameType == GameType.Basketball)
+		if(gameType == GameType.Points || gameType == GameType.Basketball)
 		{
 			scoreBoard.updateScoreForPlayer(player, player.kills, player.deaths, player.score, player.suicides, player.assists, player.dynamicPoints);
 

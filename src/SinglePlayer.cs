@@ -42,7 +42,7 @@ public class SinglePlayer : MonoBehaviour {
     /// </summary>
     void Start() {
 		PlayerPrefs.SetInt("isSinglePlayer", 1);
-		PlayerPrefs.SetInt("gameType", (int)GameType.None);
+		PlayerPrefs.SetInt("gameType", (int)GameType.Race);
 		PlayerPrefs.SetInt("isTeam", 0);
         PlayerPrefs.SetInt("isTeamOnly", 0);
 		PlayerPrefs.DeleteKey("joinMultiplayer");	

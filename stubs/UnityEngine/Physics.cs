@@ -1,0 +1,275 @@
+// Stand-in for the engine's physics: rigidbodies, colliders (box, sphere, capsule as world-aligned shapes), joints that
+// hold their settings, layer masks and the ray and overlap queries.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine {
+	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+
+	public class Rigidbody : Component {
+		public Vector3 velocity { get; set; }
+		public Vector3 angularVelocity { get; set; }
+		public float mass { get; set; } = 1f;
+		public float drag { get; set; }
+		public float angularDrag { get; set; } = 0.05f;
+		public bool useGravity { get; set; } = true;
+		public bool isKinematic { get; set; }
+		public bool freezeRotation { get; set; }
+		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+		internal Vector3 accumulatedForce;
+		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
+		public void AddForce(Vector3 force, ForceMode mode) {
+			switch (mode) {
+				case ForceMode.Force: accumulatedForce += force / mass; break;
+				case ForceMode.Acceleration: accumulatedForce += force; break;
+				case ForceMode.Impulse: velocity += force / mass; break;
+				default: velocity += force; break;
+			}
+		}
+		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
+		public void WakeUp() { }
+		public void Sleep() { }
+		public void MovePosition(Vector3 position) { transform.position = position; }
+		public void MoveRotation(Quaternion rotation) { transform.rotation = rotation; }
+	}
+
+	public class Collider : Component {
+		public bool enabled { get; set; } = true;
+		public bool isTrigger { get; set; }
+		public PhysicMaterial material { get; set; }
+		public Rigidbody attachedRigidbody { get { for (Transform t = transform; t != null; t = t.parent) { Rigidbody r = t.GetComponent<Rigidbody>(); if (r != null) return r; } return null; } }
+		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+
+		public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) {
+			hitInfo = new RaycastHit();
+			float d;
+			if (!IntersectRay(ray, out d) || d > distance) return false;
+			hitInfo = new RaycastHit { collider = this, distance = d, point = ray.GetPoint(d) };
+			return true;
+		}
+		internal virtual bool IntersectRay(Ray ray, out float distance) {
+			return Physics.RayBox(ray, bounds, out distance);
+		}
+	}
+
+	public class BoxCollider : Collider {
+		public Vector3 center { get; set; }
+		public Vector3 size { get; set; } = Vector3.one;
+		public override Bounds bounds {
+			get {
+				Vector3 s = transform.lossyScale;
+				return new Bounds(transform.TransformPoint(center), new Vector3(Mathf.Abs(size.x * s.x), Mathf.Abs(size.y * s.y), Mathf.Abs(size.z * s.z)));
+			}
+		}
+	}
+
+	public class SphereCollider : Collider {
+		public Vector3 center { get; set; }
+		public float radius { get; set; } = 0.5f;
+		internal float WorldRadius { get { Vector3 s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z))); } }
+		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.one * WorldRadius * 2f); } }
+		internal override bool IntersectRay(Ray ray, out float distance) {
+			Vector3 oc = ray.origin - bounds.center;
+			float b = Vector3.Dot(oc, ray.direction), c = oc.sqrMagnitude - WorldRadius * WorldRadius;
+			float disc = b * b - c;
+			distance = 0f;
+			if (disc < 0f) return false;
+			float root = Mathf.Sqrt(disc);
+			distance = -b - root >= 0f ? -b - root : -b + root;
+			return distance >= 0f;
+		}
+	}
+
+	public class CapsuleCollider : Collider {
+		public Vector3 center { get; set; }
+		public float radius { get; set; } = 0.5f;
+		public float height { get; set; } = 2f;
+		public override Bounds bounds {
+			get {
+				Vector3 s = transform.lossyScale;
+				return new Bounds(transform.TransformPoint(center), new Vector3(radius * 2f * Mathf.Abs(s.x), Mathf.Max(height, radius * 2f) * Mathf.Abs(s.y), radius * 2f * Mathf.Abs(s.z)));
+			}
+		}
+	}
+
+	public class MeshCollider : Collider { }
+	public class PhysicMaterial : Object { }
+
+	public struct RaycastHit {
+		public Collider collider { get; set; }
+		public Vector3 point { get; set; }
+		public Vector3 normal { get; set; }
+		public float distance { get; set; }
+		public Transform transform { get { return collider != null ? collider.transform : null; } }
+		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
+	}
+
+	public struct ContactPoint {
+		public Vector3 point { get; set; }
+		public Vector3 normal { get; set; }
+		public Collider thisCollider { get; set; }
+		public Collider otherCollider { get; set; }
+	}
+
+	public class Collision {
+		public Collider collider { get; internal set; }
+		public Vector3 relativeVelocity { get; internal set; }
+		public ContactPoint[] contacts { get; internal set; } = new ContactPoint[0];
+		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
+		public Transform transform { get { return collider != null ? collider.transform : null; } }
+		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
+	}
+
+	public struct LayerMask {
+		static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
+		public int value { get; set; }
+		public static implicit operator int(LayerMask mask) { return mask.value; }
+		public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
+		public static int NameToLayer(string layerName) {
+			int i = names.IndexOf(layerName);
+			if (i >= 0 && layerName != "") return i;
+			if (names.Count >= 32) return -1;
+			names.Add(layerName);
+			return names.Count - 1;
+		}
+		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Count ? names[layer] : ""; }
+	}
+
+	public static class Physics {
+		public const int DefaultRaycastLayers = ~4;
+		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+		static readonly HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>();
+
+		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true) {
+			if (ignore) { ignored.Add((collider1, collider2)); ignored.Add((collider2, collider1)); }
+			else { ignored.Remove((collider1, collider2)); ignored.Remove((collider2, collider1)); }
+		}
+		internal static bool Ignored(Collider a, Collider b) { return ignored.Contains((a, b)); }
+
+		internal static IEnumerable<Collider> Colliders(int layerMask) {
+			foreach (GameObject go in Engine.LiveObjects()) {
+				if (!go.activeInHierarchy || (layerMask & (1 << go.layer)) == 0) continue;
+				foreach (Component c in go.components)
+					if (c is Collider col && col.enabled && !col.destroyed) yield return col;
+			}
+		}
+
+		internal static bool RayBox(Ray ray, Bounds b, out float distance) {
+			float tMin = 0f, tMax = float.MaxValue;
+			distance = 0f;
+			for (int i = 0; i < 3; i++) {
+				float o = ray.origin[i], d = ray.direction[i], lo = b.min[i], hi = b.max[i];
+				if (Mathf.Abs(d) < 1e-8f) { if (o < lo || o > hi) return false; continue; }
+				float t1 = (lo - o) / d, t2 = (hi - o) / d;
+				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
+				tMin = Mathf.Max(tMin, t1);
+				tMax = Mathf.Min(tMax, t2);
+				if (tMin > tMax) return false;
+			}
+			distance = tMin;
+			return true;
+		}
+
+		public static RaycastHit[] RaycastAll(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
+			List<RaycastHit> hits = new List<RaycastHit>();
+			foreach (Collider c in Colliders(layerMask).ToArray()) {
+				RaycastHit hit;
+				if (!c.isTrigger && c.Raycast(ray, out hit, distance)) hits.Add(hit);
+			}
+			return hits.ToArray();
+		}
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
+			return Nearest(RaycastAll(ray, distance, layerMask), out hitInfo);
+		}
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
+			return Raycast(new Ray(origin, direction), out hitInfo, distance, layerMask);
+		}
+		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers) {
+			return Raycast(new Ray(start, end - start), out hitInfo, (end - start).magnitude, layerMask);
+		}
+		public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
+			List<RaycastHit> hits = new List<RaycastHit>();
+			foreach (Collider c in Colliders(layerMask).ToArray()) {
+				if (c.isTrigger) continue;
+				Bounds b = c.bounds;
+				b.Expand(radius * 2f);
+				float d;
+				if (RayBox(ray, b, out d) && d <= distance) hits.Add(new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) });
+			}
+			return Nearest(hits.ToArray(), out hitInfo);
+		}
+		static bool Nearest(RaycastHit[] hits, out RaycastHit hitInfo) {
+			hitInfo = new RaycastHit();
+			if (hits.Length == 0) return false;
+			hitInfo = hits.OrderBy(h => h.distance).First();
+			return true;
+		}
+		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = -1) {
+			return Colliders(layerMask).Where(c => Overlaps(c, position, radius)).ToArray();
+		}
+		public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers) {
+			return Colliders(layerMask).Any(c => Overlaps(c, position, radius));
+		}
+		internal static bool Overlaps(Collider c, Vector3 position, float radius) {
+			if (c is SphereCollider s) return (s.bounds.center - position).sqrMagnitude <= (s.WorldRadius + radius) * (s.WorldRadius + radius);
+			return c.bounds.SqrDistance(position) <= radius * radius;
+		}
+	}
+
+	public class Joint : Component {
+		public Rigidbody connectedBody { get; set; }
+		public Vector3 anchor { get; set; }
+		public Vector3 connectedAnchor { get; set; }
+		public Vector3 axis { get; set; } = Vector3.right;
+		public float breakForce { get; set; } = Mathf.Infinity;
+		public float breakTorque { get; set; } = Mathf.Infinity;
+	}
+
+	public class SpringJoint : Joint {
+		public float spring { get; set; } = 2f;
+		public float damper { get; set; } = 0.2f;
+		public float minDistance { get; set; }
+		public float maxDistance { get; set; }
+	}
+
+	public class HingeJoint : Joint {
+		public bool useLimits { get; set; }
+		public bool useSpring { get; set; }
+		public bool useMotor { get; set; }
+		public JointSpring spring { get; set; }
+		public JointMotor motor { get; set; }
+	}
+
+	public struct JointSpring {
+		public float spring { get; set; }
+		public float damper { get; set; }
+		public float targetPosition { get; set; }
+	}
+
+	public struct JointMotor {
+		public float targetVelocity { get; set; }
+		public float force { get; set; }
+		public bool freeSpin { get; set; }
+	}
+
+	public struct JointDrive {
+		public float positionSpring { get; set; }
+		public float positionDamper { get; set; }
+		public float maximumForce { get; set; }
+	}
+
+	public struct SoftJointLimit {
+		public float limit { get; set; }
+		public float spring { get; set; }
+		public float damper { get; set; }
+		public float bounciness { get; set; }
+	}
+
+	public class ConfigurableJoint : Joint {
+		public Quaternion targetRotation { get; set; } = Quaternion.identity;
+		public SoftJointLimit angularZLimit { get; set; }
+		public JointDrive angularYZDrive { get; set; }
+	}
+}
