@@ -127,23 +127,30 @@ namespace UnityEngine {
 			if (obj is GameObject go) {
 				foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
 				bool active = go.activeInHierarchy;
-				foreach (Component c in go.components.ToArray()) DestroyComponent(c, active);
+				Component[] all = go.components.ToArray();
+				foreach (Component c in all) Notify(c, active);
+				foreach (Component c in all) Forget(c);
 				if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
 				go.destroyed = true;
 				objects.Remove(go);
 			} else if (obj is Component c) {
 				if (c is Transform) { DestroyNow(c.gameObject); return; }
-				DestroyComponent(c, c.gameObject.activeInHierarchy);
+				Notify(c, c.gameObject.activeInHierarchy);
+				Forget(c);
 				c.gameObject.components.Remove(c);
 			} else {
 				obj.destroyed = true;
 			}
 		}
 
-		static void DestroyComponent(Component c, bool active) {
+		// OnDisable and OnDestroy while the object's other components are still there.
+		static void Notify(Component c, bool active) {
 			if (c.destroyed) return;
 			if (active && c is Behaviour b && b.awoken && b.enabledRaw) Disable(b);
 			if (c.awoken && c is MonoBehaviour) Messages.Send(c, "OnDestroy", null, false);
+		}
+
+		static void Forget(Component c) {
 			Coroutines.StopAll(c);
 			invokes.RemoveAll(i => i.target == (object)c);
 			pendingStart.Remove(c);

@@ -61,7 +61,9 @@ namespace UnityEngine {
 				foreach (Component c in go.components)
 					if (type.IsInstanceOfType(c) && (!(c is Behaviour) || ((Behaviour)c).enabled)) found.Add(c);
 			}
-			return found.ToArray();
+			Array typed = Array.CreateInstance(type, found.Count);
+			Array.Copy(found.ToArray(), typed, found.Count);
+			return (Object[])typed;
 		}
 		public static T[] FindObjectsOfType<T>() where T : Object {
 			return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o);

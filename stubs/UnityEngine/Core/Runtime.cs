@@ -37,7 +37,11 @@ namespace UnityEngine {
 		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Log(message); }
 		public static void LogError(object message) { Log(message); }
-		public static void LogException(Exception exception) { Log(exception.GetType().Name + ": " + exception.Message + "\n" + exception.StackTrace); }
+		public static void LogException(Exception exception) {
+			string trace = exception.StackTrace ?? "";
+			int end = trace.IndexOf('\n');
+			Log(exception.GetType().Name + ": " + exception.Message + "\n" + (end < 0 ? trace : trace.Substring(0, end)).TrimEnd());
+		}
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 	}

@@ -1,0 +1,173 @@
+// The scenes and prefabs that the editor would hold, built in code: just the objects that the scripts look up (by
+// name, tag, layer or component) or that carry them, wired as the scripts expect; art is a blank placeholder.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Whale;
+
+static partial class Scenes {
+	public static void Register() {
+		Engine.RegisterScene("Splash", Splash);
+		Engine.RegisterScene("MenuTemplate", MenuTemplate);
+		Engine.RegisterScene("MainMenu", MainMenu);
+		Engine.RegisterScene("SinglePlayerMaps", () => BackOnlyMenu("SinglePlayerMaps"));
+		Engine.RegisterScene("MultiplayerMenu", () => BackOnlyMenu("MultiplayerMenu"));
+		Engine.RegisterScene("OptionsMenu", () => BackOnlyMenu("OptionsMenu"));
+		Engine.RegisterResource("GlobalPersistent", GlobalPersistentObject);
+		Engine.RegisterResource("Calibrations", CalibrationsObject);
+		Engine.RegisterResource("MasterAudio", MasterAudioObject);
+		Engine.RegisterResource("PlaylistController", PlaylistControllerObject);
+		Engine.RegisterResource("Blob", () => Shader.Find("Blob"));
+	}
+
+	static readonly string[] soundEvents = {
+		"Attach to sticky", "Being pulled", "Blink eyes", "Calibration button accepted", "Calibration finished",
+		"Checkpoint Activated", "Countdown", "Detach Hook", "Double Killer", "Earthquake", "End of singleplayer level",
+		"ErrorButtonPressFail", "Exit Game", "Exit to desktop", "Final light up rock", "Fire Hook", "GainStar1",
+		"GainStar2", "GainStar3", "Game start", "Game starting", "Going high speed", "Horizontal slider value change",
+		"Horizontal submenu selected", "I got an assist", "I got hooked", "I hit goal", "I hooked other player",
+		"I joined or started a game", "I readied up", "Killed by boss", "Killer", "Leave match", "Light up rock",
+		"Loser", "Menu Back", "Menu Item Activated", "Menu Item Selected", "Murdered", "Other player joined",
+		"Other player leaves", "Other player readied up", "Pause Menu Closed", "Pause Menu Opened", "Pull Trigger",
+		"Quad Killer", "Return Hook", "Returned hook", "Triple Killer", "Unstoppable Killer", "Winner"
+	};
+
+	// Helpers.
+	static GameObject Make(string name, GameObject parent = null, float x = 0f, float y = 0f, float z = 0f) {
+		GameObject go = new GameObject(name);
+		if (parent != null) go.transform.parent = parent.transform;
+		go.transform.localPosition = new Vector3(x, y, z);
+		return go;
+	}
+
+	static T Add<T>(GameObject go, Action<T> setup = null) where T : Component {
+		T c = go.AddComponent<T>();
+		if (setup != null) setup(c);
+		return c;
+	}
+
+	static Material Blank(string name) { return new Material(Shader.Find(name)) { name = name }; }
+
+	static MeshRenderer Visible(GameObject go) {
+		Add<MeshFilter>(go);
+		return Add<MeshRenderer>(go, r => r.sharedMaterial = Blank(go.name));
+	}
+
+	static TextMesh Label(GameObject go, string text) {
+		Visible(go);
+		return Add<TextMesh>(go, t => t.text = text);
+	}
+
+	static Camera CameraObject(string name, string tag) {
+		GameObject go = Make(name, null, 0f, 0f, -10f);
+		go.tag = tag;
+		return Add<Camera>(go, c => { c.orthographic = true; c.orthographicSize = 5f; });
+	}
+
+	// Persistent objects and their prefabs.
+	static GameObject GlobalPersistentObject() {
+		GameObject go = Make("GlobalPersistent");
+		Add<GlobalPersistent>(go);
+		return go;
+	}
+
+	static GameObject CalibrationsObject() {
+		GameObject go = Make("Calibrations");
+		for (int i = 0; i < 4; i++) {
+			int slot = i;
+			Add<Calibration>(Make("Calibration" + i, go), c => c.playerNumber = slot);
+		}
+		return go;
+	}
+
+	static AudioClip Clip(string name, float seconds) { return AudioClip.Create(name, seconds); }
+
+	static GameObject MasterAudioObject() {
+		GameObject go = Make("MasterAudio");
+		MasterAudio ma = Add<MasterAudio>(go);
+		ma.persistBetweenScenes = true;
+		ma.groupBuses = new List<GroupBus> { new GroupBus { name = "SFX", volume = 1f } };
+		ma.musicPlaylists = new List<Playlist> {
+			new Playlist { playlistName = "Menu", clips = new List<AudioClip> { Clip("Menu Theme", 95f), Clip("Menu Theme 2", 110f) } }
+		};
+		ma.customEvents = new List<CustomEvent>();
+		foreach (string name in soundEvents) {
+			ma.customEvents.Add(new CustomEvent { eventName = name, soundGroups = new List<string> { name } });
+			GameObject group = Make(name, go);
+			Add<MasterAudioGroup>(group, g => g.busName = "SFX");
+			Add<AudioSource>(group, s => s.clip = Clip(name, 0.5f));
+		}
+		ma.customEvents.Add(new CustomEvent { eventName = "Next Track", soundGroups = new List<string>() });
+		ma.customEvents.Add(new CustomEvent { eventName = "Previous Track", soundGroups = new List<string>() });
+		return go;
+	}
+
+	static GameObject PlaylistControllerObject() {
+		GameObject go = Make("PlaylistController");
+		Add<PlaylistController>(go, p => p.persistBetweenScenes = true);
+		Add<AudioSource>(go);
+		return go;
+	}
+
+	// Scenes.
+	static void Splash() {
+		GlobalPersistentObject();
+		GameObject calibrations = CalibrationsObject();
+		MasterAudioObject();
+		PlaylistControllerObject();
+		CameraObject("GUICamera", "GUICamera");
+		CameraObject("Main Camera", "MainCamera");
+		Add<Splash>(Make("Splash"), s => s.buttons = calibrations.transform.GetChild(0).GetComponent<Calibration>());
+	}
+
+	static void MenuTemplate() {
+		Add<LoadMenu>(Make("LoadMenu"));
+		CameraObject("GUICamera", "GUICamera");
+		Visible(Make("Menu Background", null, 0f, 0f, 5f));
+		Add<AudioSource>(Make("MenuMusic"));
+	}
+
+	// A menu root holding its Selection box; items are added with Item and linked top to bottom by Link.
+	static MenuSelect Menu(string rootName, out GameObject root) {
+		root = Make(rootName);
+		GameObject selection = Make("Selection", root, 0f, 0f, 2f);
+		Visible(selection);
+		Add<Quad>(selection);
+		return Add<MenuSelect>(selection, m => m.borders = new Vector2(0.4f, 0.2f));
+	}
+
+	static T Item<T>(MenuSelect menu, GameObject root, string name, string label, float y, string value = "") where T : MenuItem {
+		GameObject go = Make(name, root, 0f, y);
+		go.layer = LayerMask.NameToLayer("MenuItem");
+		Label(go, label);
+		Add<BoxCollider>(go, b => b.size = new Vector3(4f, 0.8f, 1f));
+		return Add<T>(go, i => { i.menu = menu; i.value = value; });
+	}
+
+	static void Link(MenuSelect menu, params MenuItem[] items) {
+		menu.startItem = items[0];
+		for (int i = 0; i < items.Length; i++) {
+			items[i].up = i > 0 ? items[i - 1] : null;
+			items[i].down = i + 1 < items.Length ? items[i + 1] : null;
+		}
+	}
+
+	static void MainMenu() {
+		GameObject root;
+		MenuSelect menu = Menu("MainMenu", out root);
+		Link(menu,
+			Item<MenuItemSceneChange>(menu, root, "SinglePlayerItem", "Single Player", 2f, "SinglePlayerMaps"),
+			Item<MenuItemSceneChange>(menu, root, "MultiplayerItem", "Multiplayer", 1f, "MultiplayerMenu"),
+			Item<MenuItemSceneChange>(menu, root, "OptionsItem", "Options", 0f, "OptionsMenu"),
+			Item<MenuItemCalibration>(menu, root, "CalibrationItem", "Calibrate Controller", -1f, "CalibrateController"),
+			Item<MenuItemExitGame>(menu, root, "ExitItem", "Exit", -2f));
+	}
+
+	// A menu whose own issue has not come yet: its Selection and a Back item to the main menu.
+	static void BackOnlyMenu(string name) {
+		GameObject root;
+		MenuSelect menu = Menu(name, out root);
+		Link(menu, Item<MenuItemGoBack>(menu, root, "Back", "Back", -3f));
+		menu.startItem.GetComponent<MenuItemGoBack>().sceneName = "MainMenu";
+	}
+}
