@@ -58,7 +58,8 @@ class InputScript {
 
 	static void Show() {
 		Console.WriteLine("-- show at " + Time.realtimeSinceStartup.ToString("0.00") + " s");
-		foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType<TextMesh>()) Console.WriteLine("TextMesh " + t.name + ": " + OneLine(t.text));
+		foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType<TextMesh>())
+			if (t.renderer == null || t.renderer.enabled) Console.WriteLine("TextMesh " + t.name + ": " + OneLine(t.text));
 		foreach (GUIText t in UnityEngine.Object.FindObjectsOfType<GUIText>()) Console.WriteLine("GUIText " + t.name + ": " + OneLine(t.text));
 		foreach (MenuSelect m in UnityEngine.Object.FindObjectsOfType<MenuSelect>())
 			Console.WriteLine("MenuSelect " + m.name + ": " + (m.currentItem ? m.currentItem.name : "none"));

@@ -12,7 +12,8 @@ static partial class Scenes {
 		Engine.RegisterScene("MainMenu", MainMenu);
 		Engine.RegisterScene("SinglePlayerMaps", () => BackOnlyMenu("SinglePlayerMaps"));
 		Engine.RegisterScene("MultiplayerMenu", () => BackOnlyMenu("MultiplayerMenu"));
-		Engine.RegisterScene("OptionsMenu", () => BackOnlyMenu("OptionsMenu"));
+		Engine.RegisterScene("OptionsMenu", OptionsMenu);
+		Engine.RegisterScene("CalibrateController", CalibrateController);
 		Engine.RegisterResource("GlobalPersistent", GlobalPersistentObject);
 		Engine.RegisterResource("Calibrations", CalibrationsObject);
 		Engine.RegisterResource("MasterAudio", MasterAudioObject);
@@ -115,6 +116,7 @@ static partial class Scenes {
 		GameObject calibrations = CalibrationsObject();
 		MasterAudioObject();
 		PlaylistControllerObject();
+		Add<AudioVolume>(Make("AudioVolume"));
 		CameraObject("GUICamera", "GUICamera");
 		CameraObject("Main Camera", "MainCamera");
 		Add<Splash>(Make("Splash"), s => s.buttons = calibrations.transform.GetChild(0).GetComponent<Calibration>());
@@ -144,6 +146,25 @@ static partial class Scenes {
 		return Add<T>(go, i => { i.menu = menu; i.value = value; });
 	}
 
+	// Widens an item's box to the right, over the control that sits beside its label.
+	static T Wide<T>(T item) where T : MenuItem {
+		BoxCollider box = item.GetComponent<BoxCollider>();
+		box.size = new Vector3(12f, 0.8f, 1f);
+		box.center = new Vector3(4f, 0f, 0f);
+		return item;
+	}
+
+	static Slider VolumeSlider(MenuItem row, MenuSelect menu) {
+		GameObject bar = Make("Slider", row.gameObject, 4f, 0f);
+		bar.transform.localScale = new Vector3(3f, 0.3f, 1f);
+		Visible(bar);
+		Slider slider = Add<Slider>(bar, s => { s.menu = menu; s.skin = new GUISkin(); s.keyboardIncrement = 0.1f; s.movementSpeed = 1f; });
+		GameObject number = Make("SliderValue", row.gameObject, 6f, 0f);
+		Label(number, "");
+		Add<SliderValue>(number, v => v.slider = slider);
+		return slider;
+	}
+
 	static void Link(MenuSelect menu, params MenuItem[] items) {
 		menu.startItem = items[0];
 		for (int i = 0; i < items.Length; i++) {
@@ -169,5 +190,79 @@ static partial class Scenes {
 		MenuSelect menu = Menu(name, out root);
 		Link(menu, Item<MenuItemGoBack>(menu, root, "Back", "Back", -3f));
 		menu.startItem.GetComponent<MenuItemGoBack>().sceneName = "MainMenu";
+	}
+
+	// The colours of the preset swatches; the Random swatch comes first, at index 0.
+	static readonly (string name, Color color)[] presetColors = {
+		("Yellow", Color.yellow), ("Green", Color.green), ("Cyan", Color.cyan), ("Blue", Color.blue), ("Magenta", Color.magenta),
+		("Red", Color.red), ("Black", Color.black), ("Gray", Color.gray), ("White", Color.white)
+	};
+
+	static void OptionsMenu() {
+		GameObject root;
+		MenuSelect menu = Menu("OptionsMenu", out root);
+		OptionsMenu options = Add<OptionsMenu>(menu.gameObject);
+		MenuItemMusicVolume music = Wide(Item<MenuItemMusicVolume>(menu, root, "MusicVolume", "Music Volume", 2f));
+		MenuItemSoundEffectsVolume effects = Wide(Item<MenuItemSoundEffectsVolume>(menu, root, "EffectsVolume", "Effects Volume", 1f));
+		options.slider1 = music.slider = VolumeSlider(music, menu);
+		options.slider2 = effects.slider = VolumeSlider(effects, menu);
+
+		MenuItem name = Wide(Item<MenuItem>(menu, root, "PlayerName", "Name", 0f));
+		GameObject field = Make("NameField", name.gameObject, 4f, 0f);
+		field.transform.localScale = new Vector3(4f, 0.6f, 1f);
+		Visible(field);
+		options.nameField = Add<TextField>(field, t => t.skin = new GUISkin());
+
+		MenuItem colorRow = Wide(Item<MenuItem>(menu, root, "PlayerColor", "Colour", -1f));
+		GameObject colorSelection = Make("ColorSelection", colorRow.gameObject, 0f, 0f, 2f);
+		Visible(colorSelection);
+		Add<Quad>(colorSelection);
+		MenuSelect colorMenu = Add<MenuSelect>(colorSelection, m => m.isSubMenuSelect = true);
+		Add<SubMenuListener>(colorSelection, l => l.superMenu = menu);
+		options.colorSelector = colorMenu;
+		List<MenuItem> swatches = new List<MenuItem> { Swatch<MenuItemRandomColor>(colorRow, colorMenu, "Random", 0, Color.white) };
+		for (int i = 0; i < presetColors.Length; i++) {
+			MenuItemColorSelector preset = Swatch<MenuItemColorSelector>(colorRow, colorMenu, presetColors[i].name, i + 1, presetColors[i].color);
+			preset.colorMenu = colorMenu;
+			swatches.Add(preset);
+		}
+		colorMenu.startItem = swatches[0];
+		for (int i = 0; i < swatches.Count; i++) {
+			swatches[i].left = i > 0 ? swatches[i - 1] : null;
+			swatches[i].right = i + 1 < swatches.Count ? swatches[i + 1] : null;
+		}
+
+		MenuItemGoBackOptionsMenu back = Item<MenuItemGoBackOptionsMenu>(menu, root, "Back", "Back", -3f);
+		back.sceneName = "MainMenu";
+		Link(menu, music, effects, name, colorRow, back);
+	}
+
+	static T Swatch<T>(MenuItem row, MenuSelect colorMenu, string name, int index, Color color) where T : MenuItem {
+		GameObject go = Make(name, row.gameObject, 2f + 0.6f * index, 0f);
+		go.layer = LayerMask.NameToLayer("MenuItem");
+		Visible(go).sharedMaterial.color = color;
+		Add<BoxCollider>(go, b => b.size = new Vector3(0.5f, 0.5f, 1f));
+		return Add<T>(go, i => { i.menu = colorMenu; i.isSubMenuItem = true; });
+	}
+
+	static readonly string[] calibrationKeys = {
+		"start", "select", "a", "b", "x", "y", "dPadVertical", "dPadHorizontal", "leftJoystickVertical", "leftJoystickHorizontal",
+		"leftBumper", "leftTrigger", "rightJoystickVertical", "rightJoystickHorizontal", "rightBumper", "rightTrigger",
+		"endOfCalibrationA", "endOfCalibrationB"
+	};
+
+	static void CalibrateController() {
+		CameraObject("GUICamera", "GUICamera");
+		Label(Make("TitleText2", null, 0f, 3f), "Calibrate your controller");
+		Label(Make("TitleText3", null, 0f, 2.4f), "one control at a time");
+		Label(Make("SubText", null, 0f, 1f), "");
+		Label(Make("SubText2", null, 0f, 0.4f), "");
+		Label(Make("SubText3", null, 0f, -0.2f), "");
+		foreach (string key in calibrationKeys) Label(Make("ButtonText_" + key, null, 0f, 1f), key);
+		GameObject exit = Make("Exit", null, 0f, -3f);
+		Label(exit, "Back");
+		Add<BoxCollider>(exit, b => b.size = new Vector3(3f, 0.8f, 1f));
+		Add<ExitCalibration>(exit);
+		Make("Calibrator").AddComponent("Calibrator");
 	}
 }

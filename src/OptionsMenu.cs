@@ -44,29 +44,19 @@ public class OptionsMenu : MonoBehaviour
 		PlayerPrefs.SetFloat("soundEffectsVolume", slider2.value);
 		
 		// The name and colour apply to one local player: the one on the active device, or the only
-		// one; player 0 uses unsuffixed keys.
-		if(GameController.instance)
+		// one; player 0 uses unsuffixed keys. Outside a game there is no local player, and they go to
+		// player 0's keys.
+		if(!GameController.instance)
+		{
+			savePlayerPrefs("");
+		}
+		else
 		{
 			for(int i = 0; i < Player.localPlayers.Length; i++)
 			{
 				if(Player.localPlayers[i].controller.device == InControl.InputManager.ActiveDevice || Player.localPlayers.Length == 1)
 				{
-					if(i == 0)
-					{
-						PlayerPrefs.SetString("playerName", nameField.value);
-						PlayerPrefs.SetFloat("colorR", colorSelector.currentItem.renderer.material.color.r);
-						PlayerPrefs.SetFloat("colorG", colorSelector.currentItem.renderer.material.color.g);
-						PlayerPrefs.SetFloat("colorB", colorSelector.currentItem.renderer.material.color.b);
-						PlayerPrefs.SetInt("colorIndex", colorSelector.currentItem.index);
-					}
-					else
-					{
-						PlayerPrefs.SetString("playerName"+i, nameField.value);
-						PlayerPrefs.SetFloat("colorR"+i, colorSelector.currentItem.renderer.material.color.r);
-						PlayerPrefs.SetFloat("colorG"+i, colorSelector.currentItem.renderer.material.color.g);
-						PlayerPrefs.SetFloat("colorB"+i, colorSelector.currentItem.renderer.material.color.b);
-						PlayerPrefs.SetInt("colorIndex"+i, colorSelector.currentItem.index);
-					}
+					savePlayerPrefs(i == 0 ? "" : "" + i);
 					PlayerPrefs.Save();
 					if(GameController.instance && GameController.instance.isLocalOnly)
 					{
@@ -83,5 +73,14 @@ public class OptionsMenu : MonoBehaviour
 				}
 			}
 		}
+	}
+
+	void savePlayerPrefs(string suffix)
+	{
+		PlayerPrefs.SetString("playerName" + suffix, nameField.value);
+		PlayerPrefs.SetFloat("colorR" + suffix, colorSelector.currentItem.renderer.material.color.r);
+		PlayerPrefs.SetFloat("colorG" + suffix, colorSelector.currentItem.renderer.material.color.g);
+		PlayerPrefs.SetFloat("colorB" + suffix, colorSelector.currentItem.renderer.material.color.b);
+		PlayerPrefs.SetInt("colorIndex" + suffix, colorSelector.currentItem.index);
 	}
 }

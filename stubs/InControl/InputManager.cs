@@ -1,6 +1,7 @@
 // Replacement for the InControl input plug-in: one InputDevice per engine joystick name, each control read every
 // Update() from the engine's joystick buttons and axes through one fixed pad layout (buttons 0-3 Action1-4, 4/5
-// bumpers, 6 back, 7 start; axes 1/2 left stick, 4/5 right stick, 6/7 d-pad, 9/10 triggers; up and right positive).
+// bumpers, 6 back, 7 start; axes 1/2 left stick, 4/5 right stick, 6/7 d-pad, 9/10 triggers; up and right positive). A d-pad
+// control reads its axis signed (DPadUp is +1 up and -1 down), so a calibrated d-pad entry works as an axis.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -23,11 +24,13 @@ namespace InControl {
 		public bool WasPressed { get { return wasPressed; } }
 		public bool WasReleased { get { return !pressed && lastValue != 0f; } }
 
-		internal void Set(float newValue) {
+		// A stick counts as pressed when pushed either way; a d-pad direction, trigger or button only
+		// when its value is positive.
+		internal void Set(float newValue, bool stick) {
 			lastValue = value;
 			bool wasDown = pressed;
 			value = newValue;
-			pressed = Mathf.Abs(newValue) > 0.5f;
+			pressed = (stick ? Mathf.Abs(newValue) : newValue) > 0.5f;
 			wasPressed = pressed && !wasDown;
 		}
 
@@ -60,18 +63,18 @@ namespace InControl {
 		internal bool Update() {
 			float[] values = {
 				0f, Axis(1), Axis(2), Axis(4), Axis(5),
-				Mathf.Max(Axis(7), 0f), Mathf.Max(-Axis(7), 0f), Mathf.Max(-Axis(6), 0f), Mathf.Max(Axis(6), 0f),
+				Axis(7), -Axis(7), -Axis(6), Axis(6),
 				Axis(9), Axis(10), Button(4), Button(5),
 				Button(0), Button(1), Button(2), Button(3),
 				Button(6), Button(7)
 			};
 			bool active = false;
 			for (int i = 1; i < values.Length; i++) {
-				GetControl((InputControlType)i).Set(values[i]);
+				GetControl((InputControlType)i).Set(values[i], i <= (int)InputControlType.RightStickY);
 			}
 			foreach (KeyValuePair<int, InputControl> kv in controls) {
 				if (kv.Key >= values.Length) {
-					kv.Value.Set(0f);
+					kv.Value.Set(0f, false);
 				}
 				active |= kv.Value.WasPressed;
 			}

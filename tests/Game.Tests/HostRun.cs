@@ -28,11 +28,11 @@ static class HostRun {
 		}
 	}
 
-	// The current item of the menu at each `show`, in order.
+	// The current item of the menu's Selection at each `show`, in order.
 	public static List<string> Selections(string output) {
 		List<string> found = new List<string>();
 		foreach (string line in output.Split('\n'))
-			if (line.StartsWith("MenuSelect ")) found.Add(line.Substring(line.IndexOf(": ") + 2).Trim());
+			if (line.StartsWith("MenuSelect Selection: ")) found.Add(line.Substring(line.IndexOf(": ") + 2).Trim());
 		return found;
 	}
 }
