@@ -21,8 +21,8 @@ public class NetworkRigidbody : MonoBehaviour {
 
 	void OnSerializeNetworkView(BitStream stream, NetworkMessageInfo info) {
 		if (stream.isWriting) {
-			Vector3 pos = rigidbody.position;
-			Quaternion rot = rigidbody.rotation;
+			Vector3 pos = transform.position;
+			Quaternion rot = transform.rotation;
 			Vector3 velocity = rigidbody.velocity;
 			Vector3 angularVelocity = rigidbody.angularVelocity;
 			stream.Serialize(ref pos);

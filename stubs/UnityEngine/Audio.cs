@@ -13,8 +13,6 @@ namespace UnityEngine {
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
-		public bool playOnAwake { get; set; } = true;
 		public bool isPlaying { get { return playing && (loop || clip == null || time < clip.length); } }
 		public float time {
 			get {
@@ -26,14 +24,6 @@ namespace UnityEngine {
 			set { pausedTime = value; startedAt = Time.time - value / (pitch == 0f ? 1f : pitch); }
 		}
 		public void Play() { startedAt = Time.time; playing = true; }
-		public void Play(ulong delay) { Play(); }
 		public void Stop() { playing = false; pausedTime = 0f; }
-		public void Pause() { pausedTime = time; playing = false; }
-		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
-	}
-
-	public class AudioListener : Behaviour {
-		public static float volume { get; set; } = 1f;
 	}
 }

@@ -21,7 +21,6 @@ namespace UnityEngine {
 		internal string guidValue;
 		public NetworkPlayer(int index, string guid) { this.index = index; guidValue = guid; }
 		public string ipAddress { get { return "127.0.0.1"; } }
-		public int port { get { return 0; } }
 		public string guid { get { return guidValue ?? ""; } }
 		public static bool operator ==(NetworkPlayer a, NetworkPlayer b) { return a.index == b.index; }
 		public static bool operator !=(NetworkPlayer a, NetworkPlayer b) { return a.index != b.index; }
@@ -52,7 +51,6 @@ namespace UnityEngine {
 		internal readonly List<object> values = new List<object>();
 		int read;
 		public bool isWriting { get; internal set; }
-		public bool isReading { get { return !isWriting; } }
 		void Serialize<T>(ref T value) {
 			if (isWriting) values.Add(value);
 			else if (read < values.Count) value = (T)values[read++];
@@ -70,7 +68,6 @@ namespace UnityEngine {
 		public Component observed { get; set; }
 		public NetworkStateSynchronization stateSynchronization { get; set; } = NetworkStateSynchronization.ReliableDeltaCompressed;
 		public bool isMine { get { return viewID.isMine; } }
-		public NetworkPlayer owner { get { return new NetworkPlayer(viewID.owner, null); } }
 		public void RPC(string name, RPCMode mode, params object[] args) {
 			if (Network.peerType == NetworkPeerType.Disconnected) {
 				Debug.LogError("Can't send RPC function since no connection was started.");
@@ -81,14 +78,7 @@ namespace UnityEngine {
 	}
 
 	public class HostData {
-		public bool useNat { get; set; }
-		public string gameType { get; set; } = "";
 		public string gameName { get; set; } = "";
-		public int connectedPlayers { get; set; }
-		public int playerLimit { get; set; }
-		public string[] ip { get; set; } = new string[0];
-		public int port { get; set; }
-		public bool passwordProtected { get; set; }
 		public string comment { get; set; } = "";
 		public string guid { get; set; } = "";
 	}
@@ -100,7 +90,6 @@ namespace UnityEngine {
 		public static bool isServer { get { return peerType == NetworkPeerType.Server; } }
 		public static bool isClient { get { return peerType == NetworkPeerType.Client; } }
 		public static NetworkPlayer player { get; } = new NetworkPlayer(0, Guid.NewGuid().ToString("N").Substring(0, 20));
-		public static NetworkPlayer[] connections { get { return new NetworkPlayer[0]; } }
 		public static int maxConnections { get; set; }
 		public static string natFacilitatorIP { get; set; } = "";
 		public static bool HavePublicAddress() { return false; }
@@ -116,16 +105,13 @@ namespace UnityEngine {
 		public static void RemoveRPCs(NetworkPlayer playerToRemove) { }
 		public static void Destroy(GameObject gameObject) { Object.Destroy(gameObject); }
 		public static void Destroy(NetworkViewID viewID) { }
-		public static Object Instantiate(Object prefab, Vector3 position, Quaternion rotation, int group) { return Object.Instantiate(prefab, position, rotation); }
 	}
 
 	public static class MasterServer {
 		public static string ipAddress { get; set; } = "";
-		public static int port { get; set; } = 23466;
 		public static void RegisterHost(string gameTypeName, string gameName, string comment = "") { }
 		public static void RequestHostList(string gameTypeName) { }
 		public static HostData[] PollHostList() { return new HostData[0]; }
 		public static void ClearHostList() { }
-		public static void UnregisterHost() { }
 	}
 }

@@ -16,8 +16,6 @@ namespace UnityEngine {
 		public bool useGravity { get; set; } = true;
 		public bool isKinematic { get; set; }
 		public bool freezeRotation { get; set; }
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		internal Vector3 accumulatedForce;
 		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 		public void AddForce(Vector3 force, ForceMode mode) {
@@ -28,17 +26,12 @@ namespace UnityEngine {
 				default: velocity += force; break;
 			}
 		}
-		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
 		public void WakeUp() { }
-		public void Sleep() { }
-		public void MovePosition(Vector3 position) { transform.position = position; }
-		public void MoveRotation(Quaternion rotation) { transform.rotation = rotation; }
 	}
 
 	public class Collider : Component {
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
-		public PhysicMaterial material { get; set; }
 		public Rigidbody attachedRigidbody { get { for (Transform t = transform; t != null; t = t.parent) { Rigidbody r = t.GetComponent<Rigidbody>(); if (r != null) return r; } return null; } }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
@@ -94,8 +87,6 @@ namespace UnityEngine {
 		}
 	}
 
-	public class MeshCollider : Collider { }
-	public class PhysicMaterial : Object { }
 
 	public struct RaycastHit {
 		public Collider collider { get; set; }
@@ -134,7 +125,6 @@ namespace UnityEngine {
 			names.Add(layerName);
 			return names.Count - 1;
 		}
-		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Count ? names[layer] : ""; }
 	}
 
 	public static class Physics {

@@ -20,16 +20,12 @@ namespace UnityEngine {
 		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
 		public Material(Material source) { shader = source.shader; name = source.name; properties = new Dictionary<string, object>(source.properties); }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public void SetColor(string propertyName, Color color) { properties[propertyName] = color; }
 		public Color GetColor(string propertyName) { object v; return properties.TryGetValue(propertyName, out v) && v is Color ? (Color)v : Color.white; }
 		public void SetFloat(string propertyName, float value) { properties[propertyName] = value; }
 		public float GetFloat(string propertyName) { object v; return properties.TryGetValue(propertyName, out v) && v is float ? (float)v : 0f; }
 		public void SetVector(string propertyName, Vector4 vector) { properties[propertyName] = vector; }
-		public Vector4 GetVector(string propertyName) { object v; return properties.TryGetValue(propertyName, out v) && v is Vector4 ? (Vector4)v : Vector4.zero; }
 		public void SetTexture(string propertyName, Texture texture) { properties[propertyName] = texture; }
-		public Texture GetTexture(string propertyName) { object v; return properties.TryGetValue(propertyName, out v) ? v as Texture : null; }
-		public bool HasProperty(string propertyName) { return properties.ContainsKey(propertyName); }
 		public void SetTextureScale(string propertyName, Vector2 scale) { properties[propertyName + "_ST"] = scale; }
 	}
 
@@ -54,9 +50,6 @@ namespace UnityEngine {
 			pixels = new Color[width * height];
 		}
 		public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
-		public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
-		public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
-		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
 		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors, int miplevel) {
 			for (int j = 0; j < blockHeight; j++)
 				for (int i = 0; i < blockWidth; i++) pixels[(y + j) * width + x + i] = colors[j * blockWidth + i];
@@ -112,7 +105,6 @@ namespace UnityEngine {
 			foreach (Vector3 v in verticesValue) b.Encapsulate(v);
 			bounds = b;
 		}
-		public void MarkDynamic() { }
 		public void Optimize() { }
 	}
 
@@ -134,11 +126,6 @@ namespace UnityEngine {
 			}
 			set { shared = value; instanced = true; }
 		}
-		public Material[] sharedMaterials { get { return shared == null ? new Material[0] : new[] { shared }; } set { sharedMaterial = value.Length > 0 ? value[0] : null; } }
-		public Material[] materials { get { return material == null ? new Material[0] : new[] { material }; } set { material = value.Length > 0 ? value[0] : null; } }
-		public bool castShadows { get; set; }
-		public bool receiveShadows { get; set; }
-		public int sortingOrder { get; set; }
 		public Bounds bounds {
 			get {
 				MeshFilter f = GetComponent<MeshFilter>();
@@ -214,8 +201,6 @@ namespace UnityEngine {
 		public bool loop { get; set; } = true;
 		public void Play() { isPlaying = true; foreach (ParticleSystem child in Children()) child.isPlaying = true; }
 		public void Stop() { isPlaying = false; foreach (ParticleSystem child in Children()) child.isPlaying = false; }
-		public void Emit(int count) { }
-		public void Clear() { }
 		public bool IsAlive() { return isPlaying; }
 		public bool IsAlive(bool withChildren) { return isPlaying; }
 		ParticleSystem[] Children() { return GetComponentsInChildren<ParticleSystem>(); }
@@ -264,15 +249,7 @@ namespace UnityEngine {
 			return new Vector3((local.x / halfWidth + 1f) * 0.5f * pixelWidth, (local.y / halfHeight + 1f) * 0.5f * pixelHeight, local.z);
 		}
 		public Ray ScreenPointToRay(Vector3 position) {
-			return new Ray(ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane)), transform.forward);
+			return new Ray(ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane)), transform.rotation * Vector3.forward);
 		}
-		public Vector3 ViewportToWorldPoint(Vector3 position) {
-			return ScreenToWorldPoint(new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z));
-		}
-	}
-
-	public class Light : Behaviour {
-		public Color color { get; set; } = Color.white;
-		public float intensity { get; set; } = 1f;
 	}
 }

@@ -13,7 +13,6 @@ namespace UnityEngine {
 		public Transform transform { get { return owner.transform; } }
 		public override string name { get { return owner != null ? owner.name : base.name; } set { if (owner != null) owner.name = value; else base.name = value; } }
 		public string tag { get { return owner.tag; } set { owner.tag = value; } }
-		public bool CompareTag(string tag) { return owner.CompareTag(tag); }
 
 		public Rigidbody rigidbody { get { return owner.rigidbody; } }
 		public Collider collider { get { return owner.collider; } }
@@ -22,7 +21,6 @@ namespace UnityEngine {
 		public Camera camera { get { return owner.camera; } }
 		public GUIText guiText { get { return owner.guiText; } }
 		public AudioSource audio { get { return owner.audio; } }
-		public ParticleSystem particleSystem { get { return owner.particleSystem; } }
 		public HingeJoint hingeJoint { get { return owner.hingeJoint; } }
 
 		public Component GetComponent(Type type) { return owner.GetComponent(type); }
@@ -35,13 +33,6 @@ namespace UnityEngine {
 		public T[] GetComponentsInChildren<T>() where T : Component { return owner.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return owner.GetComponentsInChildren<T>(includeInactive); }
 
-		public void SendMessage(string methodName) { owner.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
-		public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, options); }
-		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			owner.BroadcastMessage(methodName, parameter, options);
-		}
 	}
 
 	public class Behaviour : Component {
@@ -70,18 +61,12 @@ namespace UnityEngine {
 			if (routine == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			return Coroutines.Start(this, routine, methodName);
 		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
 		public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.methodName == methodName); }
 		public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, c => c.root == routine); }
 		public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, c => c == routine); }
-		public void StopAllCoroutines() { Coroutines.Stop(this, c => true); }
 
-		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, -1f); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) {
 			Engine.invokes.Add(new Engine.Invocation { target = this, methodName = methodName, time = Time.time + time, repeatRate = repeatRate });
 		}
-		public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.target == (object)this); }
-		public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.target == (object)this && i.methodName == methodName); }
-		public bool IsInvoking(string methodName) { return Engine.invokes.Exists(i => i.target == (object)this && i.methodName == methodName); }
 	}
 }

@@ -26,8 +26,6 @@ namespace UnityEngine {
 		public static event Action<string> SceneLoaded;
 		/// <summary>Called at the start of each frame, before the game's scripts run: the host sets input here.</summary>
 		public static event Action BeforeFrame;
-		/// <summary>Physics step run after each FixedUpdate.</summary>
-		internal static Action physicsStep;
 
 		public static bool QuitRequested { get { return quitSent; } }
 
@@ -52,9 +50,7 @@ namespace UnityEngine {
 			return resources[name] = Template(build);
 		}
 
-		internal static int SceneIndex(string name) { return sceneNames.IndexOf(name); }
 		internal static string SceneName(int index) { return index >= 0 && index < sceneNames.Count ? sceneNames[index] : null; }
-		internal static int SceneCount { get { return sceneNames.Count; } }
 
 		internal static Type FindType(string name) {
 			foreach (System.Reflection.Assembly a in AppDomain.CurrentDomain.GetAssemblies()) {
@@ -197,7 +193,6 @@ namespace UnityEngine {
 			while (Time.fixedTime + Time.fixedDeltaTime <= Time.time && Time.fixedDeltaTime > 0f) {
 				Time.BeginFixed();
 				Broadcast("FixedUpdate");
-				physicsStep?.Invoke();
 				Coroutines.Resume(Phase.Fixed);
 				Time.EndFixed();
 			}

@@ -16,7 +16,6 @@ namespace UnityEngine {
 
 		public static bool GetKey(KeyCode key) { return Held(held, key); }
 		public static bool GetKeyDown(KeyCode key) { return Held(held, key) && !Held(previous, key); }
-		public static bool GetKeyUp(KeyCode key) { return !Held(held, key) && Held(previous, key); }
 		// JoystickButtonN is button N of any pad.
 		static bool Held(HashSet<KeyCode> keys, KeyCode key) {
 			if (key >= KeyCode.JoystickButton0 && key <= KeyCode.JoystickButton19)
@@ -25,7 +24,6 @@ namespace UnityEngine {
 		}
 		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 		public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
 		public static float GetAxisRaw(string axisName) {
 			float v;

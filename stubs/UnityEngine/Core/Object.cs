@@ -14,7 +14,6 @@ namespace UnityEngine {
 		public virtual string name { get { return objectName; } set { objectName = value; } }
 		public HideFlags hideFlags { get; set; }
 
-		public int GetInstanceID() { return id; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override bool Equals(object other) { return (other == null || other is Object) && this == (Object)other; }
 		public override int GetHashCode() { return id; }
@@ -33,7 +32,6 @@ namespace UnityEngine {
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
 			return Cloner.Clone(original, position, rotation);
 		}
-		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) {
@@ -101,7 +99,7 @@ namespace UnityEngine {
 		}
 
 		static GameObject CopyTree(GameObject source, Transform parent, Dictionary<object, object> map) {
-			GameObject go = new GameObject(source.name, true);
+			GameObject go = new GameObject(source.name);
 			go.tag = source.tag;
 			go.layer = source.layer;
 			go.activeSelfValue = source.activeSelfValue;

@@ -13,7 +13,6 @@ namespace UnityEngine {
 		public static float time { get { return inFixed ? fixedTimeValue : timeValue; } }
 		public static float fixedTime { get { return fixedTimeValue; } }
 		public static float deltaTime { get { return inFixed ? fixedDeltaTime : frameSeconds * scaleValue; } }
-		public static float unscaledDeltaTime { get { return frameSeconds; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get { return scaleValue; } set { scaleValue = Math.Max(0f, value); } }
 		public static float realtimeSinceStartup { get { return realtime; } }
@@ -34,8 +33,6 @@ namespace UnityEngine {
 		/// <summary>Where log lines go; the host prints them.</summary>
 		public static Action<string> sink = Console.WriteLine;
 		public static void Log(object message) { sink(message == null ? "Null" : message.ToString()); }
-		public static void Log(object message, Object context) { Log(message); }
-		public static void LogWarning(object message) { Log(message); }
 		public static void LogError(object message) { Log(message); }
 		public static void LogException(Exception exception) {
 			string trace = exception.StackTrace ?? "";
@@ -56,18 +53,14 @@ namespace UnityEngine {
 		internal static int loadedLevelValue = -1;
 		public static string loadedLevelName { get { return loadedLevelNameValue; } }
 		public static int loadedLevel { get { return loadedLevelValue; } }
-		public static int levelCount { get { return Engine.SceneCount; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
 		public static bool isWebPlayer { get { return false; } }
 
 		public static void LoadLevel(string name) { Engine.QueueLoad(name, false); }
 		public static void LoadLevel(int index) { Engine.QueueLoad(Engine.SceneName(index), false); }
 		public static void LoadLevelAdditive(string name) { Engine.QueueLoad(name, true); }
-		public static void LoadLevelAdditive(int index) { Engine.QueueLoad(Engine.SceneName(index), true); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Engine.QueueLoad(name, true); }
-		public static AsyncOperation LoadLevelAsync(string name) { return Engine.QueueLoad(name, false); }
 		public static void Quit() { Engine.quitRequested = true; }
 		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 		public static void ExternalEval(string script) { }
@@ -115,9 +108,7 @@ namespace UnityEngine {
 		public static void SetInt(string key, int value) { Values[key] = value; }
 		public static void SetFloat(string key, float value) { Values[key] = value; }
 		public static void SetString(string key, string value) { Values[key] = value; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); }
 
 		public static void Save() {
 			string file = Environment.GetEnvironmentVariable("PLAYER_PREFS");

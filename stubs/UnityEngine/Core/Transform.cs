@@ -37,10 +37,6 @@ namespace UnityEngine {
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-		public bool IsChildOf(Transform parent) {
-			for (Transform t = this; t != null; t = t.parentValue) if (t == parent) return true;
-			return false;
-		}
 		public Transform Find(string name) {
 			Transform current = this;
 			foreach (string part in name.Split('/')) {
@@ -52,12 +48,10 @@ namespace UnityEngine {
 			return current;
 		}
 		public Transform FindChild(string name) { return Find(name); }
-		public void DetachChildren() { foreach (Transform child in children.ToArray()) child.parent = null; }
 
 		public Vector3 localPosition { get { return localPositionValue; } set { localPositionValue = value; } }
 		public Quaternion localRotation { get { return localRotationValue; } set { localRotationValue = value; } }
 		public Vector3 localScale { get { return localScaleValue; } set { localScaleValue = value; } }
-		public Vector3 localEulerAngles { get { return localRotationValue.eulerAngles; } set { localRotationValue = Quaternion.Euler(value); } }
 
 		public Vector3 position {
 			get { return parentValue == null ? localPositionValue : parentValue.TransformPoint(localPositionValue); }
@@ -72,50 +66,23 @@ namespace UnityEngine {
 			get { return parentValue == null ? localScaleValue : Vector3.Scale(parentValue.lossyScale, localScaleValue); }
 		}
 
-		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		public Vector3 TransformPoint(Vector3 point) {
 			Vector3 p = localRotationValue * Vector3.Scale(localScaleValue, point) + localPositionValue;
 			return parentValue == null ? p : parentValue.TransformPoint(p);
 		}
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 		public Vector3 InverseTransformPoint(Vector3 point) {
 			Vector3 p = parentValue == null ? point : parentValue.InverseTransformPoint(point);
 			p = Quaternion.Inverse(localRotationValue) * (p - localPositionValue);
 			return new Vector3(Divide(p.x, localScaleValue.x), Divide(p.y, localScaleValue.y), Divide(p.z, localScaleValue.z));
 		}
-		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
-		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
 
-		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-		public void Translate(Vector3 translation, Space relativeTo) {
-			position += relativeTo == Space.World ? translation : TransformDirection(translation);
-		}
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 		public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
 		public void Rotate(Vector3 eulerAngles, Space relativeTo) {
 			Quaternion q = Quaternion.Euler(eulerAngles);
 			if (relativeTo == Space.Self) localRotationValue = localRotationValue * q;
 			else rotation = q * rotation;
-		}
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-		public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-		public void Rotate(Vector3 axis, float angle, Space relativeTo) {
-			Quaternion q = Quaternion.AngleAxis(angle, relativeTo == Space.Self ? TransformDirection(axis) : axis);
-			rotation = q * rotation;
-		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle) {
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-		public void LookAt(Transform target) { LookAt(target.position); }
-		public void LookAt(Vector3 worldPosition) {
-			Vector3 d = worldPosition - position;
-			if (d != Vector3.zero) rotation = Quaternion.LookRotation(d);
 		}
 	}
 
