@@ -32,7 +32,6 @@ namespace UnityEngine {
 	public class Collider : Component {
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
-		public Rigidbody attachedRigidbody { get { for (Transform t = transform; t != null; t = t.parent) { Rigidbody r = t.GetComponent<Rigidbody>(); if (r != null) return r; } return null; } }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) {
@@ -93,15 +92,11 @@ namespace UnityEngine {
 		public Vector3 point { get; set; }
 		public Vector3 normal { get; set; }
 		public float distance { get; set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 
 	public struct ContactPoint {
 		public Vector3 point { get; set; }
 		public Vector3 normal { get; set; }
-		public Collider thisCollider { get; set; }
-		public Collider otherCollider { get; set; }
 	}
 
 	public class Collision {
@@ -109,8 +104,6 @@ namespace UnityEngine {
 		public Vector3 relativeVelocity { get; internal set; }
 		public ContactPoint[] contacts { get; internal set; } = new ContactPoint[0];
 		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 
 	public struct LayerMask {

@@ -62,8 +62,6 @@ namespace UnityEngine {
 			return Coroutines.Start(this, routine, methodName);
 		}
 		public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.methodName == methodName); }
-		public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, c => c.root == routine); }
-		public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, c => c == routine); }
 
 		public void InvokeRepeating(string methodName, float time, float repeatRate) {
 			Engine.invokes.Add(new Engine.Invocation { target = this, methodName = methodName, time = Time.time + time, repeatRate = repeatRate });

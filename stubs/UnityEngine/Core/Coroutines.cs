@@ -17,7 +17,6 @@ namespace UnityEngine {
 	public sealed class Coroutine : YieldInstruction {
 		internal MonoBehaviour owner;
 		internal string methodName;
-		internal IEnumerator root;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object waitingFor;
 		internal float resumeTime;
@@ -32,7 +31,7 @@ namespace UnityEngine {
 
 		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName) {
 			if (routine == null) return null;
-			Coroutine c = new Coroutine { owner = owner, methodName = methodName, root = routine };
+			Coroutine c = new Coroutine { owner = owner, methodName = methodName };
 			c.stack.Push(routine);
 			if (owner.coroutines == null) owner.coroutines = new List<Coroutine>();
 			owner.coroutines.Add(c);
