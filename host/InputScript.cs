@@ -60,8 +60,14 @@ class InputScript {
 		Console.WriteLine("-- show at " + Time.realtimeSinceStartup.ToString("0.00") + " s");
 		foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType<TextMesh>())
 			if (t.renderer == null || t.renderer.enabled) Console.WriteLine("TextMesh " + t.name + ": " + OneLine(t.text));
-		foreach (GUIText t in UnityEngine.Object.FindObjectsOfType<GUIText>()) Console.WriteLine("GUIText " + t.name + ": " + OneLine(t.text));
+		foreach (GUIText t in UnityEngine.Object.FindObjectsOfType<GUIText>())
+			if (t.transform.parent == null || !t.transform.parent.GetComponent<GuiTextOutline>() || t.GetComponent<GuiTextOutline>())
+				Console.WriteLine("GUIText " + t.name + ": " + OneLine(t.text));
 		foreach (MenuSelect m in UnityEngine.Object.FindObjectsOfType<MenuSelect>())
 			Console.WriteLine("MenuSelect " + m.name + ": " + (m.currentItem ? m.currentItem.name : "none"));
+		foreach (Player p in UnityEngine.Object.FindObjectsOfType<Player>())
+			Console.WriteLine("Player " + p.playerName + ": " + p.transform.position.x.ToString("0.00") + " " + p.transform.position.y.ToString("0.00") + (p.isAlive ? "" : " dead"));
+		foreach (PlaylistController p in PlaylistController.Instances)
+			Console.WriteLine("Playing " + (p.CurrentPlaylistClip ? p.CurrentPlaylistClip.name : "nothing"));
 	}
 }

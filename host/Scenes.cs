@@ -10,15 +10,15 @@ static partial class Scenes {
 		Engine.RegisterScene("Splash", Splash);
 		Engine.RegisterScene("MenuTemplate", MenuTemplate);
 		Engine.RegisterScene("MainMenu", MainMenu);
-		Engine.RegisterScene("SinglePlayerMaps", () => BackOnlyMenu("SinglePlayerMaps"));
 		Engine.RegisterScene("MultiplayerMenu", () => BackOnlyMenu("MultiplayerMenu"));
-		Engine.RegisterScene("OptionsMenu", OptionsMenu);
+		Engine.RegisterScene("OptionsMenu", () => OptionsMenuObject(false));
 		Engine.RegisterScene("CalibrateController", CalibrateController);
 		Engine.RegisterResource("GlobalPersistent", GlobalPersistentObject);
 		Engine.RegisterResource("Calibrations", CalibrationsObject);
 		Engine.RegisterResource("MasterAudio", MasterAudioObject);
 		Engine.RegisterResource("PlaylistController", PlaylistControllerObject);
 		Engine.RegisterResource("Blob", () => Shader.Find("Blob"));
+		RegisterPlay();
 	}
 
 	static readonly string[] soundEvents = {
@@ -91,6 +91,8 @@ static partial class Scenes {
 		ma.musicPlaylists = new List<Playlist> {
 			new Playlist { playlistName = "Menu", clips = new List<AudioClip> { Clip("Menu Theme", 95f), Clip("Menu Theme 2", 110f) } }
 		};
+		foreach (string level in storyLevels)
+			ma.musicPlaylists.Add(new Playlist { playlistName = level, clips = new List<AudioClip> { Clip(level + " Theme", 120f) } });
 		ma.customEvents = new List<CustomEvent>();
 		foreach (string name in soundEvents) {
 			ma.customEvents.Add(new CustomEvent { eventName = name, soundGroups = new List<string> { name } });
@@ -198,7 +200,8 @@ static partial class Scenes {
 		("Red", Color.red), ("Black", Color.black), ("Gray", Color.gray), ("White", Color.white)
 	};
 
-	static void OptionsMenu() {
+	// The options menu; in a game its Back returns to the pause menu.
+	static GameObject OptionsMenuObject(bool inGame) {
 		GameObject root;
 		MenuSelect menu = Menu("OptionsMenu", out root);
 		OptionsMenu options = Add<OptionsMenu>(menu.gameObject);
@@ -232,9 +235,10 @@ static partial class Scenes {
 			swatches[i].right = i + 1 < swatches.Count ? swatches[i + 1] : null;
 		}
 
-		MenuItemGoBackOptionsMenu back = Item<MenuItemGoBackOptionsMenu>(menu, root, "Back", "Back", -3f);
-		back.sceneName = "MainMenu";
+		MenuItem back = inGame ? (MenuItem)Item<MenuItemOptionsBack>(menu, root, "Back", "Back", -3f) : Item<MenuItemGoBackOptionsMenu>(menu, root, "Back", "Back", -3f);
+		if (!inGame) ((MenuItemGoBack)back).sceneName = "MainMenu";
 		Link(menu, music, effects, name, colorRow, back);
+		return root;
 	}
 
 	static T Swatch<T>(MenuItem row, MenuSelect colorMenu, string name, int index, Color color) where T : MenuItem {

@@ -32,7 +32,10 @@ namespace UnityEngine {
 		public static string[] GetJoystickNames() { return (string[])joystickNames.Clone(); }
 
 		// What the host sets from its input script.
-		public static void SetKey(KeyCode key, bool down) { if (down) held.Add(key); else held.Remove(key); }
+		public static void SetKey(KeyCode key, bool down) {
+			if (down && held.Add(key) && (key == KeyCode.Backspace || key == KeyCode.Return)) typedNext += key == KeyCode.Backspace ? "\b" : "\n";
+			if (!down) held.Remove(key);
+		}
 		public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
 		public static void SetMousePosition(float x, float y) { mousePosition = new Vector3(x, y, 0f); }
 		public static void SetJoystickNames(string[] names) { joystickNames = names; }

@@ -13,7 +13,9 @@ namespace UnityEngine {
 		public static float time { get { return inFixed ? fixedTimeValue : timeValue; } }
 		public static float fixedTime { get { return fixedTimeValue; } }
 		public static float deltaTime { get { return inFixed ? fixedDeltaTime : frameSeconds * scaleValue; } }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
+		static float fixedDeltaTimeValue = 0.02f;
+		// The engine keeps the fixed step at 0.0001 s at least.
+		public static float fixedDeltaTime { get { return fixedDeltaTimeValue; } set { fixedDeltaTimeValue = Math.Max(0.0001f, value); } }
 		public static float timeScale { get { return scaleValue; } set { scaleValue = Math.Max(0f, value); } }
 		public static float realtimeSinceStartup { get { return realtime; } }
 		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
