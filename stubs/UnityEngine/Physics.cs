@@ -1,5 +1,5 @@
 // Stand-in for the engine's physics: rigidbodies, colliders (box, sphere, capsule as world-aligned shapes), joints that
-// hold their settings, layer masks and the ray and overlap queries.
+// hold their settings, layer masks, the layer collision matrix and the ray and overlap queries (which hit triggers too).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,15 +34,22 @@ namespace UnityEngine {
 		public bool isTrigger { get; set; }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) {
+		public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Cast(ray, 0f, out hitInfo, distance); }
+
+		// A sphere of radius swept along the ray (a plain ray for 0); the point is on this collider's surface. As in the
+		// engine, a collider that the ray or sphere starts inside is not hit.
+		internal bool Cast(Ray ray, float radius, out RaycastHit hitInfo, float distance) {
 			hitInfo = new RaycastHit();
 			float d;
-			if (!IntersectRay(ray, out d) || d > distance) return false;
-			hitInfo = new RaycastHit { collider = this, distance = d, point = ray.GetPoint(d) };
+			Vector3 normal;
+			if (!IntersectRay(ray, radius, out d, out normal) || d > distance) return false;
+			hitInfo = new RaycastHit { collider = this, distance = d, point = ray.GetPoint(d) - normal * radius, normal = normal };
 			return true;
 		}
-		internal virtual bool IntersectRay(Ray ray, out float distance) {
-			return Physics.RayBox(ray, bounds, out distance);
+		internal virtual bool IntersectRay(Ray ray, float radius, out float distance, out Vector3 normal) {
+			Bounds b = bounds;
+			b.Expand(radius * 2f);
+			return Physics.RayBox(ray, b, out distance, out normal);
 		}
 	}
 
@@ -62,15 +69,18 @@ namespace UnityEngine {
 		public float radius { get; set; } = 0.5f;
 		internal float WorldRadius { get { Vector3 s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z))); } }
 		public override Bounds bounds { get { return new Bounds(transform.TransformPoint(center), Vector3.one * WorldRadius * 2f); } }
-		internal override bool IntersectRay(Ray ray, out float distance) {
-			Vector3 oc = ray.origin - bounds.center;
-			float b = Vector3.Dot(oc, ray.direction), c = oc.sqrMagnitude - WorldRadius * WorldRadius;
+		internal override bool IntersectRay(Ray ray, float radius, out float distance, out Vector3 normal) {
+			Vector3 centre = bounds.center, oc = ray.origin - centre;
+			float r = WorldRadius + radius, b = Vector3.Dot(oc, ray.direction), c = oc.sqrMagnitude - r * r;
 			float disc = b * b - c;
 			distance = 0f;
-			if (disc < 0f) return false;
-			float root = Mathf.Sqrt(disc);
-			distance = -b - root >= 0f ? -b - root : -b + root;
-			return distance >= 0f;
+			normal = -ray.direction;
+			if (disc < 0f || c < 0f) return false;
+			distance = -b - Mathf.Sqrt(disc);
+			if (distance < 0f) return false;
+			Vector3 n = ray.GetPoint(distance) - centre;
+			if (n.sqrMagnitude > 1e-12f) normal = n.normalized;
+			return true;
 		}
 	}
 
@@ -124,12 +134,21 @@ namespace UnityEngine {
 		public const int DefaultRaycastLayers = ~4;
 		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 		static readonly HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>();
+		static readonly uint[] layerIgnored = new uint[32];
 
 		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true) {
 			if (ignore) { ignored.Add((collider1, collider2)); ignored.Add((collider2, collider1)); }
 			else { ignored.Remove((collider1, collider2)); ignored.Remove((collider2, collider1)); }
 		}
 		internal static bool Ignored(Collider a, Collider b) { return ignored.Contains((a, b)); }
+
+		/// <summary>The layer collision matrix: colliders on these two layers pass through each other and send no messages.</summary>
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) {
+			if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31) { Debug.LogError("layer numbers must be between 0 and 31"); return; }
+			if (ignore) { layerIgnored[layer1] |= 1u << layer2; layerIgnored[layer2] |= 1u << layer1; }
+			else { layerIgnored[layer1] &= ~(1u << layer2); layerIgnored[layer2] &= ~(1u << layer1); }
+		}
+		internal static bool LayersIgnored(int layer1, int layer2) { return (layerIgnored[layer1 & 31] & (1u << (layer2 & 31))) != 0; }
 
 		internal static IEnumerable<Collider> Colliders(int layerMask) {
 			foreach (GameObject go in Engine.LiveObjects()) {
@@ -139,27 +158,31 @@ namespace UnityEngine {
 			}
 		}
 
-		internal static bool RayBox(Ray ray, Bounds b, out float distance) {
+		// The normal is that of the face the ray enters by; a ray that starts inside does not hit.
+		internal static bool RayBox(Ray ray, Bounds b, out float distance, out Vector3 normal) {
 			float tMin = 0f, tMax = float.MaxValue;
+			bool enters = false;
 			distance = 0f;
+			normal = -ray.direction;
+			Vector3 min = b.min, max = b.max;
 			for (int i = 0; i < 3; i++) {
-				float o = ray.origin[i], d = ray.direction[i], lo = b.min[i], hi = b.max[i];
+				float o = ray.origin[i], d = ray.direction[i], lo = min[i], hi = max[i];
 				if (Mathf.Abs(d) < 1e-8f) { if (o < lo || o > hi) return false; continue; }
 				float t1 = (lo - o) / d, t2 = (hi - o) / d;
 				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
-				tMin = Mathf.Max(tMin, t1);
+				if (t1 > tMin) { tMin = t1; enters = true; normal = Vector3.zero; normal[i] = d > 0f ? -1f : 1f; }
 				tMax = Mathf.Min(tMax, t2);
 				if (tMin > tMax) return false;
 			}
 			distance = tMin;
-			return true;
+			return enters;
 		}
 
 		public static RaycastHit[] RaycastAll(Ray ray, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
 			List<RaycastHit> hits = new List<RaycastHit>();
 			foreach (Collider c in Colliders(layerMask).ToArray()) {
 				RaycastHit hit;
-				if (!c.isTrigger && c.Raycast(ray, out hit, distance)) hits.Add(hit);
+				if (c.Raycast(ray, out hit, distance)) hits.Add(hit);
 			}
 			return hits.ToArray();
 		}
@@ -175,11 +198,8 @@ namespace UnityEngine {
 		public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
 			List<RaycastHit> hits = new List<RaycastHit>();
 			foreach (Collider c in Colliders(layerMask).ToArray()) {
-				if (c.isTrigger) continue;
-				Bounds b = c.bounds;
-				b.Expand(radius * 2f);
-				float d;
-				if (RayBox(ray, b, out d) && d <= distance) hits.Add(new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) });
+				RaycastHit hit;
+				if (c.Cast(ray, radius, out hit, distance)) hits.Add(hit);
 			}
 			return Nearest(hits.ToArray(), out hitInfo);
 		}
