@@ -1,5 +1,5 @@
-// Stand-in for the engine's physics: rigidbodies, colliders (box, sphere, capsule as world-aligned shapes), joints that
-// hold their settings, layer masks, the layer collision matrix and the ray and overlap queries (which hit triggers too).
+// Stand-in for the engine's physics: rigidbodies, colliders (box, sphere, capsule as world-aligned shapes), joints,
+// layer masks, the layer collision matrix and the ray and overlap queries (which hit triggers too); PhysicsStep simulates.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -235,6 +235,10 @@ namespace UnityEngine {
 		public float damper { get; set; } = 0.2f;
 		public float minDistance { get; set; }
 		public float maxDistance { get; set; }
+		// The rest length, taken the first time the joint is simulated with its connected body.
+		internal bool restSet;
+		internal Rigidbody restBody;
+		internal float restLength;
 	}
 
 	public class HingeJoint : Joint {

@@ -1,5 +1,5 @@
 // The engine stand-in's own loop, for the host program: object registry, lifecycle messages, the frame
-// (input, fixed steps, Update, coroutines, LateUpdate, OnGUI, end of frame), scenes and resources that the host registers.
+// (input, fixed steps with the physics, Update, coroutines, LateUpdate, OnGUI, end of frame), scenes and resources that the host registers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -193,6 +193,7 @@ namespace UnityEngine {
 			while (Time.fixedTime + Time.fixedDeltaTime <= Time.time && Time.fixedDeltaTime > 0f) {
 				Time.BeginFixed();
 				Broadcast("FixedUpdate");
+				PhysicsStep.Simulate(Time.fixedDeltaTime);
 				Coroutines.Resume(Phase.Fixed);
 				Time.EndFixed();
 			}
