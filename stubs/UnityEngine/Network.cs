@@ -1,5 +1,5 @@
-// Stand-in for the engine's legacy networking: view ids, players, network views, bit streams and the master server.
-// Not connected, an RPC logs an error and does nothing, as the engine does.
+// Stand-in for the engine's legacy networking API: view ids, players, network views, bit streams and Network itself.
+// The work is done over TCP on the loopback by NetworkTransport; not connected, an RPC logs an error and does nothing.
 using System;
 using System.Collections.Generic;
 
@@ -8,7 +8,6 @@ namespace UnityEngine {
 	public enum NetworkPeerType { Disconnected = 0, Server = 1, Client = 2, Connecting = 3 }
 	public enum NetworkDisconnection { LostConnection = 20, Disconnected = 19 }
 	public enum NetworkStateSynchronization { Off = 0, ReliableDeltaCompressed = 1, Unreliable = 2 }
-	public enum MasterServerEvent { RegistrationFailedGameName = 0, RegistrationFailedGameType = 1, RegistrationFailedNoServer = 2, RegistrationSucceeded = 3, HostListReceived = 4 }
 	public enum NetworkConnectionError {
 		InternalDirectConnectFailed = -5, EmptyConnectTarget = -4, IncorrectParameters = -3, CreateSocketOrThreadFailure = -2,
 		AlreadyConnectedToAnotherServer = -1, NoError = 0, ConnectionFailed = 15, TooManyConnectedPlayers = 18,
@@ -16,6 +15,7 @@ namespace UnityEngine {
 		NATTargetConnectionLost = 71, NATPunchthroughFailed = 73
 	}
 
+	// A peer: the server is 0, clients 1, 2, ... in the order the server accepted them.
 	public struct NetworkPlayer {
 		internal int index;
 		internal string guidValue;
@@ -29,7 +29,9 @@ namespace UnityEngine {
 		public override string ToString() { return index.ToString(); }
 	}
 
+	// Scene views get ids 1, 2, ... in build order (owner: the server); allocated ids carry their owner above sceneIds.
 	public struct NetworkViewID {
+		internal const int sceneIds = 1 << 20;
 		internal int id;
 		internal int owner;
 		public static NetworkViewID unassigned { get { return new NetworkViewID(); } }
@@ -38,7 +40,9 @@ namespace UnityEngine {
 		public static bool operator !=(NetworkViewID a, NetworkViewID b) { return a.id != b.id; }
 		public override bool Equals(object other) { return other is NetworkViewID v && v == this; }
 		public override int GetHashCode() { return id; }
-		public override string ToString() { return "NetworkViewID " + id; }
+		public override string ToString() {
+			return id == 0 ? "Unassigned" : id < sceneIds ? "SceneID: " + id : "AllocatedID: " + id;
+		}
 	}
 
 	public struct NetworkMessageInfo {
@@ -53,7 +57,7 @@ namespace UnityEngine {
 		public bool isWriting { get; internal set; }
 		void Serialize<T>(ref T value) {
 			if (isWriting) values.Add(value);
-			else if (read < values.Count) value = (T)values[read++];
+			else if (read < values.Count && values[read++] is T received) value = received;
 		}
 		public void Serialize(ref bool value) { Serialize<bool>(ref value); }
 		public void Serialize(ref int value) { Serialize<int>(ref value); }
@@ -68,50 +72,46 @@ namespace UnityEngine {
 		public Component observed { get; set; }
 		public NetworkStateSynchronization stateSynchronization { get; set; } = NetworkStateSynchronization.ReliableDeltaCompressed;
 		public bool isMine { get { return viewID.isMine; } }
-		public void RPC(string name, RPCMode mode, params object[] args) {
-			if (Network.peerType == NetworkPeerType.Disconnected) {
-				Debug.LogError("Can't send RPC function since no connection was started.");
-				return;
-			}
-		}
-		public void RPC(string name, NetworkPlayer target, params object[] args) { RPC(name, RPCMode.Server, args); }
-	}
-
-	public class HostData {
-		public string gameName { get; set; } = "";
-		public string comment { get; set; } = "";
-		public string guid { get; set; } = "";
+		public void RPC(string name, RPCMode mode, params object[] args) { NetworkTransport.Rpc(this, name, mode, -1, args); }
+		public void RPC(string name, NetworkPlayer target, params object[] args) { NetworkTransport.Rpc(this, name, RPCMode.Server, target.index, args); }
 	}
 
 	public static class Network {
+		static readonly string ownGuid = Guid.NewGuid().ToString("N").Substring(0, 20);
 		static int nextViewId;
 		public static NetworkPeerType peerType { get; internal set; }
-		public static double time { get { return Time.realtimeSinceStartup; } }
+		public static double time { get { return Time.realtimeSinceStartup + NetworkTransport.timeOffset; } }
 		public static bool isServer { get { return peerType == NetworkPeerType.Server; } }
 		public static bool isClient { get { return peerType == NetworkPeerType.Client; } }
-		public static NetworkPlayer player { get; } = new NetworkPlayer(0, Guid.NewGuid().ToString("N").Substring(0, 20));
+		public static NetworkPlayer player { get; private set; } = new NetworkPlayer(0, ownGuid);
 		public static int maxConnections { get; set; }
 		public static string natFacilitatorIP { get; set; } = "";
 		public static bool HavePublicAddress() { return false; }
-		public static NetworkViewID AllocateViewID() { return new NetworkViewID { id = ++nextViewId, owner = player.index }; }
+
+		internal static void SetPlayerIndex(int index) { player = new NetworkPlayer(index, ownGuid); }
+
+		public static NetworkViewID AllocateViewID() {
+			return new NetworkViewID { id = (player.index + 1) * NetworkViewID.sceneIds + ++nextViewId, owner = player.index };
+		}
+
+		/// <summary>Listens on 127.0.0.1:listenPort; OnServerInitialized follows at the next frame.</summary>
 		public static NetworkConnectionError InitializeServer(int connections, int listenPort, bool useNat) {
 			maxConnections = connections;
-			return NetworkConnectionError.CreateSocketOrThreadFailure;
+			return NetworkTransport.Listen(listenPort);
 		}
-		public static NetworkConnectionError Connect(string GUID) { return NetworkConnectionError.ConnectionFailed; }
-		public static void Disconnect() { peerType = NetworkPeerType.Disconnected; }
-		public static void CloseConnection(NetworkPlayer target, bool sendDisconnectionNotification) { }
-		public static void RemoveRPCs(NetworkViewID viewID) { }
-		public static void RemoveRPCs(NetworkPlayer playerToRemove) { }
-		public static void Destroy(GameObject gameObject) { Object.Destroy(gameObject); }
-		public static void Destroy(NetworkViewID viewID) { }
-	}
-
-	public static class MasterServer {
-		public static string ipAddress { get; set; } = "";
-		public static void RegisterHost(string gameTypeName, string gameName, string comment = "") { }
-		public static void RequestHostList(string gameTypeName) { }
-		public static HostData[] PollHostList() { return new HostData[0]; }
-		public static void ClearHostList() { }
+		/// <summary>Finds the host through the master server and connects; the answer comes as OnConnectedToServer or OnFailedToConnect.</summary>
+		public static NetworkConnectionError Connect(string GUID) { return NetworkTransport.Connect(GUID); }
+		public static void Disconnect() { NetworkTransport.Disconnect(); }
+		public static void CloseConnection(NetworkPlayer target, bool sendDisconnectionNotification) {
+			NetworkTransport.CloseConnection(target.index, sendDisconnectionNotification);
+		}
+		public static void RemoveRPCs(NetworkViewID viewID) { NetworkTransport.RemoveRpcs(true, viewID.id); }
+		public static void RemoveRPCs(NetworkPlayer playerToRemove) { NetworkTransport.RemoveRpcs(false, playerToRemove.index); }
+		public static void Destroy(GameObject gameObject) {
+			NetworkView view = gameObject == null ? null : gameObject.networkView;
+			if (view != null && view.viewID != NetworkViewID.unassigned && (isServer || isClient)) Destroy(view.viewID);
+			else Object.Destroy(gameObject);
+		}
+		public static void Destroy(NetworkViewID viewID) { NetworkTransport.Destroy(viewID.id); }
 	}
 }

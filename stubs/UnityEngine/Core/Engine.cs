@@ -1,5 +1,6 @@
 // The engine stand-in's own loop, for the host program: object registry, lifecycle messages, the frame
-// (input, fixed steps, Update, coroutines, LateUpdate, OnGUI, end of frame), scenes and resources that the host registers.
+// (input, network messages, fixed steps, Update, coroutines, LateUpdate, OnGUI, end of frame), scenes and resources that
+// the host registers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -161,10 +162,10 @@ namespace UnityEngine {
 			}
 		}
 
-		static void Broadcast(string message) {
+		internal static void Broadcast(string message, object value = null) {
 			foreach (MonoBehaviour mb in Running().ToArray())
 				if (!mb.destroyed && mb.gameObject.activeInHierarchy && mb.enabledRaw && Messages.Has(mb, message))
-					Messages.Send(mb, message, null, false);
+					Messages.Send(mb, message, value, false);
 		}
 
 		static void RunStarts() {
@@ -189,6 +190,7 @@ namespace UnityEngine {
 			Time.BeginFrame();
 			Input.BeginFrame();
 			BeforeFrame?.Invoke();
+			NetworkTransport.Update();
 			RunStarts();
 			while (Time.fixedTime + Time.fixedDeltaTime <= Time.time && Time.fixedDeltaTime > 0f) {
 				Time.BeginFixed();
@@ -264,6 +266,7 @@ namespace UnityEngine {
 			int before = objects.Count;
 			building = true;
 			try { build(); } finally { building = false; }
+			NetworkTransport.SceneBuilt(objects.Skip(before).ToArray(), additive);
 			GameObject[] made = objects.Skip(before).Where(g => g.transform.parent == null && !g.destroyed).ToArray();
 			foreach (GameObject go in made) Activate(go);
 			if (op != null) { op.progress = 1f; op.isDone = true; }

@@ -85,6 +85,7 @@ namespace UnityEngine {
 			copy.name = sourceRoot.name + "(Clone)";
 			foreach (KeyValuePair<object, object> pair in map)
 				if (pair.Key is MonoBehaviour) CopyFields(pair.Key, pair.Value, map);
+				else if (pair.Value is NetworkView view && view.observed != null && map.TryGetValue(view.observed, out object observed)) view.observed = (Component)observed;
 			if (position.HasValue) copy.transform.position = position.Value;
 			if (rotation.HasValue) copy.transform.rotation = rotation.Value;
 			Engine.Activate(copy);
