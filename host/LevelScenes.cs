@@ -10,7 +10,7 @@ static partial class Scenes {
 
 	// The project's layer collision matrix: a player's own parts don't collide with each other, hooks only trigger.
 	static void LayerSettings() {
-		//TEMP Physics.IgnoreLayerCollision(Layer("Character"), Layer("Character"));
+		Physics.IgnoreLayerCollision(Layer("Character"), Layer("Character"));
 	}
 
 	static void RegisterPlay() {
