@@ -51,7 +51,7 @@ static partial class Scenes {
 		go.layer = Layer("Hook");
 		Visible(go);
 		Add<NetworkView>(go);
-		Add<Rigidbody>(go, r => { r.useGravity = false; r.isKinematic = true; r.mass = 0.1f; });
+		Add<Rigidbody>(go, r => { r.useGravity = false; r.isKinematic = true; r.mass = 0.1f; r.constraints = RigidbodyConstraints.FreezePositionZ; });
 		Add<SphereCollider>(go, c => { c.radius = 0.25f; c.isTrigger = true; });
 		Add<LineRenderer>(go, l => l.sharedMaterial = Blank("Hook Line"));
 		Add<Hook>(go);
@@ -63,7 +63,7 @@ static partial class Scenes {
 		go.tag = "Player";
 		go.layer = Layer("Character");
 		Visible(go);
-		Add<Rigidbody>(go, r => { r.mass = 0.1f; r.drag = 0.5f; r.freezeRotation = true; });
+		Add<Rigidbody>(go, r => { r.mass = 0.1f; r.drag = 0.5f; r.freezeRotation = true; r.constraints = RigidbodyConstraints.FreezePositionZ; });
 		Add<SphereCollider>(go, c => c.radius = 0.25f);
 		SpringJoint ring = Add<SpringJoint>(go, j => { j.spring = 40f; j.damper = 0.5f; });
 		SpringJoint centre = Add<SpringJoint>(go, j => { j.spring = 40f; j.damper = 0.5f; });
@@ -101,7 +101,7 @@ static partial class Scenes {
 		go.tag = "Player";
 		go.layer = Layer("Character");
 		Visible(go);
-		Add<Rigidbody>(go, r => { r.mass = 1f; r.drag = 0.2f; r.freezeRotation = true; });
+		Add<Rigidbody>(go, r => { r.mass = 1f; r.drag = 0.2f; r.freezeRotation = true; r.constraints = RigidbodyConstraints.FreezePositionZ; });
 		Add<SphereCollider>(go, c => c.radius = 0.5f);
 		Add<NetworkView>(go);
 		Add<NetworkRigidbody>(go, n => n.enabled = false);

@@ -7,7 +7,12 @@ using System.Linq;
 namespace UnityEngine {
 	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
 
+	// The position axes that the simulation leaves alone (a 2D game's bodies keep their z).
+	[Flags]
+	public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8 }
+
 	public class Rigidbody : Component {
+		public RigidbodyConstraints constraints { get; set; }
 		public Vector3 velocity { get; set; }
 		public Vector3 angularVelocity { get; set; }
 		public float mass { get; set; } = 1f;

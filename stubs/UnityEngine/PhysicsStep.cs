@@ -96,6 +96,7 @@ namespace UnityEngine {
 					Vector3 g = b.rb.useGravity ? Physics.gravity : Vector3.zero;
 					b.velocity += (g + b.rb.accumulatedForce + b.acc) * h;
 					b.velocity *= Mathf.Clamp01(1f - b.rb.drag * h);
+					for (int axis = 0; axis < 3; axis++) if (((int)b.rb.constraints & (2 << axis)) != 0) b.velocity[axis] = 0f;
 					b.pos += b.velocity * h;
 					b.acc = Vector3.zero;
 				}
@@ -119,6 +120,11 @@ namespace UnityEngine {
 					Vector3 w = b.rb.angularVelocity * Mathf.Clamp01(1f - b.rb.angularDrag * dt);
 					b.rb.angularVelocity = w;
 					if (w.sqrMagnitude > 0f) rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w) * rotation;
+				}
+				for (int axis = 0; axis < 3; axis++) {
+					if (((int)b.rb.constraints & (2 << axis)) == 0) continue;
+					b.velocity[axis] = 0f;
+					b.pos[axis] = b.start[axis];
 				}
 				b.rb.velocity = b.velocity;
 				t.rotation = rotation;

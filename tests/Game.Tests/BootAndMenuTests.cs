@@ -26,7 +26,7 @@ public class BootAndMenuTests {
 	public void HighlightMovesAndMenusOpenAndReturn() {
 		string output = HostRun.Run("0.5 key Return; 1 key DownArrow; 1.1 show; 1.2 key S; 1.3 show; 1.4 key W; 1.5 show; " +
 			"1.6 mouse 640 288; 1.7 show; 1.8 mouse 640 504; 1.9 key Return; 3 show; 3.1 key Escape; 3.5 show");
-		Assert.Equal(new[] { "MultiplayerItem", "OptionsItem", "MultiplayerItem", "CalibrationItem", "Back", "SinglePlayerItem" }, HostRun.Selections(output));
+		Assert.Equal(new[] { "MultiplayerItem", "OptionsItem", "MultiplayerItem", "CalibrationItem", "Level1", "SinglePlayerItem" }, HostRun.Selections(output));
 		Assert.Contains("Loaded scene SinglePlayerMaps", output);
 	}
 

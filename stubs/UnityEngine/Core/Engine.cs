@@ -203,7 +203,9 @@ namespace UnityEngine {
 			Broadcast("Update");
 			RunTimed();
 			Coroutines.Resume(Phase.Update);
+			RunStarts();
 			Broadcast("LateUpdate");
+			RunStarts();
 			GUI.BeginFrame();
 			Broadcast("OnGUI");
 			Coroutines.Resume(Phase.EndOfFrame);
