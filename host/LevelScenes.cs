@@ -240,7 +240,7 @@ static partial class Scenes {
 	}
 
 	// The single-player maps: the values name the levels that the host builds.
-	static readonly string[] storyLevels = { "StoryLevel1", "StoryLevel2", "StoryLevel3", "StoryLevel4", "BonusLevel" };
+	static readonly string[] storyLevels = { "StoryLevel1", "StoryLevel2", "StoryLevel3", "StoryLevel4", "BossLevel" };
 
 	static GameObject Veil(GameObject root, string name, float x) {
 		GameObject veil = Make(name, root, x, 0.5f, 1f);
