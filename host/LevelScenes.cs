@@ -8,9 +8,11 @@ using Whale;
 static partial class Scenes {
 	static int Layer(string name) { return LayerMask.NameToLayer(name); }
 
-	// The project's layer collision matrix: a player's own parts don't collide with each other, hooks only trigger.
+	// The project's layer collision matrix: a player's own parts don't collide with each other nor with the menus
+	// shown over a level; hooks only trigger.
 	static void LayerSettings() {
 		Physics.IgnoreLayerCollision(Layer("Character"), Layer("Character"));
+		Physics.IgnoreLayerCollision(Layer("Character"), Layer("MenuItem"));
 	}
 
 	static void RegisterPlay() {
