@@ -19,11 +19,12 @@ static partial class Scenes {
 		Engine.RegisterScene("Template", Template);
 		foreach (string level in storyLevels) {
 			string name = level;
-			Engine.RegisterScene(name, () => StoryLevel(name));
+			Engine.RegisterScene(name, name == "BossLevel" ? BossLevel : () => StoryLevel(name));
 		}
 		Engine.RegisterResource("Player", PlayerPrefab);
 		Engine.RegisterResource("Hook", HookPrefab);
 		Engine.RegisterResource("Quad", QuadPrefab);
+		RegisterMechanics();
 		for (int i = 1; i <= 3; i++) {
 			string name = "Splat" + i;
 			Engine.RegisterResource(name, () => { GameObject s = Make(name); Visible(s); return s; });
@@ -256,6 +257,7 @@ static partial class Scenes {
 		for (int i = 0; i < 4; i++) maps[i].transform.localPosition = new Vector3(-6f + 4f * i, 1f, 0f);
 		MenuItemSceneChange bonus = Item<MenuItemSceneChange>(menu, root, "Level5", "Bonus", 1f, storyLevels[4]);
 		bonus.transform.localPosition = new Vector3(10f, 1f, 0f);
+		bonus.additive = false;
 		MenuItemGoBack back = Item<MenuItemGoBack>(menu, root, "Back", "Back", -3f);
 		back.sceneName = "MainMenu";
 		menu.startItem = maps[0];
@@ -311,5 +313,6 @@ static partial class Scenes {
 		Add<Checkpoint>(checkpoint, c => c.spawnPosition = Make("CheckpointSpawn", checkpoint, 0f, -1f));
 		Block("Spikes", "Death", 16f, -1.75f, 4f, 0.5f, true);
 		Block("Goal", "Score", 30f, 1.5f, 1f, 7f, true);
+		LevelMechanics(name);
 	}
 }
