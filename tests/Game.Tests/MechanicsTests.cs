@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+// J20, part 1: the level mechanics in the levels that hold them, reached through the single-player maps with the
+// progress that unlocks them saved from earlier play.
+public class MechanicsTests {
+	const string ToMaps = "0.5 key Return; 1 key Return; ";
+	const string Level2 = ToMaps + "2 key RightArrow; 2.5 key Return; ";
+	const string Level4 = ToMaps + "2 key RightArrow; 2.3 key RightArrow; 2.6 key Return; ";
+	const string Boss = ToMaps + "2 key RightArrow; 2.2 key RightArrow; 2.4 key RightArrow; 2.6 key Return; ";
+
+	// Saved progress: maps 1 and 2 completed, the stars that open the bonus map, the controls hint seen.
+	static string Progress() {
+		string file = Path.GetTempFileName();
+		File.WriteAllLines(file, new[] { "levelCompleted_StoryLevel1", "levelCompleted_StoryLevel2", "firstTimePlayingStoryMode" }.Select(k => k + "\ti\t1")
+			.Concat(new[] { "StoryLevel1\t3", "StoryLevel2\t3", "StoryLevel4\t2" }.Select(s => "topNumStars_" + s.Replace("\t", "\ti\t"))));
+		return file;
+	}
+
+	static string Play(string input, int pads = 0) {
+		string prefs = Progress();
+		try { return HostRun.Run(input, pads, prefs: prefs); } finally { File.Delete(prefs); }
+	}
+
+	// Each `show` as its time and lines.
+	static List<(float time, string[] lines)> Shows(string output) {
+		return output.Split("-- show at ").Skip(1).Select(b => {
+			string[] lines = b.Split('\n');
+			return (float.Parse(lines[0].Split(' ')[0], CultureInfo.InvariantCulture), lines.Skip(1).Select(l => l.Trim()).ToArray());
+		}).ToList();
+	}
+
+	static string Line(string[] lines, string start) { return lines.FirstOrDefault(l => l.StartsWith(start)); }
+
+	// The x and y that a line ends its name with ("Rock Rock: -2.80 2.22, pulled").
+	static (float x, float y) At(string line) {
+		string[] w = line.Substring(line.IndexOf(": ") + 2).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+		return (float.Parse(w[0], CultureInfo.InvariantCulture), float.Parse(w[1], CultureInfo.InvariantCulture));
+	}
+
+	static string Every(float from, float to, float step) {
+		string s = "";
+		for (float t = from; t <= to + 1e-4f; t += step) s += t.ToString("0.####", CultureInfo.InvariantCulture) + " show; ";
+		return s;
+	}
+
+	// Rocks: pad 1 hooks the rock above the start and it is pulled in; let go near the puller, it flies on into
+	// player 2, who dies, the kill going to its last toucher; it then breaks on the neutral platform.
+	[Fact]
+	public void ThrownRockKillsForItsLastToucherAndBreaksOnTheNeutralPlatform() {
+		string output = Play(Level2 + "3.9 axis 1 1 -0.6; 3.9 axis 1 2 0.8; 4 axis 1 9 1; 4.2 show; 4.6 show; 5.2 show", 2);
+		var shows = Shows(output);
+		string pulled = Line(shows[0].lines, "Rock Rock:");
+		Assert.EndsWith(", pulled, last touch 1", pulled);
+		Assert.True(At(pulled).x > -2.9f && At(pulled).y < 2.4f);
+		Assert.Contains("hit by not my rock", output);
+		Assert.Contains("Record J. Doe 1: kills 1, deaths 0, suicides 0", shows[1].lines);
+		Assert.Contains("Record J. Doe 2: kills 0, deaths 1, suicides 0", shows[1].lines);
+		Assert.Contains("destroy rock", output);
+		Assert.Null(Line(shows[2].lines, "Rock Rock:"));
+	}
+
+	// The boss level: the boss rock drops once touched; the Hydra takes its snakes in turn through their states;
+	// a snake kills the player, the boss laughs and every snake is reset to rest.
+	[Fact]
+	public void SnakesCycleKillAndTheBossLaughs() {
+		string output = Play(Boss + "3.5 axis 1 1 -0.3; 3.5 axis 1 2 0.95; 3.6 axis 1 9 1; 4.4 axis 1 9 0; 4.4 axis 1 1 0.95; 4.4 axis 1 2 0.3; " +
+			"4.5 axis 1 9 1; 5.1 axis 1 9 0; 5.2 axis 1 9 1; 5.8 axis 1 9 0; 5.9 axis 1 9 1; 6.5 axis 1 9 0; 6.6 axis 1 9 1; " + Every(3.5f, 10.75f, 0.25f), 1);
+		var shows = Shows(output);
+		Assert.EndsWith(", held", Line(shows[0].lines, "BossRock"));
+		Assert.EndsWith(", loose", Line(shows.Last().lines, "BossRock"));
+		Assert.True(At(Line(shows.Last().lines, "BossRock")).y < -1f);
+		int death = shows.FindIndex(s => Line(s.lines, "Player").EndsWith("dead"));
+		var alive = shows.Take(death).ToList();
+		Assert.Contains(alive, s => s.lines.Contains("Snake Snake1: ABOUT_TO_ATTACK, drive 300"));
+		Assert.Contains(alive, s => s.lines.Contains("Snake Snake1: ATTACKING, drive 1000"));
+		Assert.DoesNotContain("RESTING", Line(alive.Last().lines, "Snake Snake1"));
+		Assert.Contains("Boss: laughing", shows[death].lines);
+		Assert.Contains("Sound Killed by boss", shows[death].lines);
+		Assert.Contains("Snake Snake1: RESTING, drive 100", shows[death].lines);
+		Assert.Contains("Snake Snake2: RESTING, drive 100", shows[death].lines);
+		Assert.Contains("Snake Snake2: ABOUT_TO_ATTACK, drive 300", shows.Last().lines);
+	}
+
+	// The snakes' zone switches them off when the player swings out of it, so a state change waits; coming back
+	// switches them on with their joints set for the state.
+	[Fact]
+	public void SnakeZoneSwitchesTheSnakesOffAndOn() {
+		var shows = Shows(Play(Boss + Swing + "8.8 release Mouse0; 8.9 mouse 80 700; 9 hold Mouse0; 10 release Mouse0; 10.1 hold Mouse0; " + Every(8.25f, 10f, 0.25f)));
+		Assert.Equal("Snake Snake1: RESTING, drive 1000, off", Line(shows[1].lines, "Snake Snake1"));
+		Assert.True(At(Line(shows[1].lines, "Player")).x > 21.5f);
+		Assert.Equal("Snake Snake1: RESTING, drive 100", Line(shows.Last().lines, "Snake Snake1"));
+		Assert.True(At(Line(shows.Last().lines, "Player")).x < 20.5f);
+	}
+
+	static readonly string Swing = "3.3 mouse 1200 700; 3.4 hold Mouse0; 4.4 release Mouse0; 4.5 hold Mouse0; 5.5 release Mouse0; 5.6 hold Mouse0; " +
+		"6.6 release Mouse0; 6.7 hold Mouse0; 7.7 release Mouse0; 7.8 hold Mouse0; ";
+
+	// The dog mouth faces the player, turning as the player swings past it, and its jaw opens on the spring and
+	// snaps shut on the motor.
+	[Fact]
+	public void DogMouthFacesThePlayerAndSnaps() {
+		var shows = Shows(Play(Level2 + Swing + Every(4f, 6.5f, 0.25f)));
+		Assert.Equal("DogMouth DogMouthBottom: turned 180, motor 0", Line(shows[0].lines, "DogMouth"));
+		Assert.Contains(shows, s => Line(s.lines, "DogMouth").EndsWith("turned 180, spring"));
+		Assert.Contains(shows, s => Line(s.lines, "DogMouth").EndsWith("turned 180, motor -6000"));
+		var past = shows.Where(s => At(Line(s.lines, "Player")).x > 12.5f).ToList();
+		Assert.NotEmpty(past);
+		Assert.All(past, s => Assert.StartsWith("DogMouth DogMouthBottom: turned 0", Line(s.lines, "DogMouth")));
+	}
+
+	// Earthquakes: the level's quake comes 3 s in, and a zone quakes when the player enters it; each sounds and
+	// shakes the camera, which otherwise follows the player smoothly.
+	[Fact]
+	public void EarthquakesSoundAndShakeTheCamera() {
+		var shows = Shows(Play(Level2 + Swing + Every(4f, 8.7f, 1f / 60f)));
+		float Jumps(IEnumerable<(float time, string[] lines)> part) {
+			var cams = part.Select(s => At(Line(s.lines, "Camera"))).ToList();
+			return cams.Zip(cams.Skip(1), (a, b) => (float)Math.Sqrt((a.x - b.x) * (a.x - b.x) + (a.y - b.y) * (a.y - b.y))).Max();
+		}
+		int timed = shows.FindIndex(s => s.lines.Contains("Sound Earthquake"));
+		Assert.InRange(shows[timed].time, 6f, 6.7f);
+		Assert.True(Jumps(shows.Take(timed)) < 0.2f);
+		Assert.True(Jumps(shows.Skip(timed).Take(30)) > 0.3f);
+		int zone = shows.FindIndex(timed + 60, s => s.lines.Contains("Sound Earthquake"));
+		Assert.InRange(At(Line(shows[zone].lines, "Player")).x, 19.5f, 23f);
+		Assert.True(Jumps(shows.Skip(zone).Take(30)) > 0.3f);
+	}
+
+	static float ToHole((float x, float y) p) { return (float)Math.Sqrt((p.x - 15f) * (p.x - 15f) + (p.y - 1.5f) * (p.y - 1.5f)); }
+
+	// Black-hole gravity: with a BlackHole in the level, gravity turns toward it for the player's blobs, for a body
+	// that carries PutOnBlackHoleGravity and for a rock once it has been hooked.
+	[Fact]
+	public void BlackHoleDrawsBlobsRocksAndDebris() {
+		var shows = Shows(Play(Level4 + "3.3 axis 1 1 -0.6; 3.3 axis 1 2 0.8; 3.3 axis 1 9 1; 3.5 axis 1 9 0; " + Every(3.5f, 6f, 0.25f), 1));
+		foreach (string name in new[] { "Player", "Falling Debris", "Rock Rock" }) {
+			var distances = shows.Select(s => ToHole(At(Line(s.lines, name)))).ToList();
+			Assert.True(distances[0] > 8f, name);
+			Assert.True(distances.Min() < 3.5f, name);
+		}
+		Assert.EndsWith(", pulled, last touch 1", Line(shows[0].lines, "Rock Rock"));
+	}
+
+	// The asteroid belt: each asteroid circles the belt's centre, counterclockwise, on its own ring.
+	[Fact]
+	public void AsteroidsCircleOnTheirRings() {
+		var shows = Shows(Play(Level4 + "4 show; 5 show"));
+		List<string> before = shows[0].lines.Where(l => l.StartsWith("Asteroid")).ToList(), after = shows[1].lines.Where(l => l.StartsWith("Asteroid")).ToList();
+		Assert.Equal(4, before.Count);
+		for (int i = 0; i < before.Count; i++) {
+			float radius = float.Parse(before[i].Substring(before[i].LastIndexOf(' ') + 1), CultureInfo.InvariantCulture);
+			Assert.InRange(radius, 2f, 4f);
+			(float x, float y) a = At(before[i]), b = At(after[i]);
+			Assert.InRange(ToHole(a), radius - 0.05f, radius + 0.05f);
+			Assert.InRange(ToHole(b), radius - 0.05f, radius + 0.05f);
+			double turn = Math.Atan2(b.y - 1.5, b.x - 15) - Math.Atan2(a.y - 1.5, a.x - 15);
+			Assert.InRange((turn + 4 * Math.PI) % (2 * Math.PI), 0.2, 2.0);
+		}
+	}
+}
