@@ -48,6 +48,7 @@ static partial class Scenes {
 
 	static GameObject HookPrefab() {
 		GameObject go = Make("Hook");
+		go.tag = "Hook";
 		go.layer = Layer("Hook");
 		Visible(go);
 		Add<NetworkView>(go);

@@ -2,6 +2,7 @@
 // and cameras keep their values, and cameras compute their orthographic projections.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine {
 	public class Shader : Object {
@@ -190,8 +191,12 @@ namespace UnityEngine {
 		public TextAlignment alignment { get; set; }
 	}
 
+	// Plays while looping, or for its duration; its particles live on for their lifetime after that.
 	public class ParticleSystem : Component {
-		public bool isPlaying { get; private set; }
+		float playingUntil = float.NegativeInfinity;
+		public bool isPlaying { get { return Time.time < playingUntil; } }
+		public bool playOnAwake { get; set; }
+		public float duration { get; set; } = 5f;
 		public bool enableEmission { get; set; } = true;
 		public Color startColor { get; set; } = Color.white;
 		public float startSize { get; set; } = 1f;
@@ -199,11 +204,15 @@ namespace UnityEngine {
 		public float startLifetime { get; set; } = 5f;
 		public float emissionRate { get; set; } = 10f;
 		public bool loop { get; set; } = true;
-		public void Play() { isPlaying = true; foreach (ParticleSystem child in Children()) child.isPlaying = true; }
-		public void Stop() { isPlaying = false; foreach (ParticleSystem child in Children()) child.isPlaying = false; }
-		public bool IsAlive() { return isPlaying; }
-		public bool IsAlive(bool withChildren) { return isPlaying; }
-		ParticleSystem[] Children() { return GetComponentsInChildren<ParticleSystem>(); }
+		public void Play() { foreach (ParticleSystem p in Children()) p.Begin(); }
+		internal void Begin() { playingUntil = loop ? float.PositiveInfinity : Time.time + duration; }
+		public void Stop() { foreach (ParticleSystem p in Children()) if (p.isPlaying) p.playingUntil = Time.time; }
+		public bool IsAlive() { return IsAlive(true); }
+		public bool IsAlive(bool withChildren) {
+			foreach (ParticleSystem p in withChildren ? Children() : new[] { this }) if (Time.time < p.playingUntil + p.startLifetime) return true;
+			return false;
+		}
+		ParticleSystem[] Children() { return new[] { this }.Concat(GetComponentsInChildren<ParticleSystem>().Where(p => p != this)).ToArray(); }
 	}
 
 	public class GUITexture : GUIElement {

@@ -86,6 +86,7 @@ namespace UnityEngine {
 			if (c.awoken || c.destroyed) return;
 			c.awoken = true;
 			if (c is MonoBehaviour) Messages.Send(c, "Awake", null, false);
+			else if (c is ParticleSystem p && p.playOnAwake) p.Begin();
 			if (c is Behaviour b && b.enabledRaw && !c.destroyed && c.gameObject.activeInHierarchy) Enable(b);
 		}
 
@@ -183,6 +184,7 @@ namespace UnityEngine {
 		/// <summary>Builds the first scene.</summary>
 		public static void Start(string scene) {
 			LoadScene(scene, false, null);
+			LoadPending();
 		}
 
 		/// <summary>Runs one frame of 1/60 s.</summary>
@@ -231,14 +233,19 @@ namespace UnityEngine {
 				pendingDestroy.RemoveAt(0);
 				DestroyNow(o);
 			}
+			LoadPending();
+			if (quitRequested && !quitSent) {
+				quitSent = true;
+				Broadcast("OnApplicationQuit");
+			}
+		}
+
+		// The loads asked for while this frame ran, or while the first scene was built.
+		static void LoadPending() {
 			while (pendingLoads.Count > 0) {
 				var load = pendingLoads[0];
 				pendingLoads.RemoveAt(0);
 				LoadScene(load.name, load.additive, load.op);
-			}
-			if (quitRequested && !quitSent) {
-				quitSent = true;
-				Broadcast("OnApplicationQuit");
 			}
 		}
 
