@@ -19,6 +19,7 @@ static partial class Scenes {
 		Engine.RegisterResource("PlaylistController", PlaylistControllerObject);
 		Engine.RegisterResource("Blob", () => Shader.Find("Blob"));
 		RegisterPlay();
+		RegisterMechanics();
 	}
 
 	static readonly string[] soundEvents = {
