@@ -21,7 +21,7 @@ public class MechanicsTests {
 	// What `inspect` printed at that time, one line per object found.
 	static string[] At(string output, string time) {
 		string block = output.Substring(output.IndexOf("-- inspect at " + time + " s"));
-		return block.Split('\n').Skip(1).TakeWhile(l => l.StartsWith("Object ") || !l.StartsWith("-- ")).Where(l => l.StartsWith("Object ")).ToArray();
+		return block.Split('\n').Skip(1).TakeWhile(l => l.StartsWith("Object ")).Select(l => l.TrimEnd()).ToArray();
 	}
 
 	static string[] Of(string[] lines, string name) { return lines.Where(l => l.StartsWith("Object " + name + ":")).ToArray(); }
@@ -41,9 +41,9 @@ public class MechanicsTests {
 		Assert.True(Pos(hooked[0])[0] < 5.9f);
 		Assert.Equal(3, Of(hooked, "SleepParticles").Count(l => l.Contains("no emission")));
 		Assert.Equal(new[] { "Touched Eyes", "Awake Eye", "Awake Eye" }, Of(later, "Left Eye").Select(l => l.Contains("Touched") ? "Touched Eyes" : l.Contains("Awake") ? "Awake Eye" : "asleep"));
-		Assert.EndsWith("fade 0.20", Of(later, "CircleHair2")[0].Trim());
+		Assert.EndsWith("fade 0.20", Of(later, "CircleHair2")[0]);
 		Assert.Contains("inactive", Of(later, "CircleHair2")[1]);
-		Assert.EndsWith("fade 0.80", Of(later, "PassthroughCircleHair2")[0].Trim());
+		Assert.EndsWith("fade 0.80", Of(later, "PassthroughCircleHair2")[0]);
 	}
 
 	// A mushroom fades while hooked, vanishes with the hook returned, and comes back without its collider while the
@@ -55,7 +55,7 @@ public class MechanicsTests {
 			"5.3 inspect DisappearStickyCircle; 7.5 inspect DisappearStickyCircle");
 		Assert.Matches(@"at -4.50 0.00, shown, colour 1.00 1.00 1.00 0\.[0-8]", At(output, "1.50")[0]);
 		Assert.Contains("at 999.00 666.00, hidden", At(output, "2.00")[0]);
-		Assert.DoesNotContain(Of(At(output, "2.00"), "Hook(Clone)"), l => l.Contains("collider off"));
+		Assert.All(Of(At(output, "2.00"), "Hook(Clone)"), l => Assert.Contains("at -666.00 -666.00", l));
 		Assert.Matches("at -4.50 0.00, shown, .*, collider off", At(output, "3.90")[0]);
 		Assert.DoesNotContain("collider off", At(output, "5.30")[0]);
 		Assert.Contains("at 999.00 666.00, hidden", At(output, "5.30")[1]);
@@ -86,7 +86,7 @@ public class MechanicsTests {
 		Assert.DoesNotContain("inactive", lit[4]);
 		Assert.Contains("stopped", lit[5]);
 		Assert.Contains("playing colour 1.00 0.50 0.00", lit[6]);
-		Assert.EndsWith("flow points 3", lit[7].Trim());
+		Assert.EndsWith("flow points 3", lit[7]);
 		Assert.Contains("stopped", At(output, "3.80")[0]);
 		Assert.StartsWith("Object Player(Clone): at 4.00", At(output, "6.00")[0]);
 		Assert.Contains("playing", At(output, "6.00")[1]);
@@ -121,7 +121,7 @@ public class MechanicsTests {
 		Assert.Contains("inactive", end[0]);
 		Assert.DoesNotContain("at 3.00 5.00", end[1]);
 		Assert.Contains("inactive", end[2]);
-		Assert.EndsWith("mesh colours 0.00 0.00 0.00 0.00, 0.00 0.00 0.00 0.00, 0.00 0.00 0.00 0.00, 0.00 0.00 0.00 0.00", end[3].Trim());
+		Assert.EndsWith("mesh colours 0.00 0.00 0.00 0.00, 0.00 0.00 0.00 0.00, 0.00 0.00 0.00 0.00, 0.00 0.00 0.00 0.00", end[3]);
 		Assert.DoesNotContain("kinematic", end[4]);
 		Assert.DoesNotContain("collider off", end[5]);
 		Assert.Contains("inactive", end[6]);
