@@ -25,7 +25,9 @@ namespace UnityEngine {
 		public void SetFloat(string propertyName, float value) { properties[propertyName] = value; }
 		public float GetFloat(string propertyName) { object v; return properties.TryGetValue(propertyName, out v) && v is float ? (float)v : 0f; }
 		public void SetVector(string propertyName, Vector4 vector) { properties[propertyName] = vector; }
+		public Vector4 GetVector(string propertyName) { object v; return properties.TryGetValue(propertyName, out v) && v is Vector4 ? (Vector4)v : Vector4.zero; }
 		public void SetTexture(string propertyName, Texture texture) { properties[propertyName] = texture; }
+		public Texture GetTexture(string propertyName) { object v; return properties.TryGetValue(propertyName, out v) ? v as Texture : null; }
 		public void SetTextureScale(string propertyName, Vector2 scale) { properties[propertyName + "_ST"] = scale; }
 	}
 
@@ -41,6 +43,8 @@ namespace UnityEngine {
 		public int anisoLevel { get; set; }
 	}
 
+	// Pixels are kept as a texture of 8-bit channels holds them: each channel clamped to 0..1 and rounded to a step of
+	// 1/255.
 	public class Texture2D : Texture {
 		Color[] pixels;
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
@@ -49,11 +53,16 @@ namespace UnityEngine {
 			this.height = height;
 			pixels = new Color[width * height];
 		}
-		public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
+		static float Channel(float v) { return (float)Math.Round(Mathf.Clamp01(v) * 255f, MidpointRounding.AwayFromZero) / 255f; }
+		static Color Stored(Color c) { return new Color(Channel(c.r), Channel(c.g), Channel(c.b), Channel(c.a)); }
+		public void SetPixels(Color[] colors) {
+			for (int i = 0; i < Math.Min(colors.Length, pixels.Length); i++) pixels[i] = Stored(colors[i]);
+		}
 		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors, int miplevel) {
 			for (int j = 0; j < blockHeight; j++)
-				for (int i = 0; i < blockWidth; i++) pixels[(y + j) * width + x + i] = colors[j * blockWidth + i];
+				for (int i = 0; i < blockWidth; i++) pixels[(y + j) * width + x + i] = Stored(colors[j * blockWidth + i]);
 		}
+		public Color GetPixel(int x, int y) { return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)]; }
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
 	}
@@ -70,14 +79,20 @@ namespace UnityEngine {
 		public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
 	}
 
+	// Like the engine, each array is copied in and handed out as a copy (null clears it), and setting the triangles
+	// recalculates the bounds.
 	public class Mesh : Object {
-		Vector3[] verticesValue = new Vector3[0];
-		public Vector3[] vertices { get { return (Vector3[])verticesValue.Clone(); } set { verticesValue = (Vector3[])value.Clone(); } }
-		public Vector3[] normals { get; set; } = new Vector3[0];
-		public Vector2[] uv { get; set; } = new Vector2[0];
-		public Vector2[] uv2 { get; set; } = new Vector2[0];
-		public Color[] colors { get; set; } = new Color[0];
-		public int[] triangles { get; set; } = new int[0];
+		Vector3[] verticesValue = new Vector3[0], normalsValue = new Vector3[0];
+		Vector2[] uvValue = new Vector2[0], uv2Value = new Vector2[0];
+		Color[] colorsValue = new Color[0];
+		int[] trianglesValue = new int[0];
+		static T[] Copy<T>(T[] a) { return a == null ? new T[0] : (T[])a.Clone(); }
+		public Vector3[] vertices { get { return Copy(verticesValue); } set { verticesValue = Copy(value); } }
+		public Vector3[] normals { get { return Copy(normalsValue); } set { normalsValue = Copy(value); } }
+		public Vector2[] uv { get { return Copy(uvValue); } set { uvValue = Copy(value); } }
+		public Vector2[] uv2 { get { return Copy(uv2Value); } set { uv2Value = Copy(value); } }
+		public Color[] colors { get { return Copy(colorsValue); } set { colorsValue = Copy(value); } }
+		public int[] triangles { get { return Copy(trianglesValue); } set { trianglesValue = Copy(value); RecalculateBounds(); } }
 		public int vertexCount { get { return verticesValue.Length; } }
 		public Bounds bounds { get; set; }
 		public void Clear() {
@@ -90,14 +105,15 @@ namespace UnityEngine {
 		}
 		public void RecalculateNormals() {
 			Vector3[] n = new Vector3[verticesValue.Length];
-			for (int i = 0; i + 2 < triangles.Length; i += 3) {
-				Vector3 face = Vector3.Cross(verticesValue[triangles[i + 1]] - verticesValue[triangles[i]], verticesValue[triangles[i + 2]] - verticesValue[triangles[i]]);
-				n[triangles[i]] += face;
-				n[triangles[i + 1]] += face;
-				n[triangles[i + 2]] += face;
+			int[] t = trianglesValue;
+			for (int i = 0; i + 2 < t.Length; i += 3) {
+				Vector3 face = Vector3.Cross(verticesValue[t[i + 1]] - verticesValue[t[i]], verticesValue[t[i + 2]] - verticesValue[t[i]]);
+				n[t[i]] += face;
+				n[t[i + 1]] += face;
+				n[t[i + 2]] += face;
 			}
 			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-			normals = n;
+			normalsValue = n;
 		}
 		public void RecalculateBounds() {
 			if (verticesValue.Length == 0) { bounds = new Bounds(); return; }

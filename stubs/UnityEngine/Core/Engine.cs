@@ -61,6 +61,19 @@ namespace UnityEngine {
 			return null;
 		}
 
+		// A script whose field initializers throw is made all the same, as the engine does: the exception is logged and
+		// its own fields stay unset until the scene's or prefab's values are put in.
+		internal static Component NewComponent(Type type) {
+			try {
+				return (Component)Activator.CreateInstance(type, true);
+			} catch (System.Reflection.TargetInvocationException e) when (typeof(MonoBehaviour).IsAssignableFrom(type)) {
+				Debug.LogException(e.InnerException);
+				object c = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+				typeof(MonoBehaviour).GetConstructor(Type.EmptyTypes).Invoke(c, null);
+				return (Component)c;
+			}
+		}
+
 		internal static void Register(GameObject go) { if (!go.isTemplate) objects.Add(go); }
 		internal static IEnumerable<GameObject> LiveObjects() { return objects.Where(g => !g.destroyed).ToArray(); }
 

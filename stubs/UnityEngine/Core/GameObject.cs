@@ -55,7 +55,7 @@ namespace UnityEngine {
 		}
 		public Component AddComponent(Type componentType) {
 			if (componentType == typeof(Transform)) return transform;
-			Component c = (Component)Activator.CreateInstance(componentType, true);
+			Component c = Engine.NewComponent(componentType);
 			c.gameObject = this;
 			components.Add(c);
 			if (!isTemplate && !Engine.building && activeInHierarchy) Engine.Awaken(c);

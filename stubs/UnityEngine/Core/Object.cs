@@ -113,7 +113,7 @@ namespace UnityEngine {
 			map[st] = t;
 			foreach (Component c in source.components) {
 				if (c is Transform) continue;
-				Component cc = c is MonoBehaviour ? (Component)Activator.CreateInstance(c.GetType(), true) : (Component)ShallowCopy(c);
+				Component cc = c is MonoBehaviour ? Engine.NewComponent(c.GetType()) : (Component)ShallowCopy(c);
 				if (c is MonoBehaviour) ((Behaviour)cc).enabledValue = ((Behaviour)c).enabledValue;
 				cc.id = ++idSource;
 				cc.destroyed = false;
