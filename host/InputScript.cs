@@ -69,5 +69,6 @@ class InputScript {
 			Console.WriteLine("Player " + p.playerName + ": " + p.transform.position.x.ToString("0.00") + " " + p.transform.position.y.ToString("0.00") + (p.isAlive ? "" : " dead"));
 		foreach (PlaylistController p in PlaylistController.Instances)
 			Console.WriteLine("Playing " + (p.CurrentPlaylistClip ? p.CurrentPlaylistClip.name : "nothing"));
+		RenderShow.Print();
 	}
 }

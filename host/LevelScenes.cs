@@ -194,6 +194,7 @@ static partial class Scenes {
 			c.targets = new Transform[0];
 			c.left = -10f; c.right = 60f; c.top = 12f; c.bottom = -8f;
 			c.startZoom = new AnimationCurve();
+			RenderCamera(c);
 		});
 		CameraObject("GUICamera", "GUICamera");
 		Visible(Make("Menu Background", null, 0f, 0f, 5f));
@@ -313,5 +314,6 @@ static partial class Scenes {
 		Add<Checkpoint>(checkpoint, c => c.spawnPosition = Make("CheckpointSpawn", checkpoint, 0f, -1f));
 		Block("Spikes", "Death", 16f, -1.75f, 4f, 0.5f, true);
 		Block("Goal", "Score", 30f, 1.5f, 1f, 7f, true);
+		RenderParts(name);
 	}
 }
