@@ -71,5 +71,6 @@ class InputScript {
 		foreach (PlaylistController p in PlaylistController.Instances)
 			Console.WriteLine("Playing " + (p.CurrentPlaylistClip ? p.CurrentPlaylistClip.name : "nothing"));
 		Scenes.ShowMechanics();
+		RenderShow.Print();
 	}
 }

@@ -196,6 +196,7 @@ static partial class Scenes {
 			c.targets = new Transform[0];
 			c.left = -10f; c.right = 60f; c.top = 12f; c.bottom = -8f;
 			c.startZoom = new AnimationCurve();
+			RenderCamera(c);
 		});
 		CameraObject("GUICamera", "GUICamera");
 		Visible(Make("Menu Background", null, 0f, 0f, 5f));
@@ -317,5 +318,6 @@ static partial class Scenes {
 		Block("Spikes", "Death", 16f, -1.75f, 4f, 0.5f, true);
 		Block("Goal", "Score", 30f, 1.5f, 1f, 7f, true);
 		LevelMechanics(name);
+		RenderParts(name);
 	}
 }
