@@ -56,17 +56,24 @@ class InputScript {
 
 	static string OneLine(string text) { return (text ?? "").Replace("\n", "\\n"); }
 
+	static string XY(Vector3 v) { return v.x.ToString("0.00") + " " + v.y.ToString("0.00"); }
+
+	static string HookState(Hook h) { return h.isAttached || h.isAttachedToPlayer ? "attached" : h.isShooting ? "shooting" : h.isReturning ? "returning" : "ready"; }
+
 	static void Show() {
 		Console.WriteLine("-- show at " + Time.realtimeSinceStartup.ToString("0.00") + " s");
 		foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType<TextMesh>())
-			if (t.renderer == null || t.renderer.enabled) Console.WriteLine("TextMesh " + t.name + ": " + OneLine(t.text));
+			if (t.renderer == null || t.renderer.enabled) Console.WriteLine("TextMesh " + t.name + ": " + OneLine(t.text) + (t.fontStyle == FontStyle.Bold ? " [bold]" : ""));
 		foreach (GUIText t in UnityEngine.Object.FindObjectsOfType<GUIText>())
 			if (t.transform.parent == null || !t.transform.parent.GetComponent<GuiTextOutline>() || t.GetComponent<GuiTextOutline>())
 				Console.WriteLine("GUIText " + t.name + ": " + OneLine(t.text));
 		foreach (MenuSelect m in UnityEngine.Object.FindObjectsOfType<MenuSelect>())
 			Console.WriteLine("MenuSelect " + m.name + ": " + (m.currentItem ? m.currentItem.name : "none"));
-		foreach (Player p in UnityEngine.Object.FindObjectsOfType<Player>())
-			Console.WriteLine("Player " + p.playerName + ": " + p.transform.position.x.ToString("0.00") + " " + p.transform.position.y.ToString("0.00") + (p.isAlive ? "" : " dead"));
+		foreach (Player p in UnityEngine.Object.FindObjectsOfType<Player>()) {
+			Console.WriteLine("Player " + p.playerName + ": " + XY(p.transform.position) + (p.isAlive ? "" : " dead"));
+			if (p.redGunArm) Console.WriteLine("Arms " + p.playerName + ": " + XY(p.redGunArm.transform.position) + ", " + XY(p.blueGunArm.transform.position));
+			if (p.hookScriptRed) Console.WriteLine("Hooks " + p.playerName + ": red " + HookState(p.hookScriptRed) + ", blue " + HookState(p.hookScriptBlue));
+		}
 		foreach (PlaylistController p in PlaylistController.Instances)
 			Console.WriteLine("Playing " + (p.CurrentPlaylistClip ? p.CurrentPlaylistClip.name : "nothing"));
 	}

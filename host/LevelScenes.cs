@@ -15,7 +15,7 @@ static partial class Scenes {
 
 	static void RegisterPlay() {
 		LayerSettings();
-		Engine.RegisterScene("SinglePlayerMaps", SinglePlayerMaps);
+		Engine.RegisterScene("SinglePlayerMaps", () => SinglePlayerMaps("SinglePlayerMaps", false));
 		Engine.RegisterScene("Template", Template);
 		foreach (string level in storyLevels) {
 			string name = level;
@@ -186,6 +186,8 @@ static partial class Scenes {
 	}
 
 	static void Template() {
+		// First, so that its Start finds the race time before the GameController's Start hides it.
+		GameObject endMenuListener = Make("EndOfSinglePlayerLevelMenuListener");
 		Camera camera = CameraObject("Main Camera", "MainCamera");
 		camera.orthographicSize = 8f;
 		Add<CameraScrolling>(camera.gameObject, c => {
@@ -237,6 +239,7 @@ static partial class Scenes {
 		Add<PauseMenuListener>(Make("PauseMenuListener"), l => { l.pauseMenu = pause; l.optionsMenu = optionsRoot; l.optionsMenuScript = options; });
 		optionsRoot.SetActive(false);
 		pauseRoot.SetActive(false);
+		EndOfSinglePlayerLevelMenuObject(endMenuListener, controller);
 	}
 
 	// The single-player maps: the values name the levels that the host builds.
@@ -248,16 +251,18 @@ static partial class Scenes {
 		return veil;
 	}
 
-	static void SinglePlayerMaps() {
+	// The story maps, or the hard maps (isHardMaps) under another root name.
+	static void SinglePlayerMaps(string rootName, bool hard) {
 		GameObject root;
-		MenuSelect menu = Menu("SinglePlayerMaps", out root);
+		MenuSelect menu = Menu(rootName, out root);
 		MenuItemSinglePlayerMap[] maps = new MenuItemSinglePlayerMap[4];
 		for (int i = 0; i < 4; i++) maps[i] = Item<MenuItemSinglePlayerMap>(menu, root, "Level" + (i + 1), "Map " + (i + 1), 1f, storyLevels[i]);
 		for (int i = 0; i < 4; i++) maps[i].transform.localPosition = new Vector3(-6f + 4f * i, 1f, 0f);
 		MenuItemSceneChange bonus = Item<MenuItemSceneChange>(menu, root, "Level5", "Bonus", 1f, storyLevels[4]);
 		bonus.transform.localPosition = new Vector3(10f, 1f, 0f);
+		bonus.additive = false;
 		MenuItemGoBack back = Item<MenuItemGoBack>(menu, root, "Back", "Back", -3f);
-		back.sceneName = "MainMenu";
+		back.sceneName = hard ? "MultiplayerMenu" : "MainMenu";
 		menu.startItem = maps[0];
 		maps[0].down = back;
 		back.up = maps[0];
@@ -278,7 +283,9 @@ static partial class Scenes {
 			s.getStarsUnlock2 = Label(Make("GetStarsUnlock2", root, 10f, 1.5f), "");
 			s.multiplePeopleCannotPlayThisMap = notice;
 			s.select = menu;
+			s.isHardMaps = hard;
 		});
+		MapStarsAndHighScores(root, maps);
 		for (int i = 1; i < 4; i++) maps[i].gameObject.SetActive(false);
 		bonus.gameObject.SetActive(false);
 	}

@@ -10,7 +10,7 @@ static partial class Scenes {
 		Engine.RegisterScene("Splash", Splash);
 		Engine.RegisterScene("MenuTemplate", MenuTemplate);
 		Engine.RegisterScene("MainMenu", MainMenu);
-		Engine.RegisterScene("MultiplayerMenu", () => BackOnlyMenu("MultiplayerMenu"));
+		Engine.RegisterScene("MultiplayerMenu", MultiplayerMenu);
 		Engine.RegisterScene("OptionsMenu", () => OptionsMenuObject(false));
 		Engine.RegisterScene("CalibrateController", CalibrateController);
 		Engine.RegisterResource("GlobalPersistent", GlobalPersistentObject);
@@ -19,6 +19,7 @@ static partial class Scenes {
 		Engine.RegisterResource("PlaylistController", PlaylistControllerObject);
 		Engine.RegisterResource("Blob", () => Shader.Find("Blob"));
 		RegisterPlay();
+		RegisterSinglePlayer();
 	}
 
 	static readonly string[] soundEvents = {
@@ -129,6 +130,7 @@ static partial class Scenes {
 		CameraObject("GUICamera", "GUICamera");
 		Visible(Make("Menu Background", null, 0f, 0f, 5f));
 		Add<AudioSource>(Make("MenuMusic"));
+		MenuPlayer();
 	}
 
 	// A menu root holding its Selection box; items are added with Item and linked top to bottom by Link.
