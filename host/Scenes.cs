@@ -10,7 +10,7 @@ static partial class Scenes {
 		Engine.RegisterScene("Splash", Splash);
 		Engine.RegisterScene("MenuTemplate", MenuTemplate);
 		Engine.RegisterScene("MainMenu", MainMenu);
-		Engine.RegisterScene("MultiplayerMenu", () => BackOnlyMenu("MultiplayerMenu"));
+		Engine.RegisterScene("MultiplayerMenu", MultiplayerMenu);
 		Engine.RegisterScene("OptionsMenu", () => OptionsMenuObject(false));
 		Engine.RegisterScene("CalibrateController", CalibrateController);
 		Engine.RegisterResource("GlobalPersistent", GlobalPersistentObject);
@@ -20,6 +20,7 @@ static partial class Scenes {
 		Engine.RegisterResource("Blob", () => Shader.Find("Blob"));
 		RegisterPlay();
 		RegisterMechanicsPart2();
+		RegisterSinglePlayer();
 	}
 
 	static readonly string[] soundEvents = {
@@ -130,6 +131,7 @@ static partial class Scenes {
 		CameraObject("GUICamera", "GUICamera");
 		Visible(Make("Menu Background", null, 0f, 0f, 5f));
 		Add<AudioSource>(Make("MenuMusic"));
+		MenuPlayer();
 	}
 
 	// A menu root holding its Selection box; items are added with Item and linked top to bottom by Link.

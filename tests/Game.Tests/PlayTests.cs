@@ -34,8 +34,8 @@ public class PlayTests {
 	}
 
 	// J7: the mouse aims, the left button fires a hook that sticks to the ceiling and pulls; the player comes to rest on
-	// the floor, dies on the spikes after the checkpoint, respawns there, and the hooks take it to the goal, which stops
-	// the race time.
+	// the floor, dies on the spikes after the checkpoint, respawns there, and the hooks take it to the goal, which ends
+	// the race and shows its time.
 	[Fact]
 	public void HooksCarryThePlayerPastCheckpointAndSpikesToTheGoal() {
 		string output = Run(ToLevel + "3.8 mouse 800 600; 4.2 hold Mouse0; 6 release Mouse0; 6.1 mouse 1200 360; 6.5 show; " +
@@ -47,9 +47,8 @@ public class PlayTests {
 		Assert.True(!p[2].dead && p[2].x > 7.5f && p[2].x < 8.5f && p[2].y > -0.5f, "respawned at the checkpoint: " + p[2]);
 		Assert.InRange(p[3].y, -1.6f, -1.4f);
 		Assert.True(p[4].x > 29f);
-		List<string> times = Lines(output, "GUIText RaceTime:");
-		Assert.Equal(times[times.Count - 2], times[times.Count - 1]);
 		Assert.Contains("stopRecording", output);
+		Assert.Contains("TextMesh FinalTime: " + Lines(output, "GUIText RaceTime:").Last().Substring(17), output);
 	}
 
 	// J7 with a pad: the left stick aims the red gun and the left trigger fires and pulls.

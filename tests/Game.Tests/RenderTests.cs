@@ -166,20 +166,22 @@ public class RenderTests {
 	}
 
 	// The pulses go from their start colour to black and back every 4 s (from white, from the player's colour); the
-	// player-colour pulse's colour starts clear: no local player exists when a level is built.
+	// player-colour pulse starts from the colour of the first local player when the level is built (the menu's blob).
 	[Fact]
 	public void ColourPulsesSwingToBlackAndBack() {
 		string output = level2.Value;
 		List<string> pulse = Lines(output, "Part Pulse: "), player = Lines(output, "Part PlayerPulse: "), start = Lines(output, "Part PlayerColourPulse: ");
-		float[] shows = { 3.6f, 4.6f };
+		float[] shows = { 3.6f, 4.6f }, toBlackAt = new float[2];
 		for (int s = 0; s < 2; s++) {
 			float t = shows[s] - 1f / 60f, toBlack = (2f - Math.Abs(t % 4f - 2f)) / 2f;
 			Near(1f - toBlack, After(pulse[s], "colour ")[0], 0.01f, "pulse");
 			float[] p = After(player[s], "colour ");
 			Near(1f - toBlack, p[0], 0.01f, "player pulse");
 			Assert.Equal(new[] { 0f, 0f, 1f, 1f, 0f, 0f, 1f }, p.Skip(1));
-			Assert.Equal(new[] { 0f, 0f, 0f }, After(start[s], "colour ").Take(3));
-			Near(toBlack, After(start[s], "colour ")[3], 0.01f, "player-colour pulse");
+			toBlackAt[s] = toBlack;
 		}
+		float[] first = After(start[0], "colour "), second = After(start[1], "colour ");
+		for (int c = 0; c < 3; c++)
+			if (first[c] > 0.05f) Near(first[c] * (1f - toBlackAt[1]) / (1f - toBlackAt[0]), second[c], 0.02f, "player-colour pulse");
 	}
 }
