@@ -218,6 +218,7 @@ static partial class Scenes {
 		GameObject recorder = Make("PositionRecorder");
 		controller.gameRecorder = Add<GameRecorder>(recorder);
 		controller.npcController = Add<NPCController>(Make("NPCController"));
+		Add<GhostController>(Make("GhostController"));
 
 		GameObject loading = Engine.Template(() => {
 			GameObject l = Make("LoadingScreen");

@@ -1,6 +1,6 @@
 // Single player around the levels: the menu player in MenuTemplate, the stars and high-score button of the maps,
-// the race maps (the hard maps, where several pads hide the first map), the end-of-level menu in the Template and
-// the HighScore screen. Art is a blank placeholder.
+// the race maps (the hard maps, where several pads hide the first map), the end-of-level menu in the Template, the
+// HighScore screen with its local and global lists, and the ghost that replays a picked run. Art is a blank placeholder.
 using UnityEngine;
 using Whale;
 
@@ -8,6 +8,18 @@ static partial class Scenes {
 	static void RegisterSinglePlayer() {
 		Engine.RegisterScene("RaceMaps", () => SinglePlayerMaps("RaceMaps", true));
 		Engine.RegisterScene("HighScore", HighScore);
+		Engine.RegisterResource("GhostPlayer", GhostPlayerPrefab);
+		Engine.RegisterResource("DeathMarker", () => { GameObject m = Make("DeathMarker"); Visible(m); return m; });
+	}
+
+	// A player that only replays a run; when its replay ends, the local players take its place.
+	static GameObject GhostPlayerPrefab() {
+		GameObject go = PlayerPrefab();
+		go.name = "GhostPlayer";
+		Player ghost = go.GetComponent<Player>();
+		ghost.isGhostPlayer = true;
+		Add<ReplaceGhostWithPlayerWhenDonePlaying>(go, r => r.ghostPlayer = ghost);
+		return go;
 	}
 
 	// The player that the menu items aim at and shoot from, standing in a cup left of the menus; its splats.
@@ -59,7 +71,18 @@ static partial class Scenes {
 
 	static GameObject LocalScoreRow() { return Engine.Template(() => ScoreRow(Make("HighScoreRow"))); }
 
-	// The HighScore screen, over the maps: the selected level's local table and Back.
+	// A global row is an item of the screen's menu: picking it replays its run.
+	static GameObject GlobalScoreRow(MenuSelect menu) {
+		return Engine.Template(() => {
+			GameObject row = ScoreRow(Make("GlobalHighScoreRow"));
+			row.layer = LayerMask.NameToLayer("MenuItem");
+			Add<BoxCollider>(row, b => { b.size = new Vector3(9f, 0.8f, 1f); b.center = new Vector3(4f, 0f, 0f); });
+			Add<MenuItemHighScore>(row, i => i.menu = menu);
+			return row;
+		});
+	}
+
+	// The HighScore screen, over the maps: the selected level's local table, the global list from the server and Back.
 	static void HighScore() {
 		GameObject root;
 		MenuSelect menu = Menu("HighScore", out root);
@@ -70,13 +93,22 @@ static partial class Scenes {
 		local.transform.localScale = new Vector3(0.4f, 0.4f, 1f);
 		Label(local, "Local High Scores");
 		Add<LoadLocalHighScores>(local, l => l.rowPrefab = LocalScoreRow());
+		GameObject global = Make("GlobalHighScores", root, 1f, 4f);
+		global.transform.localScale = new Vector3(0.4f, 0.4f, 1f);
+		Label(global, "Global High Scores");
+		GameObject separator = Make("Separator", global, 0f, -22f);
+		Label(separator, "...");
+		separator.SetActive(false);
+		Add<LoadGlobalHighScores>(global, l => { l.rowPrefab = GlobalScoreRow(menu); l.menuSelect = menu; l.separator = separator; });
 	}
 
-	// What the end menu makes when it opens: the high-score panel, whose child lists the local rows closest to the run.
+	// What the end menu makes when it opens: the high-score panel with the global rows closest to the run, and a child
+	// with the local ones.
 	static GameObject HighScoresPanel() {
 		return Engine.Template(() => {
 			GameObject panel = Make("HighScoresPanel", null, 4f, 3f);
 			Label(panel, "");
+			Add<LoadClosestHighScoresGlobal>(panel, l => l.rowPrefab = LocalScoreRow());
 			GameObject local = Make("ClosestLocalHighScores", panel, 0f, -6f);
 			Label(local, "Local High Scores");
 			Add<LoadClosestHighScoresLocal>(local, l => { l.rowPrefab = LocalScoreRow(); l.numWorsePlayers = 4; l.numBetterPlayers = 4; });

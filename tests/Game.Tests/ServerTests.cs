@@ -14,6 +14,7 @@ public sealed class GameServerProcess : IDisposable {
 	readonly Process process;
 	readonly HttpClient client = new HttpClient();
 	readonly string url;
+	public readonly string Address;	// the base URL to give the host as GAME_SERVER
 
 	public GameServerProcess() {
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -25,7 +26,8 @@ public sealed class GameServerProcess : IDisposable {
 		start.ArgumentList.Add(port.ToString());
 		process = Process.Start(start);
 		Assert.StartsWith("GameServer listening on", process.StandardOutput.ReadLine());
-		url = "http://127.0.0.1:" + port + "/services/";
+		Address = "http://127.0.0.1:" + port;
+		url = Address + "/services/";
 	}
 
 	// Posts "a=1&b=2" as the game's WWWForm does (multipart when it carries a file); returns the answer.

@@ -6,32 +6,32 @@ using Xunit;
 
 public class SinglePlayerTests {
 	// Splash, main menu, single player: the maps are up at about 2.2 s; Return at 2.5 starts the first map.
-	const string ToMaps = "0.5 key Return; 1.5 key Return; ";
+	internal const string ToMaps = "0.5 key Return; 1.5 key Return; ";
 
 	// A run through a story level loaded at `at` s: a hook far up and right, then one lower right past the spikes into
 	// the goal at about 4.2 s; the mouse then goes low left, where the free arms hold the next spawn nearly still and no menu item lies.
-	static string Race(float at) {
+	internal static string Race(float at) {
 		string T(float dt) { return (at + dt).ToString("0.00", CultureInfo.InvariantCulture); }
 		return T(0.3f) + " mouse 1280 600; " + T(0.4f) + " hold Mouse0; " + T(2.6f) + " release Mouse0; " + T(2.6f) + " mouse 1280 400; " +
 			T(2.7f) + " hold Mouse0; " + T(4.4f) + " release Mouse0; " + T(4.5f) + " mouse 400 250; ";
 	}
 
 	// A saved profile: "key type value" each (i, f or s).
-	static string Profile(params string[] entries) {
+	internal static string Profile(params string[] entries) {
 		string file = Path.GetTempFileName();
 		File.WriteAllLines(file, entries.Select(e => string.Join("\t", e.Split(' '))));
 		return file;
 	}
 
-	static string Pref(string file, string key) {
+	internal static string Pref(string file, string key) {
 		string line = File.ReadAllLines(file).FirstOrDefault(l => l.StartsWith(key + "\t"));
 		return line == null ? null : line.Split('\t')[2];
 	}
 
 	// The blocks that each `show` printed, in order.
-	static string[] Shows(string output) { return output.Split("-- show at ").Skip(1).ToArray(); }
+	internal static string[] Shows(string output) { return output.Split("-- show at ").Skip(1).ToArray(); }
 
-	static string[] Lines(string block, string prefix) {
+	internal static string[] Lines(string block, string prefix) {
 		return block.Split('\n').Where(l => l.StartsWith(prefix)).Select(l => l.Substring(prefix.Length).Trim()).ToArray();
 	}
 
@@ -40,7 +40,7 @@ public class SinglePlayerTests {
 	}
 
 	// The rows listed (rank, name, time) with [bold] where the row is marked.
-	static string[] Rows(string block) {
+	internal static string[] Rows(string block) {
 		string[] ranks = Lines(block, "TextMesh Rank:"), names = Lines(block, "TextMesh Name:");
 		return ranks.Select((r, i) => r.Replace(" [bold]", "") + " " + names[i]).ToArray();
 	}
