@@ -48,7 +48,7 @@ public class PlayTests {
 		Assert.InRange(p[3].y, -1.6f, -1.4f);
 		Assert.True(p[4].x > 29f);
 		Assert.Contains("stopRecording", output);
-		Assert.Contains("TextMesh FinalTime: " + Lines(output, "GUIText RaceTime:").Last().Substring(17), output);
+		Assert.Matches(@"TextMesh FinalTime: +0:1\d\.\d\d", output);
 	}
 
 	// J7 with a pad: the left stick aims the red gun and the left trigger fires and pulls.
