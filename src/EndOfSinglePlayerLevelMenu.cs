@@ -169,10 +169,10 @@ public class EndOfSinglePlayerLevelMenu : MonoBehaviour
 			levelCompleteZeroTime = Time.time;
 			
 			// A stored value of -1 means no best time is saved yet, so any finish counts as a new
-			// fastest time.
+			// fastest time; endGame has already stored a record run as the best time.
 			float highScore = PlayerPrefs.GetFloat("highScore0" + Application.loadedLevelName, -1);
 			
-			if(highScore == -1 || gameController.finalGameTime < highScore)
+			if(highScore == -1 || gameController.finalGameTime <= highScore)
 				levelComplete.text = "New Fastest Time!";
 			
 			finalTime.text = GameObject.Find("RaceTime").GetComponent<GUIText>().text;

@@ -104,8 +104,9 @@ public class SinglePlayerTests {
 		Assert.Equal(notice, shown.Contains("TextMesh MultiplePeopleCannotPlayThisMap: One player only"));
 	}
 
-	// J8: the goal opens the end menu with the run's time, the best time and three stars; progress is saved. Retry
-	// replays the level; a slower run earns two stars, keeps the best time and the top star count; Main menu leaves.
+	// J8: the goal opens the end menu with the run's time, the best time, "New Fastest Time!" and three stars; progress
+	// is saved. Retry replays the level; a slower run earns two stars and no record, keeps the best time and the top
+	// star count; Main menu leaves.
 	[Fact]
 	public void EndMenuShowsTimeAndStarsAndItsItemsLeadOn() {
 		string prefs = Profile("firstTimePlayingStoryMode i 1");
@@ -115,6 +116,7 @@ public class SinglePlayerTests {
 		string best = Lines(shows[0], "GUIText BestTimeText:")[0];
 		Assert.Matches(@"^0:04\.\d\d$", best);
 		Assert.Equal(new[] { best }, Lines(shows[0], "TextMesh FinalTime:"));
+		Assert.Equal(new[] { "New Fastest Time!" }, Lines(shows[0], "TextMesh LevelComplete:"));
 		Assert.Equal(new[] { "Star1", "Star2", "Star3" }, Lines(shows[0], "TextMesh Star").Select(s => "Star" + s[0]));
 		Assert.DoesNotContain("TimeToBeatStatic", shows[0]);
 		Assert.Equal(new[] { "Continue", "Retry", "Level Select", "Main Menu" }, Lines(shows[0], "TextMesh MenuItem").Select(l => l.Substring(3)));
@@ -122,6 +124,7 @@ public class SinglePlayerTests {
 		Assert.Equal(2, output.Split("Loaded scene StoryLevel1").Length - 1);
 		Assert.Matches(@"^0:1\d\.\d\d$", Lines(shows[1], "TextMesh FinalTime:")[0]);
 		Assert.Equal(new[] { best }, Lines(shows[1], "GUIText BestTimeText:"));
+		Assert.Equal(new[] { "Level Complete!" }, Lines(shows[1], "TextMesh LevelComplete:"));
 		Assert.Equal(new[] { "Star2", "Star3" }, Lines(shows[1], "TextMesh Star").Select(s => "Star" + s[0]));
 		Assert.Contains("TextMesh TimeToBeatStatic", shows[1]);
 		Assert.Equal(new[] { "2", "3", "1" }, new[] { "numStars_", "topNumStars_", "levelCompleted_" }.Select(k => Pref(prefs, k + "StoryLevel1")));
