@@ -191,7 +191,7 @@ public class EndOfSinglePlayerLevelMenu : MonoBehaviour
 			// stored.
 			int numStars = PlayerPrefs.GetInt("numStars_" + Application.loadedLevelName, 4);
 			
-			// Times above time3 write nothing, so any earlier saved rank stays in place.
+			// Times above time3 store rank 4: no stars.
 			if (gameController.finalGameTime <= levelProperties.time1)
 			{
 				PlayerPrefs.SetInt("numStars_" + Application.loadedLevelName, 1);
@@ -203,6 +203,10 @@ public class EndOfSinglePlayerLevelMenu : MonoBehaviour
 			else if(gameController.finalGameTime > levelProperties.time2 && gameController.finalGameTime <= levelProperties.time3)
 			{
 				PlayerPrefs.SetInt("numStars_" + Application.loadedLevelName, 3);
+			}
+			else
+			{
+				PlayerPrefs.SetInt("numStars_" + Application.loadedLevelName, 4);
 			}
 			
 			numStars = PlayerPrefs.GetInt("numStars_" + Application.loadedLevelName, 4);

@@ -132,6 +132,18 @@ public class SinglePlayerTests {
 		File.Delete(prefs);
 	}
 
+	// A run slower than the level's third time earns no star, whatever an earlier run earned; the top count stays.
+	[Fact]
+	public void RunSlowerThanEveryTimeEarnsNoStars() {
+		string prefs = Profile("firstTimePlayingStoryMode i 1", "numStars_StoryLevel1 i 1", "topNumStars_StoryLevel1 i 3");
+		string output = HostRun.Run(ToMaps + "2.5 key Return; " + Race(20.2f) + "26.5 show; 26.6 quit", prefs: prefs);
+		string block = Shows(output)[0];
+		Assert.Matches(@"^0:2\d\.\d\d$", Lines(block, "TextMesh FinalTime:")[0]);
+		Assert.Empty(Lines(block, "TextMesh Star"));
+		Assert.Equal("3", Pref(prefs, "topNumStars_StoryLevel1"));
+		File.Delete(prefs);
+	}
+
 	// J9: a run enters the top-100 table in time order under the player's name; the end menu lists the nine rows
 	// around it, marking the run; the HighScore screen (by Y on the maps, and by its button) lists the top ten,
 	// marking every row under the player's name.
