@@ -22,7 +22,7 @@ public class LoadClosestHighScoresLocal : MonoBehaviour {
 		// below then draws nothing.
 		int maxScoreIndex = 99;
 		for(int i = 0; i < 99; i++) {
-			string curName = PlayerPrefs.GetString("highScoreName" + i + (PlayerPrefs.GetString("selectedLevel")));
+			string curName = PlayerPrefs.GetString("highScoreName" + i + (loadedLevel));
 			if(curName == string.Empty) {
 				maxScoreIndex = i-1;
 				break;
