@@ -35,14 +35,12 @@ public class MenuItemSinglePlayerMap : MenuItem
 				Destroy(GameObject.Find("MenuMusic"));
 			}
 			
-			// This reads the selector's current item, not this entry, because the selection may
-			// have changed during the wait.
-			PlayerPrefs.SetString("selectedLevel", menu.currentItem.value);
+			PlayerPrefs.SetString("selectedLevel", value);
 			PlayerPrefs.Save();
 			GlobalPersistent.instance.previousScene = GlobalPersistent.instance.lastLoadedScene;
-			GlobalPersistent.instance.lastLoadedScene = menu.currentItem.value;
+			GlobalPersistent.instance.lastLoadedScene = value;
 			
-			Application.LoadLevel(menu.currentItem.value);
+			Application.LoadLevel(value);
 
 		}else{
             // CampaignMode is deleted so the next map choice goes back to the direct path.

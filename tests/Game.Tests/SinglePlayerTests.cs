@@ -104,6 +104,17 @@ public class SinglePlayerTests {
 		Assert.Equal(notice, shown.Contains("TextMesh MultiplePeopleCannotPlayThisMap: One player only"));
 	}
 
+	// The map started is the one activated, even when the mouse moves the selection during the controls hint.
+	[Fact]
+	public void HoverDuringTheHintKeepsTheStartedMap() {
+		string prefs = Profile("levelCompleted_StoryLevel1 i 1");
+		string output = HostRun.Run(ToMaps + "2.5 key Return; 3 mouse 496 432; 3.5 show; 8.5 quit", prefs: prefs);
+		Assert.Contains("MenuSelect Selection: Level2", Shows(output)[0]);
+		Assert.Contains("Loaded scene StoryLevel1", output);
+		Assert.Equal("StoryLevel1", Pref(prefs, "selectedLevel"));
+		File.Delete(prefs);
+	}
+
 	// J8: the goal opens the end menu with the run's time, the best time, "New Fastest Time!" and three stars; progress
 	// is saved. Retry replays the level; a slower run earns two stars and no record, keeps the best time and the top
 	// star count; Main menu leaves.
