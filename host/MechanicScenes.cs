@@ -40,9 +40,9 @@ static partial class Scenes {
 		return go;
 	}
 
-	// Rocks above the start: a neutral platform under the start breaks them; the spawner makes last-touch rules.
+	// A rock above the start from its spawner, which makes last-touch rules and brings a rock back when it is gone; a
+	// neutral platform under the start breaks rocks.
 	static void RockLevel() {
-		RockObject("Rock", -3f, 2.5f);
 		GameObject spawner = Make("RockSpawner", null, -3f, 2.5f);
 		Add<NetworkView>(spawner);
 		Add<RockSpawner>(spawner, s => { s.spawnTime = 3f; s.isBasketballMatch = true; });

@@ -26,7 +26,7 @@ public class RockSpawner : MonoBehaviour {
 
 	void Update() {
 
-		if(Network.isServer) {
+		if(Network.isServer || (GameController.instance && GameController.instance.isLocalOnly)) {
 			// When the match starts, any warm-up rock is destroyed and a fresh one spawned.
 			if(!gameStarted && GameController.instance.gameStarted) {
 				if(newRock) {

@@ -48,20 +48,23 @@ public class MechanicsTests {
 		return s;
 	}
 
-	// Rocks: pad 1 hooks the rock above the start and it is pulled in; let go near the puller, it flies on into
-	// player 2, who dies, the kill going to its last toucher; it then breaks on the neutral platform.
+	// Rocks: pad 1 hooks the spawned rock above the start and it is pulled in; let go near the puller, it flies on into
+	// player 2, who dies, the kill going to its last toucher; it then breaks on the neutral platform, and the spawner
+	// brings a new one.
 	[Fact]
 	public void ThrownRockKillsForItsLastToucherAndBreaksOnTheNeutralPlatform() {
 		string output = Play(Level2 + "3.9 axis 1 1 -0.6; 3.9 axis 1 2 0.8; 4 axis 1 9 1; 4.2 show; 4.6 show; 5.2 show", 2);
 		var shows = Shows(output);
-		string pulled = Line(shows[0].lines, "Rock Rock:");
+		string pulled = Line(shows[0].lines, "Rock Rock");
 		Assert.EndsWith(", pulled, last touch 1", pulled);
 		Assert.True(At(pulled).x > -2.9f && At(pulled).y < 2.4f);
 		Assert.Contains("hit by not my rock", output);
 		Assert.Contains("Record J. Doe 1: kills 1, deaths 0, suicides 0", shows[1].lines);
 		Assert.Contains("Record J. Doe 2: kills 0, deaths 1, suicides 0", shows[1].lines);
 		Assert.Contains("destroy rock", output);
-		Assert.Null(Line(shows[2].lines, "Rock Rock:"));
+		string respawned = Line(shows[2].lines, "Rock Rock");
+		Assert.Equal((-3f, 2.5f), At(respawned));
+		Assert.DoesNotContain("pulled", respawned);
 	}
 
 	// The boss level: the boss rock drops once touched; the Hydra takes its snakes in turn through their states;
