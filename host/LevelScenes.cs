@@ -326,5 +326,6 @@ static partial class Scenes {
 		Block("Goal", "Score", 30f, 1.5f, 1f, 7f, true);
 		LevelMechanics(name);
 		RenderParts(name);
+		HelperParts(name);
 	}
 }

@@ -102,6 +102,7 @@ static partial class Scenes {
 			Add<MasterAudioGroup>(group, g => g.busName = "SFX");
 			Add<AudioSource>(group, s => s.clip = Clip(name, 0.5f));
 		}
+		GrassSound(go);
 		ma.customEvents.Add(new CustomEvent { eventName = "Next Track", soundGroups = new List<string>() });
 		ma.customEvents.Add(new CustomEvent { eventName = "Previous Track", soundGroups = new List<string>() });
 		return go;
@@ -128,10 +129,11 @@ static partial class Scenes {
 
 	static void MenuTemplate() {
 		Add<LoadMenu>(Make("LoadMenu"));
-		CameraObject("GUICamera", "GUICamera");
+		Camera guiCamera = CameraObject("GUICamera", "GUICamera");
 		Visible(Make("Menu Background", null, 0f, 0f, 5f));
 		Add<AudioSource>(Make("MenuMusic"));
 		MenuPlayer();
+		MenuTemplateHelpers(guiCamera);
 	}
 
 	// A menu root holding its Selection box; items are added with Item and linked top to bottom by Link.
@@ -181,12 +183,15 @@ static partial class Scenes {
 	static void MainMenu() {
 		GameObject root;
 		MenuSelect menu = Menu("MainMenu", out root);
+		MenuItem options, link, exit;
 		Link(menu,
 			Item<MenuItemSceneChange>(menu, root, "SinglePlayerItem", "Single Player", 2f, "SinglePlayerMaps"),
 			Item<MenuItemSceneChange>(menu, root, "MultiplayerItem", "Multiplayer", 1f, "MultiplayerMenu"),
-			Item<MenuItemSceneChange>(menu, root, "OptionsItem", "Options", 0f, "OptionsMenu"),
-			Item<MenuItemCalibration>(menu, root, "CalibrationItem", "Calibrate Controller", -1f, "CalibrateController"),
-			Item<MenuItemExitGame>(menu, root, "ExitItem", "Exit", -2f));
+			options = Item<MenuItemSceneChange>(menu, root, "OptionsItem", "Options", 0f, "OptionsMenu"),
+			link = Item<MenuItemOpenURL>(menu, root, "LinkItem", "Vote for us", -1f, linkUrl),
+			Item<MenuItemCalibration>(menu, root, "CalibrationItem", "Calibrate Controller", -2f, "CalibrateController"),
+			exit = Item<MenuItemExitGame>(menu, root, "ExitItem", "Exit", -3f));
+		MainMenuHelpers(root, options, link, exit);
 	}
 
 	// A menu whose own issue has not come yet: its Selection and a Back item to the main menu.

@@ -26,7 +26,7 @@ public class BootAndMenuTests {
 	public void HighlightMovesAndMenusOpenAndReturn() {
 		string output = HostRun.Run("0.5 key Return; 1 key DownArrow; 1.1 show; 1.2 key S; 1.3 show; 1.4 key W; 1.5 show; " +
 			"1.6 mouse 640 288; 1.7 show; 1.8 mouse 640 504; 1.9 key Return; 3 show; 3.1 key Escape; 3.5 show");
-		Assert.Equal(new[] { "MultiplayerItem", "OptionsItem", "MultiplayerItem", "CalibrationItem", "Level1", "SinglePlayerItem" }, HostRun.Selections(output));
+		Assert.Equal(new[] { "MultiplayerItem", "OptionsItem", "MultiplayerItem", "LinkItem", "Level1", "SinglePlayerItem" }, HostRun.Selections(output));
 		Assert.Contains("Loaded scene SinglePlayerMaps", output);
 	}
 
@@ -34,7 +34,7 @@ public class BootAndMenuTests {
 	[Fact]
 	public void ExitItemQuitsAndPostsSessionEnd() {
 		using (RecordingServer server = new RecordingServer()) {
-			string output = HostRun.Run("0.5 key Return; 1 mouse 640 216; 1.1 click; 5 show", server: server.Url);
+			string output = HostRun.Run("0.5 key Return; 1 mouse 640 144; 1.1 click; 5 show", server: server.Url);
 			Assert.DoesNotContain("-- show at 5", output);
 			Assert.Contains(server.Requests, r => r.StartsWith("/services/endSession.php?"));
 		}

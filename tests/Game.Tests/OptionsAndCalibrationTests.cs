@@ -4,7 +4,7 @@ using Xunit;
 
 public class OptionsAndCalibrationTests {
 	const string ToOptions = "0.5 key Return; 1 key DownArrow; 1.1 key DownArrow; 1.2 key Return; ";
-	const string ToCalibration = "0.5 button 1 0; 1 key DownArrow; 1.1 key DownArrow; 1.2 key DownArrow; 1.3 button 1 0; ";
+	const string ToCalibration = "0.5 button 1 0; 1 key DownArrow; 1.1 key DownArrow; 1.2 key DownArrow; 1.25 key DownArrow; 1.3 button 1 0; ";
 	// Start, back, then A on button 1 and B on button 0; the other controls in layout order.
 	const string Calibrate = "2.6 button 1 7; 2.7 button 1 6; 2.8 button 1 1; 2.9 button 1 0; 3 button 1 2; 3.1 button 1 3; " +
 		"3.2 axis 1 7 1; 3.3 axis 1 7 0; 3.4 axis 1 6 1; 3.5 axis 1 6 0; 3.6 axis 1 2 1; 3.7 axis 1 2 0; 3.8 axis 1 1 1; 3.9 axis 1 1 0; " +

@@ -55,6 +55,8 @@ namespace UnityEngine {
 		}
 		public Component AddComponent(Type componentType) {
 			if (componentType == typeof(Transform)) return transform;
+			// A text mesh is drawn by the mesh renderer that it brings along.
+			if (componentType == typeof(TextMesh) && GetComponent(typeof(Renderer)) == null) AddComponent(typeof(MeshRenderer));
 			Component c = Engine.NewComponent(componentType);
 			c.gameObject = this;
 			components.Add(c);
