@@ -117,6 +117,6 @@ public class HelperTests {
 		string[] shows = Shows(output);
 		Assert.DoesNotContain("whats this?", output.Substring(0, output.IndexOf("-- show at 2.50")));
 		Assert.Contains("whats this?", shows[0] + shows[1]);
-		Assert.Contains("TextMesh LevelComplete: Level Complete!", shows[1]);
+		Assert.Contains("TextMesh LevelComplete: New Fastest Time!", shows[1]);
 	}
 }
