@@ -191,6 +191,6 @@ static partial class Scenes {
 		if (UnityEngine.Object.FindObjectOfType<Earthquake>() || UnityEngine.Object.FindObjectOfType<TriggerEarthQuake>())
 			Console.WriteLine("Camera: " + At(Camera.main.transform));
 		foreach (MasterAudioGroup g in UnityEngine.Object.FindObjectsOfType<MasterAudioGroup>())
-			if ((g.name == "Earthquake" || g.name == "Killed by boss") && g.audio.isPlaying) Console.WriteLine("Sound " + g.name);
+			if ((g.name == "Earthquake" || g.name == "Killed by boss" || g.name == "Attempting to swing well") && g.audio.isPlaying) Console.WriteLine("Sound " + g.name);
 	}
 }

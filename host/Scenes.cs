@@ -24,15 +24,15 @@ static partial class Scenes {
 	}
 
 	static readonly string[] soundEvents = {
-		"Attach to sticky", "Being pulled", "Blink eyes", "Calibration button accepted", "Calibration finished",
+		"Attach to sticky", "Attempting to swing well", "Being pulled", "Blink eyes", "Calibration button accepted", "Calibration finished",
 		"Checkpoint Activated", "Countdown", "Detach Hook", "Double Killer", "Earthquake", "End of singleplayer level",
 		"ErrorButtonPressFail", "Exit Game", "Exit to desktop", "Final light up rock", "Fire Hook", "GainStar1",
 		"GainStar2", "GainStar3", "Game start", "Game starting", "Going high speed", "Horizontal slider value change",
 		"Horizontal submenu selected", "I got an assist", "I got hooked", "I hit goal", "I hooked other player",
 		"I joined or started a game", "I readied up", "Killed by boss", "Killer", "Leave match", "Light up rock",
-		"Loser", "Menu Back", "Menu Item Activated", "Menu Item Selected", "Murdered", "Other player joined",
-		"Other player leaves", "Other player readied up", "Pause Menu Closed", "Pause Menu Opened", "Pull Trigger",
-		"Quad Killer", "Return Hook", "Returned hook", "Triple Killer", "Unstoppable Killer", "Winner"
+		"Loser", "Menu Back", "Menu Item Activated", "Menu Item Selected", "Murdered", "My team scores", "Other player joined",
+		"Other player leaves", "Other player readied up", "Other team scores", "Pause Menu Closed", "Pause Menu Opened", "Pull Trigger",
+		"Quad Killer", "Respawn", "Return Hook", "Returned hook", "Triple Killer", "Unstoppable Killer", "Winner"
 	};
 
 	// Helpers.

@@ -769,10 +769,10 @@ public class Player : Blob
 				Vector2 q = hookBlue.transform.position - transform.position;
 				q.Set (q.y, -q.x);
 				q.Normalize ();
+				q = q * Vector2.Dot ((Vector2)blueGun.transform.position - (Vector2)this.transform.position, q) / Vector2.Dot (q, q);
 				if (q.magnitude > 1.5f) {
 					MasterAudio.FireCustomEvent ("Attempting to swing well");
 				}
-				q = q * Vector2.Dot ((Vector2)blueGun.transform.position - (Vector2)this.transform.position, q) / Vector2.Dot (q, q);
 				blueHandle.rigidbody.isKinematic = false;
 				blueHandle.rigidbody.velocity += (Vector3) q * SwingSpeed;
 				blueHandle.rigidbody.velocity = Vector3.Normalize (blueHandle.rigidbody.velocity);

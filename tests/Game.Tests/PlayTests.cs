@@ -61,6 +61,15 @@ public class PlayTests {
 		Assert.True(p[1].x > p[0].x + 3f && p[1].y > 0f, "pulled: " + p[1]);
 	}
 
+	// Swinging on either hook with the arm held well across the hook's line plays the swing sound.
+	[Theory]
+	[InlineData("Mouse0")]
+	[InlineData("Mouse1")]
+	public void SwingingAcrossTheHookLinePlaysTheSwingSound(string button) {
+		string output = Run(ToLevel + "3.8 mouse 800 600; 4.2 hold " + button + "; 4.6 mouse 1200 360; 4.8 show; 5 show; 5.2 show; 5.4 show");
+		Assert.Contains("Sound Attempting to swing well", output);
+	}
+
 	// J12: Esc opens the pause menu and time stops; Esc resumes; after the checkpoint, "last checkpoint" respawns the
 	// player there; options opens the in-game options and Esc returns to the pause menu; restart reloads the level;
 	// quit returns to the maps.
