@@ -21,13 +21,11 @@ public class AsteroidBelt : MonoBehaviour {
 
 		float angleStep = 360f / numAsteroids;
 		for (int i = 0; i < numAsteroids; i++) {
-			// Integer division, so a thickness of 5 gives Range(-2, 2), an int range that yields
-			// only -2 to 1.
-			float r = radius + Random.Range(-thickness / 2, thickness / 2);
-			// Sin and Cos take radians but angleStep is in degrees, so the points are not spread
-			// evenly round the ring.
-			float x = Mathf.Sin(i * angleStep) * r;
-			float y = Mathf.Cos(i * angleStep) * r;
+			// A radius anywhere within the belt's thickness.
+			float r = radius + Random.Range(-thickness / 2f, thickness / 2f);
+			// Sin and Cos take radians; angleStep is in degrees.
+			float x = Mathf.Sin(i * angleStep * Mathf.Deg2Rad) * r;
+			float y = Mathf.Cos(i * angleStep * Mathf.Deg2Rad) * r;
 			// The int overload of Range excludes 3, so each of the three prefabs is picked with
 			// equal chance.
 			float type = Random.Range(0, 3);

@@ -149,6 +149,19 @@ public class MechanicsTests {
 		Assert.EndsWith(", pulled, last touch 1", Line(shows[0].lines, "Rock Rock"));
 	}
 
+	// The belt sets its asteroids out evenly round the ring, each at a radius within the belt's thickness.
+	[Fact]
+	public void AsteroidsStartSpreadEvenlyRoundTheRing() {
+		var first = Shows(Play(Level4 + Every(3.2f, 3.6f, 1f / 60f))).First(s => s.lines.Any(l => l.StartsWith("Asteroid")));
+		List<string> belt = first.lines.Where(l => l.StartsWith("Asteroid")).ToList();
+		List<double> angles = belt.Select(l => { var p = At(l); return (Math.Atan2(p.x - 15, p.y - 1.5) * 180 / Math.PI + 360) % 360; }).OrderBy(a => a).ToList();
+		for (int i = 0; i < angles.Count; i++)
+			Assert.InRange(((i + 1 < angles.Count ? angles[i + 1] : angles[0] + 360) - angles[i]), 80, 100);
+		List<float> radii = belt.Select(l => float.Parse(l.Substring(l.LastIndexOf(' ') + 1), CultureInfo.InvariantCulture)).ToList();
+		Assert.All(radii, r => Assert.InRange(r, 2f, 4f));
+		Assert.Contains(radii, r => Math.Abs(r - Math.Round(r)) > 0.01f);
+	}
+
 	// The asteroid belt: each asteroid circles the belt's centre, counterclockwise, on its own ring.
 	[Fact]
 	public void AsteroidsCircleOnTheirRings() {
