@@ -179,8 +179,10 @@ static partial class Scenes {
 		foreach (BossRock r in UnityEngine.Object.FindObjectsOfType<BossRock>())
 			Console.WriteLine("BossRock " + r.name + ": " + At(r.transform) + (r.rigidbody.isKinematic ? ", held" : ", loose"));
 		foreach (Hydra h in UnityEngine.Object.FindObjectsOfType<Hydra>())
-			foreach (Snake s in h.GetComponentsInChildren<Snake>(true))
+			foreach (Snake s in h.GetComponentsInChildren<Snake>(true)) {
 				Console.WriteLine("Snake " + s.name + ": " + s.state + ", drive " + s.head.GetComponent<ConfigurableJoint>().angularYZDrive.positionSpring + (s.gameObject.activeInHierarchy ? "" : ", off"));
+				Console.WriteLine("Wiggle " + s.name + ": " + (s.head.GetComponent<ConfigurableJoint>().targetRotation.z >= 0f ? "+" : "-"));
+			}
 		if (BossScript.boss && BossScript.boss.audio.isPlaying) Console.WriteLine("Boss: laughing");
 		foreach (DogMouthBottom d in UnityEngine.Object.FindObjectsOfType<DogMouthBottom>())
 			Console.WriteLine("DogMouth " + d.name + ": turned " + Math.Round(d.transform.parent.eulerAngles.y) + (d.hingeJoint.useMotor ? ", motor " + d.hingeJoint.motor.targetVelocity : "") + (d.hingeJoint.useSpring ? ", spring" : ""));

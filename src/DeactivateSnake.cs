@@ -15,10 +15,12 @@ public class DeactivateSnake : MonoBehaviour {
 	void OnTriggerEnter(Collider collider){
 		for (int i = 0; i < snakes.Length; i++){
 			Snake snake = snakes[i];
+			bool wasOff = !snake.gameObject.activeSelf;
 			snake.gameObject.SetActive(true);
 			snake.configureSegments();
-			if(snake.wiggleWhileResting){
-				StartCoroutine(snake.wiggle());
+			// Switching the snake off stopped its wiggle; only then is it started again, on the snake.
+			if(snake.wiggleWhileResting && wasOff){
+				snake.StartCoroutine(snake.wiggle());
 			}
 		}
 	}

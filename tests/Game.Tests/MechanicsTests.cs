@@ -100,6 +100,16 @@ public class MechanicsTests {
 		Assert.True(At(Line(shows.Last().lines, "Player")).x < 20.5f);
 	}
 
+	// The snakes keep their wiggle's pace when the player enters their zone: one wiggle per snake, however many of the
+	// player's colliders enter.
+	[Fact]
+	public void SnakesKeepTheirWigglePaceInTheirZone() {
+		var shows = Shows(Play(Boss + Swing + Every(3.4f, 8.5f, 1f / 60f)));
+		int entry = shows.FindIndex(s => At(Line(s.lines, "Player")).x > 10f);
+		List<string> wiggle = shows.Skip(entry).Where(s => s.time < 8.3f).Select(s => Line(s.lines, "Wiggle Snake1")).ToList();
+		Assert.InRange(wiggle.Zip(wiggle.Skip(1), (a, b) => a != b ? 1 : 0).Sum(), 0, 5);
+	}
+
 	static readonly string Swing = "3.3 mouse 1200 700; 3.4 hold Mouse0; 4.4 release Mouse0; 4.5 hold Mouse0; 5.5 release Mouse0; 5.6 hold Mouse0; " +
 		"6.6 release Mouse0; 6.7 hold Mouse0; 7.7 release Mouse0; 7.8 hold Mouse0; ";
 
