@@ -372,7 +372,9 @@ namespace Whale {
 						 (!GameObject.Find("Lobby")) 
 						)
 					{
-						StartCoroutine(waitABit());
+						// A held trigger keeps asking; the wait already running hides the menu.
+						if(menu.gameObject.activeSelf)
+							StartCoroutine(waitABit());
 					}else{
 						activated();
 					}

@@ -35,6 +35,15 @@ public class HelperTests {
 		Assert.Contains("TextMesh ExitItem: Exit", Shows(output)[1]);
 	}
 
+	// A pad's trigger held on the link item opens the URL once, and the menu still moves from the item afterwards.
+	[Fact]
+	public void HeldTriggerActivatesTheItemOnce() {
+		string output = HostRun.Run("0.5 button 1 0; 1 key DownArrow; 1.1 key DownArrow; 1.2 key DownArrow; 1.5 axis 1 10 1; 1.8 axis 1 10 0; " +
+			"3 key DownArrow; 3.2 show; 3.3 quit", 1);
+		Assert.Single(output.Split('\n').Where(l => l.StartsWith("OpenURL")));
+		Assert.Equal(new[] { "CalibrationItem" }, HostRun.Selections(output));
+	}
+
 	// An empty link (the end menu's) does nothing: no URL, no scene, and the menu still moves.
 	[Fact]
 	public void EmptyLinkDoesNothing() {
