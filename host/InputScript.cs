@@ -78,6 +78,7 @@ class InputScript {
 		foreach (PlaylistController p in PlaylistController.Instances)
 			Console.WriteLine("Playing " + (p.CurrentPlaylistClip ? p.CurrentPlaylistClip.name : "nothing"));
 		Scenes.ShowMechanics();
+		Scenes.ShowGhosts();
 		RenderShow.Print();
 	}
 }

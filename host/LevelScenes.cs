@@ -221,7 +221,7 @@ static partial class Scenes {
 		controller.rematchTime = Label(Make("RematchTime", controllerObject), "");
 
 		GameObject recorder = Make("PositionRecorder");
-		controller.gameRecorder = Add<GameRecorder>(recorder);
+		controller.gameRecorder = Add<GameRecorder>(recorder, r => r.debug = recorderDebug);
 		controller.npcController = Add<NPCController>(Make("NPCController"));
 		Add<GhostController>(Make("GhostController"));
 

@@ -18,7 +18,8 @@ static class Program {
 				case "--pads": pads = int.Parse(args[i + 1]); break;
 				case "--input": inputFile = args[i + 1]; break;
 				case "--seconds": seconds = float.Parse(args[i + 1]); break;
-				default: Console.Error.WriteLine("usage: Host [--scene NAME] [--pads N] [--input FILE] [--seconds S]"); return 2;
+				case "--recorder-debug": Scenes.recorderDebug = args[i + 1] == "on"; break;
+				default: Console.Error.WriteLine("usage: Host [--scene NAME] [--pads N] [--input FILE] [--seconds S] [--recorder-debug on]"); return 2;
 			}
 		}
 		string[] names = new string[pads];

@@ -21,6 +21,7 @@ static partial class Scenes {
 		RegisterPlay();
 		RegisterMechanicsPart2();
 		RegisterSinglePlayer();
+		RegisterGhosts();
 	}
 
 	static readonly string[] soundEvents = {

@@ -7,12 +7,13 @@ using System.Threading.Tasks;
 
 // Runs the start (the host) as a player would: a fresh process with an input script; returns what it printed.
 static class HostRun {
-	public static string Run(string input, int pads = 0, string server = null, string prefs = null, string extraArgs = "") {
+	public static string Run(string input, int pads = 0, string server = null, string prefs = null, string extraArgs = "", string workDir = null) {
 		string inputFile = Path.GetTempFileName();
 		File.WriteAllText(inputFile, input.Replace("; ", "\n"));
 		ProcessStartInfo start = new ProcessStartInfo("dotnet") {
 			RedirectStandardOutput = true,
-			UseShellExecute = false
+			UseShellExecute = false,
+			WorkingDirectory = workDir ?? ""
 		};
 		start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
 		foreach (string arg in ("--input " + inputFile + " --pads " + pads + " " + extraArgs).Split(' ', StringSplitOptions.RemoveEmptyEntries)) start.ArgumentList.Add(arg);

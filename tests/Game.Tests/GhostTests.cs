@@ -1,0 +1,86 @@
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Xunit;
+using static SinglePlayerTests;
+
+// J18 and J19: the level TutorialAgain, started with --scene from a single-player profile (player Rec), aiming with a
+// pad's left stick and hooking with the left Ctrl key; the GhostMenu, loaded by the menu template from the profile.
+public class GhostTests {
+	static string Level(string input, string extraArgs = "", string workDir = null) {
+		string prefs = Profile("isSinglePlayer i 1", "gameType i 3", "selectedLevel s TutorialAgain", "playerName s Rec", "colorR f 0.2", "colorG f 0.6", "colorB f 1");
+		try { return HostRun.Run(input, pads: 1, prefs: prefs, extraArgs: "--scene TutorialAgain " + extraArgs, workDir: workDir); } finally { File.Delete(prefs); }
+	}
+
+	// A player's x and y at a `show`.
+	static float[] At(string show, string name) {
+		return Lines(show, "Player " + name + ":")[0].Split(' ').Take(2).Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+	}
+
+	// Up right from the spawn through the second trigger; the arm that aims moves at 1 s.
+	const string UpRight = "1 axis 1 1 0.5; 1 axis 1 2 0.86; 1.1 hold LeftControl; 2.3 release LeftControl; 2.3 axis 1 1 0; 2.3 axis 1 2 0; ";
+
+	// J18: the spawn's trigger queues the first run (up left, hooking), which the ghost plays; the second trigger queues
+	// the next run (from the left wall to the right), played once the first ends, when the player takes the ghost's place.
+	// The tutorial's ghost starts hooking up by the left wall a second after the arm moved. A restart queues the spawn's
+	// run again, and the tutorial ghost waits.
+	[Fact]
+	public void TriggersQueueRunsForTheGhostAndTheTutorialGhostStartsAfterTheArmMoves() {
+		string[] shows = Shows(Level(UpRight + "1.9 show; 2.6 show; 3.5 show; 5 show; 7 show; 7.1 key Escape; 7.3 key DownArrow; " +
+			"7.5 key Return; 9.5 show; 9.6 quit"));
+		Assert.Contains("Queue NPC: NPCTrigger1 played\n", shows[0]);
+		Assert.True(At(shows[0], "NPC")[0] < -1f);
+		Assert.Contains("Hooks NPC: red attached", shows[0]);
+		Assert.Equal(new[] { -6f, 5f }, At(shows[0], "Tutorial"));
+		Assert.Contains("Queue NPC: NPCTrigger1 played, NPCTrigger2\n", shows[1]);
+		Assert.True(At(shows[1], "Tutorial")[1] < 0f);
+		Assert.Contains("Queue NPC: NPCTrigger2 played\n", shows[2]);
+		Assert.True(At(shows[2], "Rec")[0] < -5f);
+		Assert.Contains("Hooks Tutorial: red attached", shows[2]);
+		Assert.Contains("Hooks NPC: red attached", shows[3]);
+		Assert.True(At(shows[4], "NPC")[0] > 5f);
+		Assert.Contains("Queue NPC: NPCTrigger1 played\n", shows[5]);
+		Assert.True(At(shows[5], "NPC")[0] < -1f);
+		Assert.Equal(new[] { -6f, 5f }, At(shows[5], "Tutorial"));
+	}
+
+	// J18: the tutorial's run (about 4.3 s) loops: its ghost is still there after the first pass, back by the left wall.
+	[Fact(Skip = "slip #15: GhostController.playRecording destroys a ghost whose run has no trigger, so the tutorial ghost goes after one pass")]
+	public void TutorialGhostLoops() {
+		string[] shows = Shows(Level(UpRight + "7 show; 7.5 show; 7.6 quit"));
+		Assert.DoesNotContain("(gone)", shows[0]);
+		Assert.True(At(shows[1], "Tutorial")[0] < -5f);
+	}
+
+	// J19: with the recorder's debug switch on, pad X stops the run's recording and writes it as text files (colour, then
+	// the frames) under GameRecorder's Windows path, which here is one file name in the working folder; X again starts a
+	// new recording. Without the switch X does nothing. The ghost menu looks in c:\ropeHookPlaybacks\, which is no folder
+	// here.
+	[Fact]
+	public void DebugRecorderWritesTheRunAndTheGhostMenuLooksForIt() {
+		string dir = Directory.CreateTempSubdirectory().FullName;
+		try {
+			string output = Level("1.5 button 1 2; 2 button 1 2; 2.5 quit", "--recorder-debug on", dir);
+			Assert.Contains("startRecording\nstopRecording\nstartRecording\n", string.Join("\n", output.Split('\n').Where(l => l.EndsWith("Recording"))) + "\n");
+			string[] files = Directory.GetFileSystemEntries(dir).Select(Path.GetFileName).ToArray();
+			Assert.Equal(4, files.Length);
+			string player = files.Single(f => f.EndsWith("-player.txt"));
+			Assert.Matches(@"^c:\\ropeHookPlaybacks\\TutorialAgain\\\d\d_\d\d_\d\d__\d\d_\d\d_\d\d\\Rec-player\.txt$", player);
+			Assert.Contains(player.Replace("player", "hooks"), files);
+			string[] run = File.ReadAllLines(Path.Combine(dir, player));
+			Assert.Equal("0.2,0.6,1", run[0]);
+			Assert.InRange(run.Length, 9, 12);
+			Assert.True(float.Parse(run[^1].Split(',')[0], CultureInfo.InvariantCulture) < 1.5f);
+
+			Assert.DoesNotContain("stopRecording", Level("1.5 button 1 2; 2 quit"));
+			string prefs = Profile("loadMenu s GhostMenu");
+			output = HostRun.Run("0.5 key Return; 1.5 show", pads: 1, prefs: prefs, workDir: dir);
+			File.Delete(prefs);
+			Assert.Contains("Loaded scene GhostMenu\n", output);
+			Assert.Contains("DirectoryNotFoundException: Could not find a part of the path '" + dir + "/c:\\ropeHookPlaybacks\\'", output);
+			Assert.Contains("MenuSelect Selection: Back", Shows(output)[0]);
+		} finally {
+			Directory.Delete(dir, true);
+		}
+	}
+}
