@@ -79,6 +79,7 @@ class InputScript {
 			Console.WriteLine("Playing " + (p.CurrentPlaylistClip ? p.CurrentPlaylistClip.name : "nothing"));
 		Scenes.ShowMechanics();
 		Scenes.ShowHelpers();
+		Scenes.ShowGhosts();
 		RenderShow.Print();
 	}
 }
