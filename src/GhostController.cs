@@ -367,7 +367,7 @@ public class GhostController : MonoBehaviour
 
 		
 		//This needs to happen in the end, as it needs to be a separate instance for delays
-		if (!rec.trigger || (!rec.trigger.loop && rec.trigger.destroyGhostPlayerWhenDone)) {
+		if (!rec.loop && (!rec.trigger || rec.trigger.destroyGhostPlayerWhenDone)) {
 			
 			Destroy (ghostPlayer.gameObject);
 		}

@@ -45,7 +45,7 @@ public class GhostTests {
 	}
 
 	// J18: the tutorial's run (about 4.3 s) loops: its ghost is still there after the first pass, back by the left wall.
-	[Fact(Skip = "slip #15: GhostController.playRecording destroys a ghost whose run has no trigger, so the tutorial ghost goes after one pass")]
+	[Fact]
 	public void TutorialGhostLoops() {
 		string[] shows = Shows(Level(UpRight + "7 show; 7.5 show; 7.6 quit"));
 		Assert.DoesNotContain("(gone)", shows[0]);
