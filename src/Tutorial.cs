@@ -41,12 +41,12 @@ public class Tutorial : MonoBehaviour {
 					tutorialGhost.gameObject.SetActive(true);
 					NPCController npcController = GameObject.Find("NPCController").GetComponent<NPCController>();
 					if(!hasSetColor){
-						// Ghost colour is the recording's colour at alpha 0.3, set only once.
+						// Ghost colour is the recording's colour at alpha 0.3, set only once, when the
+						// looping recording is queued.
 						StartCoroutine(setPlayerColor(tutorialGhost, new Color(recording.playerColor.r, recording.playerColor.g, recording.playerColor.b, .3f)));
 						hasSetColor = true;
+						npcController.enqueueRecording(tutorialGhost, recording);
 					}
-					// Enqueued again on every frame after the delay has passed.
-					npcController.enqueueRecording(tutorialGhost, recording);
 				}
 			}
 			if(!playerHasMovedArms && Player.localPlayers != null){

@@ -44,11 +44,13 @@ public class GhostTests {
 		Assert.Equal(new[] { -6f, 5f }, At(shows[5], "Tutorial"));
 	}
 
-	// J18: the tutorial's run (about 4.3 s) loops: its ghost is still there after the first pass, back by the left wall.
+	// J18: the tutorial's run (about 4.3 s) is queued once and loops: its ghost is still there after the first pass,
+	// back by the left wall.
 	[Fact]
 	public void TutorialGhostLoops() {
 		string[] shows = Shows(Level(UpRight + "7 show; 7.5 show; 7.6 quit"));
 		Assert.DoesNotContain("(gone)", shows[0]);
+		Assert.DoesNotMatch(@"Queue Tutorial: .* x\d", shows[0]);
 		Assert.True(At(shows[1], "Tutorial")[0] < -5f);
 	}
 
