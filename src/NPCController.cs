@@ -144,9 +144,8 @@ public class NPCController : MonoBehaviour {
 			NPCTrigger trigger = hit.collider.gameObject.GetComponent<NPCTrigger>();
 			Recording rec = recordings[trigger];
 			ghostPlayerRecordingQueue[trigger.ghostPlayer].Enqueue (rec);
-			// Moves the ghost to the second recorded frame, so the recording needs at least two
-			// frames.
-			trigger.ghostPlayer.transform.position = new Vector3 (rec.playerFrames[1].x, rec.playerFrames[1].y, trigger.ghostPlayer.transform.position.z);
+			// Moves the ghost to the first recorded frame, where its playback starts.
+			trigger.ghostPlayer.transform.position = new Vector3 (rec.playerFrames[0].x, rec.playerFrames[0].y, trigger.ghostPlayer.transform.position.z);
 		}
 	}
 }
