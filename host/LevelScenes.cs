@@ -67,8 +67,7 @@ static partial class Scenes {
 		Add<SphereCollider>(go, c => c.radius = 0.25f);
 		SpringJoint ring = Add<SpringJoint>(go, j => { j.spring = 40f; j.damper = 0.5f; });
 		SpringJoint centre = Add<SpringJoint>(go, j => { j.spring = 40f; j.damper = 0.5f; });
-		Add<NetworkView>(go, v => v.enabled = false);
-		Add<NetworkRigidbody>(go, n => n.enabled = false);
+		Add<NetworkView>(go, v => v.enabled = false).observed = Add<NetworkRigidbody>(go, n => n.enabled = false);
 		Add<SubBlob>(go, s => { s.radius = 0.25f; s.spring1 = ring; s.spring2 = centre; });
 		// The inner body that Player.resetPlayerPhysics stills with the sub-blob.
 		GameObject core = Make("Core", go);
@@ -81,8 +80,7 @@ static partial class Scenes {
 		arm.layer = Layer("Character");
 		Visible(arm);
 		Add<Rigidbody>(arm, r => { r.isKinematic = true; r.useGravity = false; });
-		Add<NetworkView>(arm);
-		Add<NetworkRigidbody>(arm, n => n.enabled = false);
+		Add<NetworkView>(arm).observed = Add<NetworkRigidbody>(arm);
 		return arm;
 	}
 
@@ -103,8 +101,8 @@ static partial class Scenes {
 		Visible(go);
 		Add<Rigidbody>(go, r => { r.mass = 1f; r.drag = 0.2f; r.freezeRotation = true; r.constraints = RigidbodyConstraints.FreezePositionZ; });
 		Add<SphereCollider>(go, c => c.radius = 0.5f);
-		Add<NetworkView>(go);
-		Add<NetworkRigidbody>(go, n => n.enabled = false);
+		// Each network view sends its rigidbody's state; a remote copy follows it.
+		Add<NetworkView>(go).observed = Add<NetworkRigidbody>(go);
 		GameObject redArm = Arm(go, "RedGunArm"), blueArm = Arm(go, "BlueGunArm");
 		GameObject redGun = GunObject(go, "RedGun", redArm), blueGun = GunObject(go, "BlueGun", blueArm);
 		GameObject eyes = Make("Eyes", go, 0f, 0.1f, -0.5f);
