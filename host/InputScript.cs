@@ -1,6 +1,7 @@
 // The host's input script: one line each, `<seconds> <command> [args]`: key K, hold K, release K, mouse X Y, click,
-// type TEXT, button PAD N, axis PAD N VALUE, show, quit. Each command is applied at the start of the first frame
-// at or after its time; key, click and button press for that one frame.
+// type TEXT, button PAD N, axis PAD N VALUE, show, wait S, quit. Each command is applied at the start of the first frame
+// at or after its time; key, click and button press for that one frame; wait holds the run for S seconds of real time
+// (no frames), so that other processes can act first.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -49,6 +50,7 @@ class InputScript {
 			case "button": Press(PadButton(w[2], w[3])); break;
 			case "axis": Input.SetAxis("joystick " + w[2] + " axis " + w[3], float.Parse(w[4], CultureInfo.InvariantCulture)); break;
 			case "show": Show(); break;
+			case "wait": System.Threading.Thread.Sleep(TimeSpan.FromSeconds(float.Parse(w[2], CultureInfo.InvariantCulture))); break;
 			case "quit": Application.Quit(); break;
 			default: throw new FormatException("unknown input command: " + command.line);
 		}
