@@ -10,7 +10,6 @@ static partial class Scenes {
 		Engine.RegisterScene("Splash", Splash);
 		Engine.RegisterScene("MenuTemplate", MenuTemplate);
 		Engine.RegisterScene("MainMenu", MainMenu);
-		Engine.RegisterScene("MultiplayerMenu", () => BackOnlyMenu("MultiplayerMenu"));
 		Engine.RegisterScene("OptionsMenu", () => OptionsMenuObject(false));
 		Engine.RegisterScene("CalibrateController", CalibrateController);
 		Engine.RegisterResource("GlobalPersistent", GlobalPersistentObject);
@@ -19,6 +18,7 @@ static partial class Scenes {
 		Engine.RegisterResource("PlaylistController", PlaylistControllerObject);
 		Engine.RegisterResource("Blob", () => Shader.Find("Blob"));
 		RegisterPlay();
+		RegisterMultiplayer();
 	}
 
 	static readonly string[] soundEvents = {
@@ -184,14 +184,6 @@ static partial class Scenes {
 			Item<MenuItemSceneChange>(menu, root, "OptionsItem", "Options", 0f, "OptionsMenu"),
 			Item<MenuItemCalibration>(menu, root, "CalibrationItem", "Calibrate Controller", -1f, "CalibrateController"),
 			Item<MenuItemExitGame>(menu, root, "ExitItem", "Exit", -2f));
-	}
-
-	// A menu whose own issue has not come yet: its Selection and a Back item to the main menu.
-	static void BackOnlyMenu(string name) {
-		GameObject root;
-		MenuSelect menu = Menu(name, out root);
-		Link(menu, Item<MenuItemGoBack>(menu, root, "Back", "Back", -3f));
-		menu.startItem.GetComponent<MenuItemGoBack>().sceneName = "MainMenu";
 	}
 
 	// The colours of the preset swatches; the Random swatch comes first, at index 0.

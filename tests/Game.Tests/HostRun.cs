@@ -8,6 +8,15 @@ using System.Threading.Tasks;
 // Runs the start (the host) as a player would: a fresh process with an input script; returns what it printed.
 static class HostRun {
 	public static string Run(string input, int pads = 0, string server = null, string prefs = null, string extraArgs = "") {
+		using (Process p = Start(input, pads, server, prefs, extraArgs)) {
+			string output = p.StandardOutput.ReadToEnd();
+			p.WaitForExit();
+			return output;
+		}
+	}
+
+	// Starts the host with the input script and leaves it running; its output is redirected.
+	public static Process Start(string input, int pads = 0, string server = null, string prefs = null, string extraArgs = "") {
 		string inputFile = Path.GetTempFileName();
 		File.WriteAllText(inputFile, input.Replace("; ", "\n"));
 		ProcessStartInfo start = new ProcessStartInfo("dotnet") {
@@ -20,12 +29,10 @@ static class HostRun {
 		start.Environment.Remove("PLAYER_PREFS");
 		if (server != null) start.Environment["GAME_SERVER"] = server;
 		if (prefs != null) start.Environment["PLAYER_PREFS"] = prefs;
-		using (Process p = Process.Start(start)) {
-			string output = p.StandardOutput.ReadToEnd();
-			p.WaitForExit();
-			File.Delete(inputFile);
-			return output;
-		}
+		Process p = Process.Start(start);
+		p.Exited += (sender, e) => File.Delete(inputFile);
+		p.EnableRaisingEvents = true;
+		return p;
 	}
 
 	// The current item of the menu's Selection at each `show`, in order.

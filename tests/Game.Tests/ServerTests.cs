@@ -26,7 +26,11 @@ public sealed class GameServerProcess : IDisposable {
 		process = Process.Start(start);
 		Assert.StartsWith("GameServer listening on", process.StandardOutput.ReadLine());
 		url = "http://127.0.0.1:" + port + "/services/";
+		Root = "http://127.0.0.1:" + port;
 	}
+
+	// What GAME_SERVER is set to for a host that uses this server.
+	public string Root { get; }
 
 	// Posts "a=1&b=2" as the game's WWWForm does (multipart when it carries a file); returns the answer.
 	public byte[] Post(string service, string fields, string fileName = null, byte[] file = null) {

@@ -1,0 +1,198 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Threading;
+using Xunit;
+
+// A host process running beside the test; its output is gathered line by line.
+sealed class Peer : IDisposable {
+	readonly Process process;
+	readonly List<string> lines = new List<string>();
+
+	public Peer(string input, string server, int pads = 0, string prefs = null) {
+		process = HostRun.Start(input, pads, server, prefs);
+		process.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
+		process.BeginOutputReadLine();
+	}
+
+	// Waits until a line starting with the text has been printed.
+	public void WaitFor(string text) {
+		for (int i = 0; i < 600; i++) {
+			lock (lines) if (lines.Any(l => l.StartsWith(text))) return;
+			Thread.Sleep(50);
+		}
+		throw new TimeoutException("no \"" + text + "\" in:\n" + Output());
+	}
+
+	public string Output() {
+		process.WaitForExit(60000);
+		lock (lines) return string.Join("\n", lines);
+	}
+
+	public void Dispose() {
+		if (!process.HasExited) process.Kill();
+		process.Dispose();
+	}
+}
+
+// The hosts listen on the game's one port, so the networked tests run one at a time.
+[CollectionDefinition("Network", DisableParallelization = true)]
+public class NetworkCollection { }
+
+[Collection("Network")]
+public class MultiplayerTests {
+	// From the splash to the multiplayer menu; the options open on the first map (Points) at 2.5 s.
+	internal const string ToMultiplayer = "0.5 key Return; 1 key DownArrow; 1.2 key Return; ";
+	// On to Start with the options as they are, hosting from about 4.6 s.
+	internal const string HostDefaults = ToMultiplayer + "2.5 key Return; 4 key DownArrow; 4.1 key DownArrow; 4.2 key DownArrow; 4.3 key DownArrow; 4.4 key Return; ";
+
+	static string Pref(string file, string key) {
+		string line = File.ReadAllLines(file).FirstOrDefault(l => l.StartsWith(key + "\t"));
+		return line == null ? null : Uri.UnescapeDataString(line.Split('\t')[2]);
+	}
+
+	// The text after "-- show at TIME" up to the next show.
+	internal static string Shown(string output, string time) {
+		string rest = output.Substring(output.IndexOf("-- show at " + time));
+		int next = rest.IndexOf("-- show", 5);
+		return next < 0 ? rest : rest.Substring(0, next);
+	}
+
+	// The x of each player of that name in a show.
+	internal static float[] Xs(string shown, string name) {
+		return shown.Split('\n').Where(l => l.StartsWith("Player " + name + ": "))
+			.Select(l => float.Parse(l.Split(' ')[^2].Trim(), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+	}
+
+	static void RegisterHost(GameServerProcess server, string guid, string comment) {
+		using (HttpClient client = new HttpClient())
+			client.PostAsync(server.Root + "/master/registerHost", new FormUrlEncodedContent(new Dictionary<string, string> {
+				{ "gameType", "TwoHooks_Alpha" }, { "gameName", guid }, { "comment", comment }, { "guid", guid }, { "ip", "127.0.0.1" }, { "port", "1" }
+			})).Result.EnsureSuccessStatusCode();
+	}
+
+	// J13: a map, then the game name typed, fewer players, a higher goal and teams; Start saves them and hosts the map.
+	[Fact]
+	public void OptionsAreSavedAndStartHostsTheMap() {
+		string prefs = Path.GetTempFileName();
+		File.Delete(prefs);
+		string output = HostRun.Run(ToMultiplayer + "2.5 key Return; 4 mouse 928 533; 4.1 click; 4.2 type  Arena; 4.3 key DownArrow; " +
+			"4.4 key LeftArrow; 4.5 key DownArrow; 4.6 key RightArrow; 4.7 key RightArrow; 4.8 key DownArrow; 4.9 key RightArrow; " +
+			"5 show; 5.1 key DownArrow; 5.2 key Return; 6 quit", prefs: prefs);
+		Assert.Contains("TextMesh MapName: Climb", Shown(output, "5.00"));
+		Assert.Contains("MenuSelect TeamSelection: Teams", Shown(output, "5.00"));
+		Assert.Equal(new[] { "J. Doe's Game Arena", "3", "7", "1", "0", "Battle", "1" },
+			new[] { "multiplayerGameName", "maxPlayers", "gameGoesUntil", "isTeam", "gameType", "selectedLevel", "hostMultiplayer" }.Select(k => Pref(prefs, k)));
+		Assert.Contains("Loaded scene Battle", output);
+		Assert.Contains("Server initialized", output);
+		File.Delete(prefs);
+	}
+
+	// J13: in campaign mode a single-player map opens the options for a race (no goal row); Back returns without hosting.
+	[Fact]
+	public void CampaignPickOpensRaceOptionsAndBackDoesNotHost() {
+		string prefs = Path.GetTempFileName();
+		File.Delete(prefs);
+		string output = HostRun.Run(ToMultiplayer + "2.5 key DownArrow; 2.55 key DownArrow; 2.6 key DownArrow; 2.65 key DownArrow; " +
+			"2.7 key DownArrow; 2.75 key DownArrow; 2.8 key Return; 4 key Return; 10.5 show; 10.6 key Escape; 11.5 quit", prefs: prefs);
+		string options = Shown(output, "10.50");
+		Assert.Contains("TextMesh MapName: StoryLevel1", options);
+		Assert.DoesNotContain("TextMesh MenuItem3", options);
+		Assert.Equal(new[] { "3", "StoryLevel1" }, new[] { Pref(prefs, "gameType"), Pref(prefs, "selectedLevel") });
+		Assert.Equal("Loaded scene SinglePlayerMaps", output.Split('\n').Last(l => l.StartsWith("Loaded scene")).Trim());
+		Assert.DoesNotContain("Server initialized", output);
+		File.Delete(prefs);
+	}
+
+	// J14: with two pads the host's server starts, registers under the comment map-type-goal-team-max-players-version,
+	// spawns a player per pad and reports the hosted match.
+	[Fact]
+	public void HostRegistersSpawnsAPlayerPerPadAndReportsTheMatch() {
+		using (RecordingServer server = new RecordingServer()) {
+			string output = HostRun.Run(HostDefaults + "6 show; 6.1 quit", pads: 2, server: server.Url);
+			Assert.Contains("Server initialized", output);
+			Assert.Equal(2, Xs(Shown(output, "6.00"), "J. Doe").Length);
+			Assert.Contains(server.Requests, r => r.StartsWith("/master/registerHost?") && r.Contains("gameName=J. Doe's Game&comment=Battle-0-5-0-4-2-3"));
+			Assert.Contains(server.Requests, r => r.StartsWith("/services/hostMatch.php?") && r.Contains("level=Battle"));
+		}
+	}
+
+	// J15: the lobby lists the open game (not the closed, full or other-version ones), Refresh lists a game hosted
+	// since; picking it joins: the joiner's two players spawn on both peers, the host sees them move and re-registers.
+	[Fact]
+	public void LobbyListsOpenGamesRefreshesAndJoins() {
+		using (GameServerProcess server = new GameServerProcess())
+		using (Peer host = new Peer(HostDefaults + "9 show; 10 show; 11 show; 12 show; 13 show; 14 show; 14.5 quit", server.Root)) {
+			host.WaitFor("Server initialized");
+			RegisterHost(server, "closed", "Closed");
+			RegisterHost(server, "full", "Battle-0-5-0-2-2-3");
+			RegisterHost(server, "old", "Battle-0-5-0-4-1-2");
+			using (Peer guest = new Peer("0.5 key Return; 1 key DownArrow; 1.1 key DownArrow; 1.2 key Return; 2.5 mouse 900 360; 2.6 click; " +
+				"2.7 type Guest; 2.8 mouse 10 10; 2.9 key Escape; 3.5 key DownArrow; 3.6 key Return; 5 key DownArrow; 5.1 key DownArrow; " +
+				"5.2 key DownArrow; 5.3 key DownArrow; 5.4 key DownArrow; 5.5 key Return; 7 wait 0.5; 7.1 show; 7.2 wait 1; 7.3 key UpArrow; " +
+				"7.4 key Return; 7.5 wait 0.5; 7.6 show; 7.7 key Return; 8.5 axis 1 4 -1; 10 show; 13 quit", server.Root, pads: 2)) {
+				guest.WaitFor("-- show at 7.1");
+				RegisterHost(server, "court", "RealTwoFootballs-4-9-1-6-1-3");
+				string listed = Shown(guest.Output(), "7.1"), refreshed = Shown(guest.Output(), "7.6");
+				foreach (string column in new[] { "Name: J. Doe's Game", "Map: Climb", "Type: 5 Points", "Team: No", "Players: 1/4" })
+					Assert.Contains("TextMesh " + column, listed);
+				Assert.Single(listed.Split('\n'), l => l.StartsWith("TextMesh Players: "));
+				Assert.Contains("TextMesh Map: Left and Right", refreshed);
+				Assert.Equal(2, Xs(Shown(guest.Output(), "10.00"), "Guest").Length);
+				string output = host.Output();
+				Assert.Contains("Battle-0-5-0-4-3-3", output);
+				// The host's shows that list the guest's two players: the first of them and the last differ.
+				List<float[]> seen = new[] { "9.00", "10.00", "11.00", "12.00", "13.00", "14.00" }.Select(t => Xs(Shown(output, t), "Guest")).Where(x => x.Length == 2).ToList();
+				Assert.True(seen.Count >= 2);
+				Assert.NotEqual(seen[0][0], seen[^1][0]);
+			}
+		}
+	}
+
+	// From the splash to the lobby, where the list is shown at 4.1 s; the first game is picked after holding the given seconds.
+	static string PickAfter(float seconds) {
+		return ToMultiplayer + "2.5 key DownArrow; 2.55 key DownArrow; 2.6 key DownArrow; 2.65 key DownArrow; 2.7 key DownArrow; 2.8 key Return; " +
+			"4 wait 0.5; 4.1 show; 4.2 wait " + seconds + "; 4.3 key Return; 5 show; 9.5 show; 10 quit";
+	}
+
+	// J15: a game that started its countdown after the joiner listed it closes the joiner's connection; the joiner sees
+	// the error and is back in the multiplayer menu.
+	[Fact]
+	public void StartedGameRefusesTheJoiner() {
+		using (GameServerProcess server = new GameServerProcess())
+		using (Peer host = new Peer(HostDefaults + "9 key Y; 14.5 quit", server.Root, pads: 2)) {
+			host.WaitFor("Server initialized");
+			using (Peer guest = new Peer(PickAfter(5), server.Root)) {
+				string output = guest.Output();
+				Assert.Contains("TextMesh Players: 2/4", Shown(output, "4.10"));
+				Assert.Contains("GUIText ErrorText: Server disconnected", Shown(output, "5.00"));
+				Assert.Contains("MenuSelect Selection: PointsMap", Shown(output, "9.50"));
+			}
+			Assert.Contains("game start", host.Output());
+		}
+	}
+
+	// J15: a game that filled up after the joiner listed it refuses the connection: "Game is full", then the menu.
+	[Fact]
+	public void FullGameRefusesTheJoiner() {
+		string twoPlayers = ToMultiplayer + "2.5 key Return; 4 key DownArrow; 4.1 key LeftArrow; 4.2 key LeftArrow; 4.3 key DownArrow; " +
+			"4.4 key DownArrow; 4.5 key DownArrow; 4.6 key Return; 14 quit";
+		using (GameServerProcess server = new GameServerProcess())
+		using (Peer host = new Peer(twoPlayers, server.Root)) {
+			host.WaitFor("Server initialized");
+			using (Peer late = new Peer(PickAfter(5), server.Root)) {
+				late.WaitFor("-- show at 4.1");
+				using (Peer first = new Peer(PickAfter(0), server.Root)) {
+					first.WaitFor("Connected to server");
+					string output = late.Output();
+					Assert.Contains("TextMesh Players: 1/2", Shown(output, "4.10"));
+					Assert.Contains("GUIText ErrorText: Game is full", Shown(output, "5.00"));
+					Assert.Contains("MenuSelect Selection: PointsMap", Shown(output, "9.50"));
+				}
+			}
+		}
+	}
+}
