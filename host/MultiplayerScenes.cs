@@ -1,18 +1,21 @@
 // The networked-play scenes: the multiplayer menu (a map and game type per item, the lobby, the campaign), the game
-// options that a host sets before starting, the lobby that lists hosted games, and the arenas that the menu offers.
-// Art is a blank placeholder.
+// options that a host sets before starting, the lobby that lists hosted games, the maps that the menu offers with
+// their death zones, goals and rocks, and the end-of-match menu with its stats table. Art is a blank placeholder.
 using UnityEngine;
 using Whale;
 
 static partial class Scenes {
-	// The arena's name is one the game's menus know ("Climb").
-	const string ArenaLevel = "Battle";
+	// The maps go by names that the game's menus know: "Climb" with a goal, "Cross" without, "Left and Right" for basketball.
+	const string ArenaLevel = "Battle", PitLevel = "Cross", CourtLevel = "RealTwoFootballs";
 
 	static void RegisterMultiplayer() {
 		Engine.RegisterScene("MultiplayerMenu", MultiplayerMenu);
 		Engine.RegisterScene("MultiplayerGameOptionsMenu", MultiplayerGameOptionsMenu);
 		Engine.RegisterScene("Lobby", LobbyScene);
-		Engine.RegisterScene(ArenaLevel, Arena);
+		Engine.RegisterScene(ArenaLevel, () => Arena(true));
+		Engine.RegisterScene(PitLevel, () => Arena(false));
+		Engine.RegisterScene(CourtLevel, Court);
+		Engine.RegisterResource("Rock", RockPrefab);
 	}
 
 	static MenuItemMultiplayerMap MapItem(MenuSelect menu, GameObject root, string name, float y, string level, GameType type) {
@@ -28,10 +31,11 @@ static partial class Scenes {
 		back.sceneName = "MainMenu";
 		Link(menu,
 			MapItem(menu, root, "PointsMap", 3.6f, ArenaLevel, GameType.Points),
-			MapItem(menu, root, "KillsMap", 2.8f, ArenaLevel, GameType.Kills),
-			MapItem(menu, root, "DeathsMap", 2f, ArenaLevel, GameType.Deaths),
-			MapItem(menu, root, "DynamicPointsMap", 1.2f, ArenaLevel, GameType.DynamicPoints),
+			MapItem(menu, root, "KillsMap", 2.8f, PitLevel, GameType.Kills),
+			MapItem(menu, root, "DeathsMap", 2f, PitLevel, GameType.Deaths),
+			MapItem(menu, root, "DynamicPointsMap", 1.2f, PitLevel, GameType.DynamicPoints),
 			MapItem(menu, root, "RaceMap", 0.4f, ArenaLevel, GameType.Race),
+			MapItem(menu, root, "BasketballMap", -0.4f, CourtLevel, GameType.Basketball),
 			Item<MenuItemSceneChange>(menu, root, "LobbyItem", "Join a Game", -1.2f, "Lobby"),
 			Item<MenuItemCampaign>(menu, root, "Campaign", "Campaign", -2.4f, "SinglePlayerMaps"),
 			back);
@@ -120,19 +124,88 @@ static partial class Scenes {
 		Label(Make("PressPlayText", root, 0f, -3f), "Press A to join");
 	}
 
-	// An arena: a floor with a strip of spikes, sticky walls and ceiling, a goal, and three spawn points.
-	static void Arena() {
+	// The end-of-match menu that EndOfMultiplayerLevelMenu shows at game over: the title, Exit, and the stats table
+	// that LoadMultiplayerGameStats fills with a row per player when the menu appears.
+	static void MatchEndMenu() {
+		GameObject listener = Make("EndOfMultiplayerLevelMenu");
+		GameObject shown = Make("EndOfMultiplayerMenu", listener, 0f, 0f, -3f);
+		GameObject background = Make("EndBackground", shown, 0f, 0f, 2f);
+		Visible(background).enabled = false;
+		GameObject root;
+		MenuSelect menu = Menu("EndMenu", out root);
+		root.transform.parent = shown.transform;
+		Link(menu, Item<MenuItem>(menu, root, "Exit", "Exit", -4f));
+		GameObject stats = Make("Stats", shown, -4f, -6f);
+		Label(Make("Points", stats, 3f, 11f), "Points");
+		Label(Make("Time", stats, 9f, 11f), "Time");
+		GameObject row = Engine.Template(() => {
+			GameObject r = Make("StatsRow");
+			string[] columns = { "Name", "Points", "Kills", "Deaths", "Assists", "Time" };
+			for (int i = 0; i < columns.Length; i++) Label(Make(columns[i], r, 1.5f * i, 0f), "");
+			Visible(Make("TeamSquare", r, -1f, 0f)).enabled = false;
+			Visible(Make("TeamSquareOutline", r, -1f, 0f)).enabled = false;
+			return r;
+		});
+		Add<LoadMultiplayerGameStats>(stats, l => l.rowPrefab = row);
+		Add<EndOfMultiplayerLevelMenu>(listener, e => {
+			e.endOfMultiplayerMenu = shown;
+			e.background = background;
+			e.menuSelect = menu;
+			e.titleText = Label(Make("EndTitle", shown, 0f, 6f), "");
+		});
+		shown.SetActive(false);
+	}
+
+	static void Spawns(params float[] xys) {
+		for (int i = 0; i < xys.Length / 2; i++) Make("SpawnPoint" + (i + 1), null, xys[2 * i], xys[2 * i + 1]).tag = "SpawnPoint";
+	}
+
+	// The walls and ceiling that hooks stick to around a 24-wide play area.
+	static void StickyBox() {
+		Block("LeftWall", "StickySurface", -13f, 0f, 2f, 24f, false);
+		Block("RightWall", "StickySurface", 13f, 0f, 2f, 24f, false);
+		Block("Ceiling", "StickySurface", 0f, 11f, 28f, 2f, false);
+	}
+
+	// A pit arena: two ledges, the pit between them a death zone at its bottom, sticky walls and ceiling; the spawn points
+	// stand over the right ledge. With a goal, the Score plate lies on the left ledge at the foot of the wall.
+	static void Arena(bool goal) {
 		Add<TemplateLoader>(Make("TemplateLoader"));
-		float[][] spawns = { new[] { -4f, 0f }, new[] { 12f, 0f }, new[] { 4f, 4f } };
-		for (int i = 0; i < spawns.Length; i++) {
-			GameObject spawn = Make("SpawnPoint" + (i + 1), null, spawns[i][0], spawns[i][1]);
-			spawn.tag = "SpawnPoint";
-		}
-		Block("Floor", "Untagged", 8f, -4f, 36f, 2f, false);
-		Block("Ceiling", "StickySurface", 8f, 10f, 36f, 2f, false);
-		Block("LeftWall", "StickySurface", -11f, 3f, 2f, 16f, false);
-		Block("RightWall", "StickySurface", 27f, 3f, 2f, 16f, false);
-		Block("Spikes", "Death", 22f, -2.75f, 4f, 0.5f, true);
-		Block("Goal", "Score", 8f, 7.5f, 2f, 1f, true);
+		Spawns(9f, 0f, 10.5f, 3f, 8f, 5f);
+		Block("LeftLedge", "Untagged", -9.5f, -7.5f, 7f, 9f, false);
+		Block("RightLedge", "Untagged", 9.5f, -7.5f, 7f, 9f, false);
+		StickyBox();
+		Block("Pit", "Death", 0f, -10f, 12f, 2f, true);
+		if (goal) Block("Goal", "Score", -11.3f, -2.9f, 1.4f, 0.2f, true);
+		MatchEndMenu();
+	}
+
+	// The basketball court: a floor with a rock spawner right of the middle, the spawn points left of it, and a goal plate
+	// on the floor on each side of the rock (Goal2, on the spawn side, scores for team 1, which the first player to join
+	// is on; Goal1 for team 0): low enough that a hook fired along the floor passes over it while the rock that it pulls
+	// in rolls across it.
+	static void Court() {
+		Add<TemplateLoader>(Make("TemplateLoader"));
+		Spawns(-6f, 0f, -4f, 2f, -7f, 4f);
+		Block("Floor", "Untagged", 0f, -4f, 24f, 2f, false);
+		StickyBox();
+		Block("Goal2", "Score", -1f, -2.9f, 3f, 0.2f, true);
+		Block("Goal1", "Score", 8.5f, -2.9f, 3f, 0.2f, true);
+		GameObject spawner = Make("RockSpawner", null, 4f, 2f);
+		Add<NetworkView>(spawner);
+		Add<RockSpawner>(spawner, r => { r.isBasketballMatch = true; r.shouldFreeFallSpawn = true; });
+		MatchEndMenu();
+	}
+
+	// The rock that the players hook and pull; its state follows the server's through its network view.
+	static GameObject RockPrefab() {
+		GameObject go = Make("Rock");
+		go.tag = "Rock";
+		Visible(go);
+		Add<Rigidbody>(go, r => { r.useGravity = false; r.mass = 5f; r.drag = 1f; r.constraints = RigidbodyConstraints.FreezePositionZ; });
+		SphereCollider ball = Add<SphereCollider>(go, c => c.radius = 0.6f);
+		Add<NetworkView>(go).observed = Add<NetworkRigidbody>(go);
+		Add<Rock>(go, r => { r.theCollider = ball; r.isBasketball = true; });
+		return go;
 	}
 }

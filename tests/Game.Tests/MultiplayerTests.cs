@@ -49,6 +49,15 @@ public class MultiplayerTests {
 	// On to Start with the options as they are, hosting from about 4.6 s.
 	internal const string HostDefaults = ToMultiplayer + "2.5 key Return; 4 key DownArrow; 4.1 key DownArrow; 4.2 key DownArrow; 4.3 key DownArrow; 4.4 key Return; ";
 
+	// Down arrows, n of them a twentieth of a second apart from the time given; the lobby item is 6 down, the campaign 7.
+	internal static string Downs(float from, int n) {
+		return string.Concat(Enumerable.Range(0, n).Select(i => (from + i * 0.05f).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + " key DownArrow; "));
+	}
+
+	// From the options menu with the name typed (done by 3.5 s) to the lobby, loaded at 6.2 s.
+	internal const string NamedGuestToLobby = "0.5 key Return; 1 key DownArrow; 1.1 key DownArrow; 1.2 key Return; 2.5 mouse 900 360; 2.6 click; " +
+		"2.7 type Guest; 2.8 mouse 10 10; 2.9 key Escape; 3.5 key DownArrow; 3.6 key Return; ";
+
 	static string Pref(string file, string key) {
 		string line = File.ReadAllLines(file).FirstOrDefault(l => l.StartsWith(key + "\t"));
 		return line == null ? null : Uri.UnescapeDataString(line.Split('\t')[2]);
@@ -96,8 +105,7 @@ public class MultiplayerTests {
 	public void CampaignPickOpensRaceOptionsAndBackDoesNotHost() {
 		string prefs = Path.GetTempFileName();
 		File.Delete(prefs);
-		string output = HostRun.Run(ToMultiplayer + "2.5 key DownArrow; 2.55 key DownArrow; 2.6 key DownArrow; 2.65 key DownArrow; " +
-			"2.7 key DownArrow; 2.75 key DownArrow; 2.8 key Return; 4 key Return; 10.5 show; 10.6 key Escape; 11.5 quit", prefs: prefs);
+		string output = HostRun.Run(ToMultiplayer + Downs(2.5f, 7) + "2.9 key Return; 4 key Return; 10.5 show; 10.6 key Escape; 11.5 quit", prefs: prefs);
 		string options = Shown(output, "10.50");
 		Assert.Contains("TextMesh MapName: StoryLevel1", options);
 		Assert.DoesNotContain("TextMesh MenuItem3", options);
@@ -130,9 +138,7 @@ public class MultiplayerTests {
 			RegisterHost(server, "closed", "Closed");
 			RegisterHost(server, "full", "Battle-0-5-0-2-2-3");
 			RegisterHost(server, "old", "Battle-0-5-0-4-1-2");
-			using (Peer guest = new Peer("0.5 key Return; 1 key DownArrow; 1.1 key DownArrow; 1.2 key Return; 2.5 mouse 900 360; 2.6 click; " +
-				"2.7 type Guest; 2.8 mouse 10 10; 2.9 key Escape; 3.5 key DownArrow; 3.6 key Return; 5 key DownArrow; 5.1 key DownArrow; " +
-				"5.2 key DownArrow; 5.3 key DownArrow; 5.4 key DownArrow; 5.5 key Return; 7 wait 0.5; 7.1 show; 7.2 wait 1; 7.3 key UpArrow; " +
+			using (Peer guest = new Peer(NamedGuestToLobby + Downs(5, 6) + "5.5 key Return; 7 wait 0.5; 7.1 show; 7.2 wait 1; 7.3 key UpArrow; " +
 				"7.4 key Return; 7.5 wait 0.5; 7.6 show; 7.7 key Return; 8.5 axis 1 4 -1; 10 show; 13 quit", server.Root, pads: 2)) {
 				guest.WaitFor("-- show at 7.1");
 				RegisterHost(server, "court", "RealTwoFootballs-4-9-1-6-1-3");
@@ -154,7 +160,7 @@ public class MultiplayerTests {
 
 	// From the splash to the lobby, where the list is shown at 4.1 s; the first game is picked after holding the given seconds.
 	static string PickAfter(float seconds) {
-		return ToMultiplayer + "2.5 key DownArrow; 2.55 key DownArrow; 2.6 key DownArrow; 2.65 key DownArrow; 2.7 key DownArrow; 2.8 key Return; " +
+		return ToMultiplayer + Downs(2.5f, 6) + "2.8 key Return; " +
 			"4 wait 0.5; 4.1 show; 4.2 wait " + seconds + "; 4.3 key Return; 5 show; 9.5 show; 10 quit";
 	}
 
@@ -192,6 +198,52 @@ public class MultiplayerTests {
 					Assert.Contains("GUIText ErrorText: Game is full", Shown(output, "5.00"));
 					Assert.Contains("MenuSelect Selection: PointsMap", Shown(output, "9.50"));
 				}
+			}
+		}
+	}
+}
+
+[Collection("Network")]
+public class MatchTests {
+	// Hosts a DynamicPoints game on the pit arena (Cross) with the options as they are (goal 5, no teams).
+	const string HostDynamic = MultiplayerTests.ToMultiplayer + "2.5 key DownArrow; 2.6 key DownArrow; 2.7 key DownArrow; 2.8 key Return; " +
+		"4 key DownArrow; 4.1 key DownArrow; 4.2 key DownArrow; 4.3 key DownArrow; 4.4 key Return; ";
+
+	// Pad 1's player, from the right ledge at Go (G): hooks the far wall a little high (right stick), drops to the floor,
+	// anchors there, then fires the other hook (left stick) along the floor at the player standing on the right ledge and
+	// lets go over the pit.
+	internal static string PullIntoThePit(float g) {
+		string[] steps = { "0.1 axis 1 4 -1", "0.1 axis 1 5 0.1", "0.2 hold Joystick1Button5", "2.2 release Joystick1Button5", "2.2 axis 1 5 0",
+			"3.8 hold Joystick1Button5", "4 axis 1 1 1", "4.1 hold Joystick1Button4", "5.5 release Joystick1Button4" };
+		return string.Join("", steps.Select(s => (g + float.Parse(s.Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture)).ToString(System.Globalization.CultureInfo.InvariantCulture) + s.Substring(s.IndexOf(' ')) + "; "));
+	}
+
+	// J16: a guest joins, the host starts with Y, the countdown runs on both; the host pulls the guest into the pit: the
+	// kill counts on both peers and ends the match; the end menu names the winner and the loser, the stats list both,
+	// the results are posted; the guest leaves from the end menu and is removed at the host.
+	[Fact]
+	public void KillByPullIntoThePitEndsTheMatchOnBothPeers() {
+		using (GameServerProcess server = new GameServerProcess())
+		using (Peer host = new Peer(HostDynamic + "10 key Y; 12 show; " + PullIntoThePit(15) + "21.5 hold Joystick1Button6; 21.6 show; " +
+			"21.7 release Joystick1Button6; 23 show; 27 show; 27.5 quit", server.Root, pads: 1)) {
+			host.WaitFor("Server initialized");
+			using (Peer guest = new Peer(MultiplayerTests.NamedGuestToLobby + MultiplayerTests.Downs(5, 6) + "5.5 key Return; 7 wait 0.5; " +
+				"7.1 key Return; 24 show; 24.5 quit", server.Root, pads: 1)) {
+				string g = guest.Output(), h = host.Output();
+				Assert.Contains("GUIText TitleText: Game Starting", MultiplayerTests.Shown(h, "12.00"));
+				Assert.Contains("game start", g);
+				string select = MultiplayerTests.Shown(h, "21.6"), won = MultiplayerTests.Shown(h, "23.0"), lost = MultiplayerTests.Shown(g, "24.0");
+				foreach (string line in new[] { "TextMesh AboveHeadText(Clone): YEAH!", "GUIText KDSLabel: K / D / A", "GUIText Kills: 1" })
+					Assert.Contains(line, select);
+				foreach (string line in new[] { "TextMesh EndTitle: You Win!", "Winner!", "GUIText Text: 10", "GUIText Text: -5",
+					"TextMesh Name: J. Doe\nTextMesh Points: \nTextMesh Kills: 1\nTextMesh Deaths: 0", "TextMesh Name: Guest\nTextMesh Points: \nTextMesh Kills: 0\nTextMesh Deaths: 1" })
+					Assert.Contains(line, won);
+				foreach (string line in new[] { "TextMesh EndTitle: You Lose!", "Loser!", "GUIText Text: 10", "GUIText Text: -5", "TextMesh Name: Guest" })
+					Assert.Contains(line, lost);
+				Assert.Contains("End of game data sent", h);
+				Assert.Equal(2, server.Rows("getRecentMatches", "level=Cross&count=20").Length);
+				Assert.Contains("Player J. Doe", MultiplayerTests.Shown(h, "27.0"));
+				Assert.DoesNotContain("Player Guest", MultiplayerTests.Shown(h, "27.0"));
 			}
 		}
 	}
