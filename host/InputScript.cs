@@ -67,8 +67,10 @@ class InputScript {
 				Console.WriteLine("GUIText " + t.name + ": " + OneLine(t.text));
 		foreach (MenuSelect m in UnityEngine.Object.FindObjectsOfType<MenuSelect>())
 			Console.WriteLine("MenuSelect " + m.name + ": " + (m.currentItem ? m.currentItem.name : "none"));
-		foreach (Player p in UnityEngine.Object.FindObjectsOfType<Player>())
+		foreach (Player p in UnityEngine.Object.FindObjectsOfType<Player>()) {
 			Console.WriteLine("Player " + p.playerName + ": " + p.transform.position.x.ToString("0.00") + " " + p.transform.position.y.ToString("0.00") + (p.isAlive ? "" : " dead"));
+			Console.WriteLine("Colour " + p.playerName + ": " + p.playerColor.r.ToString("0.00") + " " + p.playerColor.g.ToString("0.00") + " " + p.playerColor.b.ToString("0.00"));
+		}
 		foreach (PlaylistController p in PlaylistController.Instances)
 			Console.WriteLine("Playing " + (p.CurrentPlaylistClip ? p.CurrentPlaylistClip.name : "nothing"));
 	}

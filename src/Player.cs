@@ -233,7 +233,8 @@ public class Player : Blob
 		
 		if (!isGhostPlayer) {
 			if (GameController.instance == null || (GameController.instance && (GameController.instance.isLocalOnly || networkView.isMine))) {
-				playerName = PlayerPrefs.GetString("playerName", "J. Doe"); // Faceless name? All is anonymous...
+				// Local players after the first use the names that the in-game options save under their number.
+				playerName = PlayerPrefs.GetString("playerName" + (localPlayerNumber == 0 ? "" : "" + localPlayerNumber), "J. Doe"); // Faceless name? All is anonymous...
 			}
 		}
 		if (!shouldUpdate) {

@@ -72,8 +72,9 @@ public class MultiplayerTests {
 
 	// The x of each player of that name in a show.
 	internal static float[] Xs(string shown, string name) {
-		return shown.Split('\n').Where(l => l.StartsWith("Player " + name + ": "))
-			.Select(l => float.Parse(l.Split(' ')[^2].Trim(), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+		string prefix = "Player " + name + ": ";
+		return shown.Split('\n').Where(l => l.StartsWith(prefix))
+			.Select(l => float.Parse(l.Substring(prefix.Length).Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture)).ToArray();
 	}
 
 	static void RegisterHost(GameServerProcess server, string guid, string comment) {
@@ -246,5 +247,27 @@ public class MatchTests {
 				Assert.DoesNotContain("Player Guest", MultiplayerTests.Shown(h, "27.0"));
 			}
 		}
+	}
+
+	// J17: with two pads, pad 2 names its player and picks red in the in-game options; after quitting the map and hosting
+	// again the two local players carry their own names and colours, and each moves by its own pad in the match.
+	[Fact]
+	public void TwoPadsPlayTwoLocalPlayersWithTheirOwnNamesAndColours() {
+		string prefs = Path.GetTempFileName();
+		File.Delete(prefs);
+		string options = "5.5 button 2 7; 6 button 2 0; 6.5 mouse 900 360; 6.6 click; " + string.Concat(Enumerable.Range(0, 6).Select(i => (6.7 + i * 0.05).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + " key Backspace; ")) +
+			"7 type Pad Two; 7.1 key DownArrow; " + string.Concat(Enumerable.Range(0, 6).Select(i => (7.2 + i * 0.1).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture) + " key RightArrow; ")) +
+			"8 button 2 1; 8.8 mouse 10 10; 9 key DownArrow; 9.2 key Return; ";
+		string again = "11 key DownArrow; 11.05 key DownArrow; 11.1 key DownArrow; 11.2 key Return; 12.5 key DownArrow; 12.6 key DownArrow; " +
+			"12.7 key DownArrow; 12.8 key DownArrow; 12.9 key Return; 14 show; 14.5 key Y; 19.6 axis 1 4 -1; 19.6 axis 2 4 1; " +
+			"19.7 hold Joystick1Button5; 19.7 hold Joystick2Button5; 21.5 show; 22 quit";
+		string output = HostRun.Run(HostDynamic + options + again, pads: 2, prefs: prefs);
+		string spawned = MultiplayerTests.Shown(output, "14.00"), moved = MultiplayerTests.Shown(output, "21.5");
+		Assert.Contains("Colour Pad Two: 1.00 0.00 0.00", spawned);
+		Assert.Single(MultiplayerTests.Xs(spawned, "J. Doe"));
+		Assert.Contains("game start", output);
+		Assert.True(MultiplayerTests.Xs(moved, "J. Doe")[0] < 0f);
+		Assert.True(MultiplayerTests.Xs(moved, "Pad Two")[0] > 10f);
+		File.Delete(prefs);
 	}
 }
