@@ -140,7 +140,7 @@ public class MultiplayerTests {
 			RegisterHost(server, "full", "Battle-0-5-0-2-2-3");
 			RegisterHost(server, "old", "Battle-0-5-0-4-1-2");
 			using (Peer guest = new Peer(NamedGuestToLobby + Downs(5, 6) + "5.5 key Return; 7 wait 0.5; 7.1 show; 7.2 wait 1; 7.3 key UpArrow; " +
-				"7.4 key Return; 7.5 wait 0.5; 7.6 show; 7.7 key Return; 8.5 axis 1 4 -1; 10 show; 13 quit", server.Root, pads: 2)) {
+				"7.4 key Return; 7.5 wait 0.5; 7.6 show; 7.7 key Return; 8.5 axis 1 4 1; 10 show; 13 quit", server.Root, pads: 2)) {
 				guest.WaitFor("-- show at 7.1");
 				RegisterHost(server, "court", "RealTwoFootballs-4-9-1-6-1-3");
 				string listed = Shown(guest.Output(), "7.1"), refreshed = Shown(guest.Output(), "7.6");
@@ -148,13 +148,14 @@ public class MultiplayerTests {
 					Assert.Contains("TextMesh " + column, listed);
 				Assert.Single(listed.Split('\n'), l => l.StartsWith("TextMesh Players: "));
 				Assert.Contains("TextMesh Map: Left and Right", refreshed);
-				Assert.Equal(2, Xs(Shown(guest.Output(), "10.00"), "Guest").Length);
+				// The host's player and the guest's two: "Guest" and its second player, named as the options left it.
+				Assert.Equal(new[] { 1, 2 }, new[] { Xs(Shown(guest.Output(), "10.00"), "Guest").Length, Xs(Shown(guest.Output(), "10.00"), "J. Doe").Length });
 				string output = host.Output();
 				Assert.Contains("Battle-0-5-0-4-3-3", output);
-				// The host's shows that list the guest's two players: the first of them and the last differ.
-				List<float[]> seen = new[] { "9.00", "10.00", "11.00", "12.00", "13.00", "14.00" }.Select(t => Xs(Shown(output, t), "Guest")).Where(x => x.Length == 2).ToList();
+				// The host's shows that list all three players: the guest's pad 1 player moved between the first and the last.
+				List<string> seen = new[] { "9.00", "10.00", "11.00", "12.00", "13.00", "14.00" }.Select(t => Shown(output, t)).Where(x => x.Split("\nPlayer ").Length == 4).ToList();
 				Assert.True(seen.Count >= 2);
-				Assert.NotEqual(seen[0][0], seen[^1][0]);
+				Assert.NotEqual(Xs(seen[0], "Guest")[0], Xs(seen[^1], "Guest")[0]);
 			}
 		}
 	}

@@ -1,0 +1,136 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// The scoring rules of GameController per game type, on a game hosted in the test process: the pit arena with three
+// pads, so three local players (teams: the first and third on team 1, the second on team 0), and the match started.
+[Collection("Network")]
+public class ScoringRulesTests : IDisposable {
+	static bool registered;
+
+	// The game's port is free again for the tests that host in their own processes.
+	public void Dispose() { Network.Disconnect(); }
+
+	static GameController Host(GameType type, bool teams, int goal = 5) {
+		Environment.SetEnvironmentVariable("GAME_SERVER", null);
+		Environment.SetEnvironmentVariable("PLAYER_PREFS", null);
+		if (!registered) {
+			registered = true;
+			Input.SetJoystickNames(new[] { "Pad 1", "Pad 2", "Pad 3" });
+			Scenes.Register();
+		}
+		PlayerPrefs.SetInt("gameType", (int)type);
+		PlayerPrefs.SetInt("isTeam", teams ? 1 : 0);
+		PlayerPrefs.SetInt("gameGoesUntil", goal);
+		PlayerPrefs.SetInt("maxPlayers", 4);
+		PlayerPrefs.SetInt("hostMultiplayer", 1);
+		PlayerPrefs.DeleteKey("joinMultiplayer");
+		PlayerPrefs.DeleteKey("isSinglePlayer");
+		Application.LoadLevel("Cross");
+		Engine.Step();
+		for (int i = 0; i < 300 && (GameController.instance == null || GameController.instance.players.Count < 3); i++) Engine.Step();
+		Assert.Equal(3, GameController.instance.players.Count);
+		return GameController.instance;
+	}
+
+	static string Text(GameController gc, Player p, string column = "Text") {
+		return gc.scoreBoard.playerStats[p.slot].transform.FindChild(column).GetComponent<GUIText>().text;
+	}
+
+	// Points and Basketball: goals before the start do not end the match; after it each goal counts for the player (and
+	// the team), and the match ends when the player (or the team, adding its players' goals) reaches the goal.
+	[Theory]
+	[InlineData(GameType.Points, false)]
+	[InlineData(GameType.Points, true)]
+	[InlineData(GameType.Basketball, false)]
+	[InlineData(GameType.Basketball, true)]
+	public void GoalsCountAndEndTheMatchAtTheGoal(GameType type, bool teams) {
+		GameController gc = Host(type, teams);
+		Player a = gc.players[0], other = gc.players[1], mate = gc.players[2];
+		for (int i = 0; i < 5; i++) gc.playerScored(a);
+		Assert.False(gc.gameOver);
+		gc.startGame();
+		for (int i = 0; i < 3; i++) gc.playerScored(a);
+		gc.playerScored(mate);
+		Assert.Equal(new[] { "3", "1" }, new[] { Text(gc, a), Text(gc, mate) });
+		Assert.False(gc.gameOver);
+		if (teams) {
+			Assert.Equal("4", gc.scoreBoard.teamScores[a.team].text);
+			gc.playerScored(mate);
+		} else {
+			gc.playerScored(a);
+			gc.playerScored(mate);
+			Assert.False(gc.gameOver);
+			gc.playerScored(a);
+		}
+		Assert.True(gc.gameOver);
+		Assert.Equal(teams ? mate : a, gc.winnerPlayer);
+		Assert.Equal(new[] { "Winner!", "Loser!", teams ? "Winner!" : "Loser!" }, new[] { a.winText.text, other.winText.text, mate.winText.text });
+	}
+
+	// Race: the first goal after the start ends the match with that player as the winner.
+	[Fact]
+	public void RaceEndsAtTheFirstGoalAfterTheStart() {
+		GameController gc = Host(GameType.Race, false);
+		gc.playerScored(gc.players[0]);
+		Assert.False(gc.gameOver);
+		gc.startGame();
+		gc.playerScored(gc.players[1]);
+		Assert.True(gc.gameOver);
+		Assert.Equal(gc.players[1], gc.winnerPlayer);
+	}
+
+	// Kills: each kill counts for the killer (and the killer's team) with a streak text, each death for the dead; the
+	// match ends at the goal in kills. Deaths: deaths count, and no number of them ends the match.
+	[Theory]
+	[InlineData(GameType.Kills, false)]
+	[InlineData(GameType.Kills, true)]
+	[InlineData(GameType.Deaths, false)]
+	public void KillsAndDeathsCount(GameType type, bool teams) {
+		GameController gc = Host(type, teams);
+		Player a = gc.players[0], victim = gc.players[1], mate = gc.players[2];
+		gc.startGame();
+		gc.playerDied(victim, a);
+		Assert.Equal("YEAH!", a.killText.text);
+		gc.playerDied(victim, a);
+		Assert.Equal("SUPER YEAH!", a.killText.text);
+		gc.playerDied(victim, mate);
+		Assert.Equal(new[] { "2", "3", "1" }, new[] { Text(gc, a, "Kills"), Text(gc, victim, "Deaths"), Text(gc, mate, "Kills") });
+		if (type == GameType.Deaths) {
+			for (int i = 0; i < 10; i++) gc.playerDied(a, victim);
+			Assert.False(gc.gameOver);
+			return;
+		}
+		Assert.Equal("2", Text(gc, a));
+		if (teams) Assert.Equal("3", gc.scoreBoard.teamScores[a.team].text);
+		// Two more kills bring the team to 5; alone, the player needs three.
+		for (int i = teams ? 1 : 2; i > 0; i--) gc.playerDied(victim, a);
+		Assert.False(gc.gameOver);
+		gc.playerDied(victim, a);
+		Assert.True(gc.gameOver);
+		Assert.Equal(a, gc.winnerPlayer);
+	}
+
+	// DynamicPoints: 10 a kill, -5 a death (an own death too, counted as a suicide), 2 an assist to a player who pulled
+	// the dead one shortly before another killed it; the team shows its players' sum; the match ends at the goal.
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void DynamicPointsAddUpKillsDeathsAndAssists(bool teams) {
+		GameController gc = Host(GameType.DynamicPoints, teams, 25);
+		Player a = gc.players[0], victim = gc.players[1], helper = gc.players[2];
+		gc.startGame();
+		gc.playerDied(a, null);
+		Assert.Equal(new[] { 1, 1, -5 }, new[] { a.deaths, a.suicides, a.dynamicPoints });
+		victim.addAPullingBody(helper, helper.team);
+		gc.playerDied(victim, a);
+		Assert.Equal(new[] { 5, 2, -5 }, new[] { a.dynamicPoints, helper.dynamicPoints, victim.dynamicPoints });
+		Assert.Equal(new[] { "5", "1" }, new[] { Text(gc, a), Text(gc, helper, "Assists") });
+		if (teams) Assert.Equal("7", gc.scoreBoard.teamScores[a.team].text);
+		gc.playerDied(victim, a);
+		Assert.False(gc.gameOver);
+		gc.playerDied(victim, a);
+		Assert.True(gc.gameOver);
+		Assert.Equal(a, gc.winnerPlayer);
+	}
+}
