@@ -186,10 +186,10 @@ static partial class Scenes {
 	// in rolls across it.
 	static void Court() {
 		Add<TemplateLoader>(Make("TemplateLoader"));
-		Spawns(-6f, 0f, -4f, 2f, -7f, 4f);
+		Spawns(-6f, 0f, -5f, 2f, -7f, 4f);
 		Block("Floor", "Untagged", 0f, -4f, 24f, 2f, false);
 		StickyBox();
-		Block("Goal2", "Score", -1f, -2.9f, 3f, 0.2f, true);
+		Block("Goal2", "Score", 1.5f, -2.9f, 3f, 0.2f, true);
 		Block("Goal1", "Score", 8.5f, -2.9f, 3f, 0.2f, true);
 		GameObject spawner = Make("RockSpawner", null, 4f, 2f);
 		Add<NetworkView>(spawner);
