@@ -27,8 +27,9 @@ sealed class Peer : IDisposable {
 		throw new TimeoutException("no \"" + text + "\" in:\n" + Output());
 	}
 
+	// The whole output, once the host has quit (the wait without a limit also waits for the last lines to be read).
 	public string Output() {
-		process.WaitForExit(60000);
+		if (process.WaitForExit(60000)) process.WaitForExit();
 		lock (lines) return string.Join("\n", lines);
 	}
 
@@ -65,6 +66,7 @@ public class MultiplayerTests {
 
 	// The text after "-- show at TIME" up to the next show.
 	internal static string Shown(string output, string time) {
+		Assert.Contains("-- show at " + time, output);
 		string rest = output.Substring(output.IndexOf("-- show at " + time));
 		int next = rest.IndexOf("-- show", 5);
 		return next < 0 ? rest : rest.Substring(0, next);
