@@ -1,6 +1,7 @@
 // The host's input script: one line each, `<seconds> <command> [args]`: key K, hold K, release K, mouse X Y, click,
-// type TEXT, button PAD N, axis PAD N VALUE, show, inspect NAME[,NAME...], quit. Each command is applied at the start of
-// the first frame at or after its time; key, click and button press for that one frame.
+// type TEXT, button PAD N, axis PAD N VALUE, show, inspect NAME[,NAME...], wait S, quit. Each command is applied at the
+// start of the first frame at or after its time; key, click and button press for that one frame; wait holds the run
+// for S seconds of real time (no frames), so that other processes can act first.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -50,6 +51,7 @@ class InputScript {
 			case "axis": Input.SetAxis("joystick " + w[2] + " axis " + w[3], float.Parse(w[4], CultureInfo.InvariantCulture)); break;
 			case "show": Show(); break;
 			case "inspect": Inspect.Print(command.line.Substring(command.line.IndexOf("inspect", StringComparison.Ordinal) + 8).Split(',')); break;
+			case "wait": System.Threading.Thread.Sleep(TimeSpan.FromSeconds(float.Parse(w[2], CultureInfo.InvariantCulture))); break;
 			case "quit": Application.Quit(); break;
 			default: throw new FormatException("unknown input command: " + command.line);
 		}
@@ -74,6 +76,7 @@ class InputScript {
 			Console.WriteLine("Player " + p.playerName + ": " + XY(p.transform.position) + (p.isAlive ? "" : " dead"));
 			if (p.redGunArm) Console.WriteLine("Arms " + p.playerName + ": " + XY(p.redGunArm.transform.position) + ", " + XY(p.blueGunArm.transform.position));
 			if (p.hookScriptRed) Console.WriteLine("Hooks " + p.playerName + ": red " + HookState(p.hookScriptRed) + ", blue " + HookState(p.hookScriptBlue));
+			Console.WriteLine("Colour " + p.playerName + ": " + p.playerColor.r.ToString("0.00") + " " + p.playerColor.g.ToString("0.00") + " " + p.playerColor.b.ToString("0.00"));
 		}
 		foreach (PlaylistController p in PlaylistController.Instances)
 			Console.WriteLine("Playing " + (p.CurrentPlaylistClip ? p.CurrentPlaylistClip.name : "nothing"));

@@ -18,14 +18,15 @@ static partial class Scenes {
 		else if (level == "StoryLevel4") BlackHoleLevel();
 	}
 
-	// A rock floats until a hook or gravity takes it; its Projectile zone kills the blobs that it touches.
+	// A rock floats until a hook or gravity takes it; its Projectile zone kills the blobs that it touches; in a networked
+	// game its state follows the server's through its network view.
 	static GameObject RockObject(string name, float x, float y) {
 		GameObject go = Make(name, null, x, y);
 		go.tag = "Rock";
 		Visible(go);
 		Add<Rigidbody>(go, r => { r.mass = 5f; r.useGravity = false; r.freezeRotation = true; r.constraints = RigidbodyConstraints.FreezePositionZ; });
 		SphereCollider body = Add<SphereCollider>(go, c => c.radius = 0.5f);
-		Add<NetworkView>(go);
+		Add<NetworkView>(go).observed = Add<NetworkRigidbody>(go);
 		GameObject zone = Make("Projectile", go);
 		zone.tag = "Projectile";
 		zone.layer = Layer("Projectile");

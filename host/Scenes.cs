@@ -10,7 +10,6 @@ static partial class Scenes {
 		Engine.RegisterScene("Splash", Splash);
 		Engine.RegisterScene("MenuTemplate", MenuTemplate);
 		Engine.RegisterScene("MainMenu", MainMenu);
-		Engine.RegisterScene("MultiplayerMenu", MultiplayerMenu);
 		Engine.RegisterScene("OptionsMenu", () => OptionsMenuObject(false));
 		Engine.RegisterScene("CalibrateController", CalibrateController);
 		Engine.RegisterResource("GlobalPersistent", GlobalPersistentObject);
@@ -22,6 +21,7 @@ static partial class Scenes {
 		RegisterMechanicsPart2();
 		RegisterSinglePlayer();
 		RegisterGhosts();
+		RegisterMultiplayer();
 	}
 
 	static readonly string[] soundEvents = {
@@ -193,14 +193,6 @@ static partial class Scenes {
 			Item<MenuItemCalibration>(menu, root, "CalibrationItem", "Calibrate Controller", -2f, "CalibrateController"),
 			exit = Item<MenuItemExitGame>(menu, root, "ExitItem", "Exit", -3f));
 		MainMenuHelpers(root, options, link, exit);
-	}
-
-	// A menu whose own issue has not come yet: its Selection and a Back item to the main menu.
-	static void BackOnlyMenu(string name) {
-		GameObject root;
-		MenuSelect menu = Menu(name, out root);
-		Link(menu, Item<MenuItemGoBack>(menu, root, "Back", "Back", -3f));
-		menu.startItem.GetComponent<MenuItemGoBack>().sceneName = "MainMenu";
 	}
 
 	// The colours of the preset swatches; the Random swatch comes first, at index 0.

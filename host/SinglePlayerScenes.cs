@@ -33,15 +33,6 @@ static partial class Scenes {
 		player.name = "Player";
 	}
 
-	// The multiplayer menu so far: the race maps (the hard maps) and Back.
-	static void MultiplayerMenu() {
-		GameObject root;
-		MenuSelect menu = Menu("MultiplayerMenu", out root);
-		MenuItemGoBack back = Item<MenuItemGoBack>(menu, root, "Back", "Back", -3f);
-		back.sceneName = "MainMenu";
-		Link(menu, Item<MenuItemSceneChange>(menu, root, "RaceItem", "Race", 1f, "RaceMaps"), back);
-	}
-
 	// Each map's three stars, lit by its best star count; the button that opens the high scores of the first map.
 	static void MapStarsAndHighScores(GameObject root, MenuItemSinglePlayerMap[] maps) {
 		for (int i = 0; i < maps.Length; i++) {

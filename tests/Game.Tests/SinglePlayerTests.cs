@@ -98,7 +98,8 @@ public class SinglePlayerTests {
 	[InlineData(1, "Level1", false)]
 	[InlineData(2, "Level2", true)]
 	public void SecondPadHidesTheFirstRaceMap(int pads, string map, bool notice) {
-		string shown = Shows(HostRun.Run("0.5 key Return; 1 key DownArrow; 1.5 key Return; 2.5 key Return; 3.5 show", pads: pads))[0];
+		string down = string.Concat(Enumerable.Range(0, 8).Select(i => (2.6 + i * 0.1).ToString("0.00", CultureInfo.InvariantCulture) + " key DownArrow; "));
+		string shown = Shows(HostRun.Run("0.5 key Return; 1 key DownArrow; 1.5 key Return; " + down + "3.6 key Return; 4.6 show", pads: pads))[0];
 		Assert.Equal(new[] { map }, Maps(shown));
 		Assert.Contains("MenuSelect Selection: " + map, shown);
 		Assert.Equal(notice, shown.Contains("TextMesh MultiplePeopleCannotPlayThisMap: One player only"));
