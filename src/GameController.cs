@@ -1184,9 +1184,8 @@ public class GameController : MonoBehaviour {
 			}
 		}
 
-		// A second win in the same match leaves the result as it is, since gameStarted is not
-		// cleared here.
-		if(!gameStarted)
+		// A second win in the same match leaves the result as it is.
+		if(!gameStarted || gameOver)
 		{
 			return;
 		}

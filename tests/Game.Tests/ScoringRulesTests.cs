@@ -73,7 +73,7 @@ public class ScoringRulesTests : IDisposable {
 		Assert.Equal(new[] { "Winner!", "Loser!", teams ? "Winner!" : "Loser!" }, new[] { a.winText.text, other.winText.text, mate.winText.text });
 	}
 
-	// Race: the first goal after the start ends the match with that player as the winner.
+	// Race: the first goal after the start ends the match with that player as the winner; a later goal leaves it.
 	[Fact]
 	public void RaceEndsAtTheFirstGoalAfterTheStart() {
 		GameController gc = Host(GameType.Race, false);
@@ -82,6 +82,8 @@ public class ScoringRulesTests : IDisposable {
 		gc.startGame();
 		gc.playerScored(gc.players[1]);
 		Assert.True(gc.gameOver);
+		Assert.Equal(gc.players[1], gc.winnerPlayer);
+		gc.playerScored(gc.players[0]);
 		Assert.Equal(gc.players[1], gc.winnerPlayer);
 	}
 
