@@ -1638,7 +1638,7 @@ public class Player : Blob
 					Rock rockScript = ((Rock)collider.transform.parent.GetComponent("Rock"));
 					bool canClearDeath = false;
 					for (int i = 0; i < rockScript.whosPullingMe.Count; i++) {
-						if (rockScript.whosPullingMe[i].playerScript.team == team || rockScript.whosPullingMe[i].playerScript ==  this)
+						if ((rockScript.whosPullingMe[i].playerScript.team == team && GameController.instance.isTeam) || rockScript.whosPullingMe[i].playerScript ==  this)
 						{
 							canClearDeath = true;
 						}

@@ -118,6 +118,22 @@ public class ScoringRulesTests : IDisposable {
 		Assert.Equal(a, gc.winnerPlayer);
 	}
 
+	// A thrown rock spares the players pulling it and, in team games, their teammates; without teams a player whose
+	// team number matches the puller's is killed, the kill going to the puller.
+	[Theory]
+	[InlineData(false, 1)]
+	[InlineData(true, 0)]
+	public void RockSparesOnlyItsPullersTeam(bool teams, int deaths) {
+		GameController gc = Host(GameType.Kills, teams);
+		Player a = gc.players[0], mate = gc.players[2];
+		gc.startGame();
+		GameObject rock = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Rock"));
+		rock.GetComponent<Rock>().whosPullingMe.Add(mate.hookScriptRed);
+		a.OnTriggerEnter(rock.transform.Find("Projectile").collider);
+		for (int i = 0; i < 3; i++) Engine.Step();
+		Assert.Equal(new[] { deaths, deaths }, new[] { a.deaths, mate.kills });
+	}
+
 	// DynamicPoints: 10 a kill, -5 a death (an own death too, counted as a suicide), 2 an assist to a player who pulled
 	// the dead one shortly before another killed it; the team shows its players' sum; the match ends at the goal.
 	[Theory]
