@@ -411,7 +411,7 @@ public class Hook: MonoBehaviour {
 		// The pull is registered only where the hooked player is owned, or in a local game.
 		if (GameController.instance == null || (GameController.instance != null && GameController.instance.isLocalOnly || attachedToPlayer.GetComponent<NetworkView>().isMine)) {
 			MasterAudio.FireCustomEvent("I got hooked"); 
-		    attachedToPlayer.addAPullingBody(playerScript, attachedToPlayer.team);
+		    attachedToPlayer.addAPullingBody(playerScript, playerScript.team);
 		}
 	}
 	

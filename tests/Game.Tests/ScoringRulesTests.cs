@@ -134,6 +134,19 @@ public class ScoringRulesTests : IDisposable {
 		Assert.Equal(new[] { deaths, deaths }, new[] { a.deaths, mate.kills });
 	}
 
+	// A player hooked by an opponent when another kills it gives the hooker an assist, in team games too.
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void HookingAPlayerThatIsKilledEarnsAnAssist(bool teams) {
+		GameController gc = Host(GameType.Kills, teams);
+		Player killer = gc.players[0], victim = gc.players[1], hooker = gc.players[2];
+		gc.startGame();
+		hooker.hookScriptRed.networkView.RPC("attachToPlayer", RPCMode.All, victim.networkView.viewID);
+		gc.playerDied(victim, killer);
+		Assert.Equal(new[] { 1, 1 }, new[] { killer.kills, hooker.assists });
+	}
+
 	// DynamicPoints: 10 a kill, -5 a death (an own death too, counted as a suicide), 2 an assist to a player who pulled
 	// the dead one shortly before another killed it; the team shows its players' sum; the match ends at the goal.
 	[Theory]
