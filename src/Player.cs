@@ -813,8 +813,8 @@ public class Player : Blob
 		if (killText && Time.time - suicideTextZeroTime > suicideTextScreenTime) {
 			suicideText.gameObject.SetActive(false);
 		}
-		if (scoredText && scoredText.gameObject.activeSelf && localPlayers != null && localPlayers[0]) {
-			scoredText.transform.position = new Vector3(localPlayers[0].transform.position.x, localPlayers[0].transform.position.y + 2.5f, -5);
+		if (scoredText && scoredText.gameObject.activeSelf) {
+			scoredText.transform.position = new Vector3(transform.position.x, transform.position.y + 2.5f, -5);
 		}
 		if (scoredText && Time.time - scoredTextZeroTime > scoredTextScreenTime) {
 			scoredText.gameObject.SetActive(false);

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -71,6 +72,22 @@ public class ScoringRulesTests : IDisposable {
 		Assert.True(gc.gameOver);
 		Assert.Equal(teams ? mate : a, gc.winnerPlayer);
 		Assert.Equal(new[] { "Winner!", "Loser!", teams ? "Winner!" : "Loser!" }, new[] { a.winText.text, other.winText.text, mate.winText.text });
+	}
+
+	// A goal's "Scored!" text follows the player who scored.
+	[Fact]
+	public void ScoredTextFollowsTheScorer() {
+		GameController gc = Host(GameType.Points, false);
+		gc.startGame();
+		for (int i = 0; i < 60; i++) Engine.Step();
+		Player first = Player.localPlayers[0];
+		Player scorer = gc.players.OrderBy(p => (p.transform.position - first.transform.position).sqrMagnitude).Last();
+		Assert.True((scorer.transform.position - first.transform.position).magnitude > 0.5f);
+		gc.playerScored(scorer);
+		for (int i = 0; i < 3; i++) Engine.Step();
+		Vector3 above = scorer.transform.position + Vector3.up * 2.5f;
+		Assert.True(scorer.scoredText.gameObject.activeSelf);
+		Assert.InRange(((Vector2)(scorer.scoredText.transform.position - above)).magnitude, 0f, 0.3f);
 	}
 
 	// Race: the first goal after the start ends the match with that player as the winner; a later goal leaves it.
