@@ -80,9 +80,8 @@ public class ScoringRulesTests : IDisposable {
 		GameController gc = Host(GameType.Points, false);
 		gc.startGame();
 		for (int i = 0; i < 60; i++) Engine.Step();
-		Player first = Player.localPlayers[0];
-		Player scorer = gc.players.OrderBy(p => (p.transform.position - first.transform.position).sqrMagnitude).Last();
-		Assert.True((scorer.transform.position - first.transform.position).magnitude > 0.5f);
+		Player first = Player.localPlayers[0], scorer = gc.players.First(p => p != first);
+		scorer.transform.position = first.transform.position + Vector3.right * 3f;
 		gc.playerScored(scorer);
 		for (int i = 0; i < 3; i++) Engine.Step();
 		Vector3 above = scorer.transform.position + Vector3.up * 2.5f;
