@@ -152,7 +152,7 @@ public class Lobby : MonoBehaviour {
 							mapName = splitData[0];
 						ObjectClone.transform.FindChild("Map").GetComponent<TextMesh>().text = mapName;
 						if(gameTypeIndex == 2)
-							ObjectClone.transform.FindChild("Type").GetComponent<TextMesh>().text = splitData[2] + " Points";
+							ObjectClone.transform.FindChild("Type").GetComponent<TextMesh>().text = splitData[2] + " Kills";
 						else if(gameTypeIndex == 0 || gameTypeIndex == 4)
 							ObjectClone.transform.FindChild("Type").GetComponent<TextMesh>().text = splitData[2] + " Points";
 						else

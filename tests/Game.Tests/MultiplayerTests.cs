@@ -162,6 +162,16 @@ public class MultiplayerTests {
 		}
 	}
 
+	// The lobby labels each listed game by what its goal counts: a Kills game by its kills.
+	[Fact]
+	public void LobbyLabelsAKillsGameByItsKills() {
+		using (GameServerProcess server = new GameServerProcess()) {
+			RegisterHost(server, "kills", "Cross-2-7-0-4-1-3");
+			string output = HostRun.Run(ToMultiplayer + Downs(2.5f, 6) + "2.8 key Return; 4 wait 0.5; 4.1 show; 4.2 quit", server: server.Address);
+			Assert.Contains("TextMesh Type: 7 Kills", Shown(output, "4.1"));
+		}
+	}
+
 	// From the splash to the lobby, where the list is shown at 4.1 s; the first game is picked after holding the given seconds.
 	static string PickAfter(float seconds) {
 		return ToMultiplayer + Downs(2.5f, 6) + "2.8 key Return; " +
