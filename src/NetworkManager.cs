@@ -121,10 +121,10 @@ public class NetworkManager : MonoBehaviour {
 				form.AddField("controller", "Mouse");
 			}
 			Color32 intColor = playerColor;
-			// Packs RGBA bytes into one int. For example, (1,2,3,255) gives
+			// Packs RGBA bytes into one number. For example, (1,2,3,255) gives
 			// 16777216+131072+768+255 = 16909311. Alpha is always 255, because the colour is built
 			// from three channels.
-			form.AddField("color", (intColor.r * 16777216 + intColor.g * 65536 + intColor.b * 256 + intColor.a));
+			form.AddField("color", ((long)intColor.r * 16777216 + intColor.g * 65536 + intColor.b * 256 + intColor.a).ToString());
 			w = new WWW("http://matchmaking.example/services/joinMatch.php", form);
 
 		} else {
@@ -142,7 +142,7 @@ public class NetworkManager : MonoBehaviour {
 				form.AddField ("controller", "Mouse");
 			}
 			Color32 intColor = playerColor;
-			form.AddField ("hostColor", (intColor.r * 16777216 + intColor.g * 65536 + intColor.b * 256 + intColor.a));
+			form.AddField ("hostColor", ((long)intColor.r * 16777216 + intColor.g * 65536 + intColor.b * 256 + intColor.a).ToString());
 			
 			w = new WWW ("http://matchmaking.example/services/hostMatch.php", form);
 		}

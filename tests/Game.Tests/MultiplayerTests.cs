@@ -119,16 +119,20 @@ public class MultiplayerTests {
 	}
 
 	// J14: with two pads the host's server starts, registers under the comment map-type-goal-team-max-players-version,
-	// spawns a player per pad and reports the hosted match.
+	// spawns a player per pad and reports the hosted match with the host's red packed as RGBA bytes.
 	[Fact]
 	public void HostRegistersSpawnsAPlayerPerPadAndReportsTheMatch() {
+		string prefs = Path.GetTempFileName();
+		File.WriteAllText(prefs, "colorR\tf\t1\ncolorG\tf\t0\ncolorB\tf\t0\n");
 		using (RecordingServer server = new RecordingServer()) {
-			string output = HostRun.Run(HostDefaults + "6 show; 6.1 quit", pads: 2, server: server.Url);
+			string output = HostRun.Run(HostDefaults + "6 show; 6.1 quit", pads: 2, server: server.Url, prefs: prefs);
+			Assert.Contains(server.Requests, r => r.StartsWith("/services/hostMatch.php?") && r.Contains("hostColor=4278190335"));
 			Assert.Contains("Server initialized", output);
 			Assert.Equal(2, Xs(Shown(output, "6.00"), "J. Doe").Length);
 			Assert.Contains(server.Requests, r => r.StartsWith("/master/registerHost?") && r.Contains("gameName=J. Doe's Game&comment=Battle-0-5-0-4-2-3"));
 			Assert.Contains(server.Requests, r => r.StartsWith("/services/hostMatch.php?") && r.Contains("level=Battle"));
 		}
+		File.Delete(prefs);
 	}
 
 	// J15: the lobby lists the open game (not the closed, full or other-version ones), Refresh lists a game hosted
