@@ -1476,13 +1476,10 @@ public class GameController : MonoBehaviour {
 			{
 				string dateTime = String.Format("{0:MM_dd_yy__HH_mm_ss}", DateTime.Now);
 
-				WWWForm form = new WWWForm();
-
-				// The same form is reused for every recorded player, so later uploads also carry
-				// the fields added for earlier players.
+				// Each recorded player is uploaded with a form of its own.
 				foreach(Player player in gameRecorder.recordings.Keys)
 				{
-					
+					WWWForm form = new WWWForm();
 					Recording rec = gameRecorder.recordings[player];
 
 					string file_name = PlayerPrefs.GetString("selectedLevel") + "_" + dateTime + "_" + player.playerName;
@@ -1602,11 +1599,11 @@ public class GameController : MonoBehaviour {
 		Debug.Log("Send end game data damnit");
 		if(GlobalPersistent.instance.analyticsEnabled)
 		{
-			WWWForm form = new WWWForm();
 			foreach(List<Player> players in networkPlayers.Values)
 			{
 				foreach(Player player in players)
 				{
+					WWWForm form = new WWWForm();
 					form.AddField("name", PlayerPrefs.GetString("playerName", "J. Doe"));
 					form.AddField("ip", Network.player.ipAddress);
 					form.AddField("guid", Network.player.guid);

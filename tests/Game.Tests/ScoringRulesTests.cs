@@ -89,6 +89,23 @@ public class ScoringRulesTests : IDisposable {
 		Assert.InRange(((Vector2)(scorer.scoredText.transform.position - above)).magnitude, 0f, 0.3f);
 	}
 
+	// At the end of a match each player's report and recording go up on their own: one player a request.
+	[Fact]
+	public void EachUploadAtTheEndCarriesOnePlayer() {
+		GameController gc = Host(GameType.Race, false);
+		using (RecordingServer server = new RecordingServer()) {
+			Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
+			gc.startGame();
+			for (int i = 0; i < 30; i++) Engine.Step();
+			gc.playerScored(gc.players[0]);
+			Func<string, string[]> sent = path => { lock (server.Requests) return server.Requests.Where(r => r.StartsWith("/services/" + path)).ToArray(); };
+			for (int i = 0; i < 2000 && sent("storeGameRecording").Length < 3; i++) { Engine.Step(); System.Threading.Thread.Sleep(2); }
+			Environment.SetEnvironmentVariable("GAME_SERVER", null);
+			Assert.Equal(new[] { 1, 1, 1 }, sent("endMatch").Select(r => r.Split("winner_id=").Length - 1));
+			Assert.Equal(new[] { 1, 1, 1 }, sent("storeGameRecording").Select(r => r.Split("filename=").Length - 1));
+		}
+	}
+
 	// Race: the first goal after the start ends the match with that player as the winner; a later goal leaves it.
 	[Fact]
 	public void RaceEndsAtTheFirstGoalAfterTheStart() {
