@@ -341,8 +341,7 @@ public class Rock : MonoBehaviour {
 
 						if (found == false) {
 							foreach (Player p in GameController.instance.players) {
-								// This last fallback looks for team 2, not team 0.
-								if (p.team == 2) {
+								if (p.team == 0) {
 									if (GameController.instance && GameController.instance.isLocalOnly) {
 										p.playerScoreBasketball();
 									} else {

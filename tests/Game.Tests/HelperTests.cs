@@ -40,7 +40,7 @@ public class HelperTests {
 	public void HeldTriggerActivatesTheItemOnce() {
 		string output = HostRun.Run("0.5 button 1 0; 1 key DownArrow; 1.1 key DownArrow; 1.2 key DownArrow; 1.5 axis 1 10 1; 1.8 axis 1 10 0; " +
 			"3 key DownArrow; 3.2 show; 3.3 quit", 1);
-		Assert.Single(output.Split('\n').Where(l => l.StartsWith("OpenURL")));
+		Assert.Single(output.Split('\n'), l => l.StartsWith("OpenURL"));
 		Assert.Equal(new[] { "CalibrationItem" }, HostRun.Selections(output));
 	}
 

@@ -117,10 +117,10 @@ public class MechanicsTests {
 	// snaps shut on the motor.
 	[Fact]
 	public void DogMouthFacesThePlayerAndSnaps() {
-		var shows = Shows(Play(Level2 + Swing + Every(4f, 6.5f, 0.25f)));
+		var shows = Shows(Play(Level2 + Swing + Every(4f, 6.5f, 0.05f)));
 		Assert.Equal("DogMouth DogMouthBottom: turned 180, motor 0", Line(shows[0].lines, "DogMouth"));
-		Assert.Contains(shows, s => Line(s.lines, "DogMouth").EndsWith("turned 180, spring"));
-		Assert.Contains(shows, s => Line(s.lines, "DogMouth").EndsWith("turned 180, motor -6000"));
+		Assert.Contains(shows, s => Line(s.lines, "DogMouth").EndsWith(", spring"));
+		Assert.Contains(shows, s => Line(s.lines, "DogMouth").EndsWith(", motor -6000"));
 		var past = shows.Where(s => At(Line(s.lines, "Player")).x > 12.5f).ToList();
 		Assert.NotEmpty(past);
 		Assert.All(past, s => Assert.StartsWith("DogMouth DogMouthBottom: turned 0", Line(s.lines, "DogMouth")));

@@ -167,6 +167,21 @@ public class ScoringRulesTests : IDisposable {
 		Assert.Equal(new[] { deaths, deaths }, new[] { a.deaths, mate.kills });
 	}
 
+	// A rock that reaches a team's goal with no puller to credit scores for a player of that team.
+	[Theory]
+	[InlineData("Goal1", 0)]
+	[InlineData("Goal2", 1)]
+	public void UncreditedRockInAGoalScoresForItsTeam(string goal, int team) {
+		GameController gc = Host(GameType.Basketball, true);
+		gc.startGame();
+		GameObject rock = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Rock"), new Vector3(0f, 30f, 0f), Quaternion.identity);
+		GameObject net = new GameObject(goal) { tag = "Score" };
+		net.transform.position = rock.transform.position;
+		net.AddComponent<BoxCollider>().isTrigger = true;
+		for (int i = 0; i < 5; i++) Engine.Step();
+		Assert.Equal(1, gc.players.Where(p => p.team == team).Sum(p => p.score));
+	}
+
 	// A player hooked by an opponent when another kills it gives the hooker an assist, in team games too.
 	[Theory]
 	[InlineData(false)]
