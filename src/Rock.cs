@@ -171,7 +171,7 @@ public class Rock : MonoBehaviour {
 			if (whosPullingMe.Count > 0) {
 				canBeAffectedByGravity = true;
 				if (GameController.instance.lastTouchRockGame) {
-					if (lastPlayerToTouchRock == whosPullingMe[whosPullingMe.Count-1].player) {
+					if (lastPlayerToTouchRock == whosPullingMe[whosPullingMe.Count-1].playerScript) {
 						lastPlayerToTouchRockZeroTime = Time.time;
 					}
 				} else {

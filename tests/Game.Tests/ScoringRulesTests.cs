@@ -167,6 +167,21 @@ public class ScoringRulesTests : IDisposable {
 		Assert.Equal(new[] { deaths, deaths }, new[] { a.deaths, mate.kills });
 	}
 
+	// In last-touch games a rock keeps its last toucher while that player goes on pulling it, past the kill time.
+	[Fact]
+	public void RockKeepsItsLastToucherWhileStillPulled() {
+		GameController gc = Host(GameType.Kills, false);
+		gc.startGame();
+		gc.lastTouchRockGame = true;
+		Player puller = gc.players[0];
+		Rock rock = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Rock"), puller.transform.position + new Vector3(20f, 20f, 0f), Quaternion.identity)).GetComponent<Rock>();
+		rock.whosPullingMe.Add(puller.hookScriptRed);
+		rock.lastPlayerToTouchRock = puller;
+		rock.lastPlayerToTouchRockZeroTime = Time.time;
+		for (int i = 0; i < 60 * (rock.killTime + 1); i++) Engine.Step();
+		Assert.Equal(puller, rock.lastPlayerToTouchRock);
+	}
+
 	// A rock that reaches a team's goal with no puller to credit scores for a player of that team.
 	[Theory]
 	[InlineData("Goal1", 0)]
