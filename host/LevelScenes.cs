@@ -303,15 +303,20 @@ static partial class Scenes {
 		return go;
 	}
 
-	static void StoryLevel(string name) {
-		int index = System.Array.IndexOf(storyLevels, name);
+	// What every single-player level starts with: the loader of the Template and the level's three times and next level.
+	static void LevelStart(float time1, float time2, float time3, string nextLevel) {
 		Add<TemplateLoader>(Make("TemplateLoader"));
 		Add<LevelProperties>(Make("LevelProperties"), l => {
-			l.time1 = 8f; l.time2 = 12f; l.time3 = 20f;
-			l.stringTime1 = "0:08"; l.stringTime2 = "0:12"; l.stringTime3 = "0:20";
-			l.nextLevelName = storyLevels[Mathf.Min(index + 1, storyLevels.Length - 1)];
+			l.time1 = time1; l.time2 = time2; l.time3 = time3;
+			l.stringTime1 = "0:" + time1.ToString("00"); l.stringTime2 = "0:" + time2.ToString("00"); l.stringTime3 = "0:" + time3.ToString("00");
+			l.nextLevelName = nextLevel;
 			l.fadeIn = Curve(0f, 1f, 0.5f, 0f);
 		});
+	}
+
+	static void StoryLevel(string name) {
+		int index = System.Array.IndexOf(storyLevels, name);
+		LevelStart(8f, 12f, 20f, storyLevels[Mathf.Min(index + 1, storyLevels.Length - 1)]);
 		Make("SpawnPointSingleplayer", null, 0f, 0f);
 		GameObject spawn = Make("SpawnPoint1", null, 0f, 0f);
 		spawn.tag = "SpawnPoint";

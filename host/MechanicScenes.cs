@@ -106,13 +106,7 @@ static partial class Scenes {
 	// The boss level: the corridor, the boss (a Hydra whose snakes guard the middle, laughing when they kill), a
 	// zone that wakes the snakes, a boss rock that falls when touched and an earthquake.
 	static void BossLevel() {
-		Add<TemplateLoader>(Make("TemplateLoader"));
-		Add<LevelProperties>(Make("LevelProperties"), l => {
-			l.time1 = 10f; l.time2 = 15f; l.time3 = 25f;
-			l.stringTime1 = "0:10"; l.stringTime2 = "0:15"; l.stringTime3 = "0:25";
-			l.nextLevelName = "BossLevel";
-			l.fadeIn = Curve(0f, 1f, 0.5f, 0f);
-		});
+		LevelStart(10f, 15f, 25f, "BossLevel");
 		Make("SpawnPointSingleplayer", null, 0f, 0f);
 		// The boss level respawns at a spawn point and looks at the point's parent for a checkpoint.
 		GameObject spawn = Make("SpawnPoint1", Make("SpawnPoints"), 0f, 0f);

@@ -22,13 +22,7 @@ static partial class Scenes {
 
 	// A room of its own: the Template, the level's times, the spawn at the origin, a floor, walls and a sticky ceiling.
 	static void Room() {
-		Add<TemplateLoader>(Make("TemplateLoader"));
-		Add<LevelProperties>(Make("LevelProperties"), l => {
-			l.time1 = 5f; l.time2 = 10f; l.time3 = 20f;
-			l.stringTime1 = "0:05"; l.stringTime2 = "0:10"; l.stringTime3 = "0:20";
-			l.nextLevelName = "StoryLevel1";
-			l.fadeIn = Curve(0f, 1f, 0.5f, 0f);
-		});
+		LevelStart(5f, 10f, 20f, "StoryLevel1");
 		Make("SpawnPointSingleplayer");
 		Make("SpawnPoint1").tag = "SpawnPoint";
 		Block("Floor", "Untagged", 9f, -3f, 36f, 2f, false);
