@@ -554,6 +554,7 @@ public class GameController : MonoBehaviour {
 	public void claimSlot(Player player, int slot, int team)
 	{
 		player.team = team;
+		player.slot = slot;
 
 		if(isTeam)
 		{

@@ -199,6 +199,24 @@ public class MultiplayerTests {
 		}
 	}
 
+	// J16: a guest who leaves is removed on the host and on the other guest.
+	[Fact]
+	public void GuestWhoLeavesIsRemovedOnEveryPeer() {
+		using (GameServerProcess server = new GameServerProcess())
+		using (Peer host = new Peer(HostDefaults + "30 quit", server.Address)) {
+			host.WaitFor("Server initialized");
+			using (Peer stay = new Peer(ToMultiplayer + Downs(2.5f, 6) + "2.8 key Return; 4 wait 0.5; 4.3 key Return; 6 wait 3; 6.1 show; " +
+				"9 wait 5; 9.1 show; 10 quit", server.Address)) {
+				stay.WaitFor("Connected to server");
+				using (Peer leave = new Peer(PickAfter(0), server.Address)) leave.Output();
+				string output = stay.Output();
+				Assert.Equal(3, Shown(output, "6.1").Split("\nPlayer ").Length - 1);
+				Assert.Equal(2, Shown(output, "9.1").Split("\nPlayer ").Length - 1);
+				Assert.DoesNotContain("Exception", output);
+			}
+		}
+	}
+
 	// J15: a game that filled up after the joiner listed it refuses the connection: "Game is full", then the menu.
 	[Fact]
 	public void FullGameRefusesTheJoiner() {
