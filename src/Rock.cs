@@ -127,7 +127,7 @@ public class Rock : MonoBehaviour {
 			}
 		}
 
-		for (int i = 0; i < whosPullingMe.Count; i++) {
+		for (int i = whosPullingMe.Count - 1; i >= 0; i--) {
 
 			// Only the hook's owner returns it once the ball is within 2 units of the puller, so
 			// the RPC is sent once.
@@ -302,7 +302,7 @@ public class Rock : MonoBehaviour {
 					}
 
 					// Hooks are returned before the ball is removed.
-					for (int i = 0; i < this.whosPullingMe.Count; i++) {
+					for (int i = this.whosPullingMe.Count - 1; i >= 0; i--) {
 						if (GameController.instance && GameController.instance.isLocalOnly) {
 							whosPullingMe[i].returnHook();
 						} else {
@@ -353,7 +353,7 @@ public class Rock : MonoBehaviour {
 						}
 					}
 
-					for (int i = 0; i < this.whosPullingMe.Count; i++) {
+					for (int i = this.whosPullingMe.Count - 1; i >= 0; i--) {
 						if (GameController.instance && GameController.instance.isLocalOnly) {
 							whosPullingMe[i].returnHook();
 						} else {
@@ -377,7 +377,7 @@ public class Rock : MonoBehaviour {
 
 	void OnDestroy() {
 		// Releasing every hook still attached when the ball goes.
-		for (int i = 0; i < this.whosPullingMe.Count; i++) {
+		for (int i = this.whosPullingMe.Count - 1; i >= 0; i--) {
 			if (GameController.instance && GameController.instance.isLocalOnly) {
 				whosPullingMe[i].returnHook();
 			} else {

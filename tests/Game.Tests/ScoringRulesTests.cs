@@ -197,6 +197,30 @@ public class ScoringRulesTests : IDisposable {
 		Assert.Equal(1, gc.players.Where(p => p.team == team).Sum(p => p.score));
 	}
 
+	// A rock scored in a goal lets go of every hook on it (here two players' two hooks each, both buttons held).
+	[Fact]
+	public void ScoredRockReturnsEveryHookOnIt() {
+		GameController gc = Host(GameType.Basketball, true);
+		gc.startGame();
+		Player a = gc.players[0], mate = gc.players[2];
+		Input.SetKey(KeyCode.LeftControl, true);
+		Input.SetKey(KeyCode.RightControl, true);
+		try {
+			Engine.Step();
+			Rock rock = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Rock"), new Vector3(0f, 30f, 0f), Quaternion.identity)).GetComponent<Rock>();
+			Hook[] hooks = { a.hookScriptRed, a.hookScriptBlue, mate.hookScriptRed, mate.hookScriptBlue };
+			foreach (Hook hook in hooks) hook.attachToRock(rock);
+			GameObject net = new GameObject(a.team == 0 ? "Goal1" : "Goal2") { tag = "Score" };
+			net.transform.position = rock.transform.position;
+			net.AddComponent<BoxCollider>().isTrigger = true;
+			for (int i = 0; i < 5; i++) Engine.Step();
+			Assert.Equal(new bool[4], hooks.Select(h => h.isAttachedToRock));
+		} finally {
+			Input.SetKey(KeyCode.LeftControl, false);
+			Input.SetKey(KeyCode.RightControl, false);
+		}
+	}
+
 	// A player hooked by an opponent when another kills it gives the hooker an assist, in team games too.
 	[Theory]
 	[InlineData(false)]
