@@ -76,12 +76,7 @@ static partial class Scenes {
 		Label(options.kills, "Kills");
 
 		MenuItem teamRow = Wide(Item<MenuItem>(menu, root, "MenuItem4", "Teams", -0.6f));
-		GameObject teamSelection = Make("TeamSelection", teamRow.gameObject, 0f, 0f, 2f);
-		Visible(teamSelection);
-		Add<Quad>(teamSelection);
-		MenuSelect teamMenu = Add<MenuSelect>(teamSelection, m => m.isSubMenuSelect = true);
-		Add<SubMenuListener>(teamSelection, l => l.superMenu = menu);
-		options.teamSelector = teamMenu;
+		MenuSelect teamMenu = options.teamSelector = SubMenu(teamRow, menu, "TeamSelection");
 		MenuItem noTeams = TeamChoice(teamRow, teamMenu, "NoTeams", "No", 3f, "0");
 		MenuItem teams = TeamChoice(teamRow, teamMenu, "Teams", "Yes", 5f, "1");
 		noTeams.right = teams;

@@ -218,12 +218,7 @@ static partial class Scenes {
 		options.nameField = Add<TextField>(field, t => t.skin = new GUISkin());
 
 		MenuItem colorRow = Wide(Item<MenuItem>(menu, root, "PlayerColor", "Colour", -1f));
-		GameObject colorSelection = Make("ColorSelection", colorRow.gameObject, 0f, 0f, 2f);
-		Visible(colorSelection);
-		Add<Quad>(colorSelection);
-		MenuSelect colorMenu = Add<MenuSelect>(colorSelection, m => m.isSubMenuSelect = true);
-		Add<SubMenuListener>(colorSelection, l => l.superMenu = menu);
-		options.colorSelector = colorMenu;
+		MenuSelect colorMenu = options.colorSelector = SubMenu(colorRow, menu, "ColorSelection");
 		List<MenuItem> swatches = new List<MenuItem> { Swatch<MenuItemRandomColor>(colorRow, colorMenu, "Random", 0, Color.white) };
 		for (int i = 0; i < presetColors.Length; i++) {
 			MenuItemColorSelector preset = Swatch<MenuItemColorSelector>(colorRow, colorMenu, presetColors[i].name, i + 1, presetColors[i].color);
@@ -240,6 +235,16 @@ static partial class Scenes {
 		if (!inGame) ((MenuItemGoBack)back).sceneName = "MainMenu";
 		Link(menu, music, effects, name, colorRow, back);
 		return root;
+	}
+
+	// A row's own selection box: a menu of the items beside the row's label, under the row's menu.
+	static MenuSelect SubMenu(MenuItem row, MenuSelect superMenu, string name) {
+		GameObject selection = Make(name, row.gameObject, 0f, 0f, 2f);
+		Visible(selection);
+		Add<Quad>(selection);
+		MenuSelect select = Add<MenuSelect>(selection, m => m.isSubMenuSelect = true);
+		Add<SubMenuListener>(selection, l => l.superMenu = superMenu);
+		return select;
 	}
 
 	static T Swatch<T>(MenuItem row, MenuSelect colorMenu, string name, int index, Color color) where T : MenuItem {
