@@ -59,7 +59,7 @@ class InputScript {
 
 	static string OneLine(string text) { return (text ?? "").Replace("\n", "\\n"); }
 
-	static string XY(Vector3 v) { return v.x.ToString("0.00") + " " + v.y.ToString("0.00"); }
+	internal static string XY(Vector3 v) { return v.x.ToString("0.00") + " " + v.y.ToString("0.00"); }
 
 	static string HookState(Hook h) { return h.isAttached || h.isAttachedToPlayer ? "attached" : h.isShooting ? "shooting" : h.isReturning ? "returning" : "ready"; }
 

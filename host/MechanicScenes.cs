@@ -164,7 +164,7 @@ static partial class Scenes {
 }
 
 static partial class Scenes {
-	static string At(Transform t) { return t.position.x.ToString("0.00") + " " + t.position.y.ToString("0.00"); }
+	static string At(Transform t) { return InputScript.XY(t.position); }
 
 	// At `show`: the state of the mechanics in the level, each line only where such objects are.
 	public static void ShowMechanics() {
@@ -187,8 +187,6 @@ static partial class Scenes {
 			Console.WriteLine("Falling " + g.name + ": " + At(g.transform));
 		foreach (Asteroid a in UnityEngine.Object.FindObjectsOfType<Asteroid>())
 			Console.WriteLine("Asteroid " + a.name + ": " + At(a.transform) + ", radius " + a.radius.ToString("0.00"));
-		if (UnityEngine.Object.FindObjectOfType<Earthquake>() || UnityEngine.Object.FindObjectOfType<TriggerEarthQuake>())
-			Console.WriteLine("Camera: " + At(Camera.main.transform));
 		foreach (MasterAudioGroup g in UnityEngine.Object.FindObjectsOfType<MasterAudioGroup>())
 			if ((g.name == "Earthquake" || g.name == "Killed by boss" || g.name == "Attempting to swing well") && g.audio.isPlaying) Console.WriteLine("Sound " + g.name);
 	}

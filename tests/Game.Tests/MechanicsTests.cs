@@ -132,7 +132,7 @@ public class MechanicsTests {
 	public void EarthquakesSoundAndShakeTheCamera() {
 		var shows = Shows(Play(Level2 + Swing + Every(4f, 8.7f, 1f / 60f)));
 		float Jumps(IEnumerable<(float time, string[] lines)> part) {
-			var cams = part.Select(s => At(Line(s.lines, "Camera"))).ToList();
+			var cams = part.Select(s => At(Line(s.lines, "Camera Main Camera:"))).ToList();
 			return cams.Zip(cams.Skip(1), (a, b) => (float)Math.Sqrt((a.x - b.x) * (a.x - b.x) + (a.y - b.y) * (a.y - b.y))).Max();
 		}
 		int timed = shows.FindIndex(s => s.lines.Contains("Sound Earthquake"));
