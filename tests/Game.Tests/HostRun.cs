@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 
@@ -34,6 +35,12 @@ static class HostRun {
 		p.Exited += (sender, e) => File.Delete(inputFile);
 		p.EnableRaisingEvents = true;
 		return p;
+	}
+
+	// A value that the host saved in a PLAYER_PREFS file, or null.
+	public static string Pref(string file, string key) {
+		string line = File.ReadAllLines(file).FirstOrDefault(l => l.StartsWith(key + "\t"));
+		return line == null ? null : Uri.UnescapeDataString(line.Split('\t')[2]);
 	}
 
 	// The current item of the menu's Selection at each `show`, in order.

@@ -59,11 +59,6 @@ public class MultiplayerTests {
 	internal const string NamedGuestToLobby = "0.5 key Return; 1 key DownArrow; 1.1 key DownArrow; 1.2 key Return; 2.5 mouse 900 360; 2.6 click; " +
 		"2.7 type Guest; 2.8 mouse 10 10; 2.9 key Escape; 3.5 key DownArrow; 3.6 key Return; ";
 
-	static string Pref(string file, string key) {
-		string line = File.ReadAllLines(file).FirstOrDefault(l => l.StartsWith(key + "\t"));
-		return line == null ? null : Uri.UnescapeDataString(line.Split('\t')[2]);
-	}
-
 	// The text after "-- show at TIME" up to the next show.
 	internal static string Shown(string output, string time) {
 		Assert.Contains("-- show at " + time, output);
@@ -97,7 +92,7 @@ public class MultiplayerTests {
 		Assert.Contains("TextMesh MapName: Climb", Shown(output, "5.00"));
 		Assert.Contains("MenuSelect TeamSelection: Teams", Shown(output, "5.00"));
 		Assert.Equal(new[] { "J. Doe's Game Arena", "3", "7", "1", "0", "Battle", "1" },
-			new[] { "multiplayerGameName", "maxPlayers", "gameGoesUntil", "isTeam", "gameType", "selectedLevel", "hostMultiplayer" }.Select(k => Pref(prefs, k)));
+			new[] { "multiplayerGameName", "maxPlayers", "gameGoesUntil", "isTeam", "gameType", "selectedLevel", "hostMultiplayer" }.Select(k => HostRun.Pref(prefs, k)));
 		Assert.Contains("Loaded scene Battle", output);
 		Assert.Contains("Server initialized", output);
 		File.Delete(prefs);
@@ -112,7 +107,7 @@ public class MultiplayerTests {
 		string options = Shown(output, "10.50");
 		Assert.Contains("TextMesh MapName: StoryLevel1", options);
 		Assert.DoesNotContain("TextMesh MenuItem3", options);
-		Assert.Equal(new[] { "3", "StoryLevel1" }, new[] { Pref(prefs, "gameType"), Pref(prefs, "selectedLevel") });
+		Assert.Equal(new[] { "3", "StoryLevel1" }, new[] { HostRun.Pref(prefs, "gameType"), HostRun.Pref(prefs, "selectedLevel") });
 		Assert.Equal("Loaded scene SinglePlayerMaps", output.Split('\n').Last(l => l.StartsWith("Loaded scene")).Trim());
 		Assert.DoesNotContain("Server initialized", output);
 		File.Delete(prefs);

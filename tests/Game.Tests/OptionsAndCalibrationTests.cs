@@ -11,11 +11,6 @@ public class OptionsAndCalibrationTests {
 		"4 button 1 4; 4.1 axis 1 9 1; 4.2 axis 1 9 0; 4.3 axis 1 5 1; 4.4 axis 1 5 0; 4.5 axis 1 4 1; 4.6 axis 1 4 0; 4.7 button 1 5; " +
 		"4.8 axis 1 10 1; 4.9 axis 1 10 0; 5 show; ";
 
-	static string Pref(string file, string key) {
-		string line = File.ReadAllLines(file).FirstOrDefault(l => l.StartsWith(key + "\t"));
-		return line == null ? null : line.Split('\t')[2];
-	}
-
 	// J4: sliders move with keys, the name is typed after a click, a preset is picked; Back saves them and a new run shows them.
 	[Fact]
 	public void OptionsAreSavedOnBackAndShownInANewRun() {
@@ -23,10 +18,10 @@ public class OptionsAndCalibrationTests {
 		File.Delete(prefs);
 		HostRun.Run(ToOptions + "2.6 key RightArrow; 2.7 key RightArrow; 2.8 key DownArrow; 2.9 key LeftArrow; " +
 			"3.1 mouse 900 360; 3.2 click; 3.3 type Alice; 3.4 mouse 750 288; 3.5 key RightArrow; 3.6 key RightArrow; 3.8 key Escape; 4 quit", prefs: prefs);
-		Assert.Equal("0.8", Pref(prefs, "musicVolume").Substring(0, 3));
-		Assert.Equal("0.5", Pref(prefs, "soundEffectsVolume"));
-		Assert.Equal("Alice", Pref(prefs, "playerName"));
-		Assert.Equal(new[] { "0", "1", "0", "2" }, new[] { Pref(prefs, "colorR"), Pref(prefs, "colorG"), Pref(prefs, "colorB"), Pref(prefs, "colorIndex") });
+		Assert.Equal("0.8", HostRun.Pref(prefs, "musicVolume").Substring(0, 3));
+		Assert.Equal("0.5", HostRun.Pref(prefs, "soundEffectsVolume"));
+		Assert.Equal("Alice", HostRun.Pref(prefs, "playerName"));
+		Assert.Equal(new[] { "0", "1", "0", "2" }, new[] { HostRun.Pref(prefs, "colorR"), HostRun.Pref(prefs, "colorG"), HostRun.Pref(prefs, "colorB"), HostRun.Pref(prefs, "colorIndex") });
 
 		string output = HostRun.Run(ToOptions + "2.5 show", prefs: prefs);
 		Assert.Contains("MenuSelect ColorSelection: Green", output);
@@ -40,8 +35,8 @@ public class OptionsAndCalibrationTests {
 		File.Delete(prefs);
 		string output = HostRun.Run(ToCalibration + Calibrate + "5.1 button 1 1; 6 show", pads: 1, prefs: prefs);
 		Assert.Contains("TextMesh SubText: Press <b>A</b> to continue game", output);
-		Assert.Equal("Action2", Pref(prefs, "button_action_0_a"));
-		Assert.Equal("DPadRight", Pref(prefs, "button_action_0_dPadHorizontal"));
+		Assert.Equal("Action2", HostRun.Pref(prefs, "button_action_0_a"));
+		Assert.Equal("DPadRight", HostRun.Pref(prefs, "button_action_0_dPadHorizontal"));
 		Assert.Contains("MenuSelect Selection: SinglePlayerItem", output.Substring(output.IndexOf("-- show at 6")));
 
 		output = HostRun.Run("0.5 button 1 1; 0.6 show", pads: 1, prefs: prefs);
@@ -58,7 +53,7 @@ public class OptionsAndCalibrationTests {
 		string restarted = output.Substring(output.IndexOf("-- show at 5.20"));
 		Assert.Contains("TextMesh SubText: Press              to begin", restarted);
 		Assert.Contains("Loaded scene OptionsMenu", restarted);
-		Assert.True(!File.Exists(prefs) || Pref(prefs, "button_action_0_a") == null);
+		Assert.True(!File.Exists(prefs) || HostRun.Pref(prefs, "button_action_0_a") == null);
 	}
 
 	// J1, J2 with a pad: A leaves the splash, stick and d-pad move the highlight, A opens, B returns.

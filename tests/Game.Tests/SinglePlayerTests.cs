@@ -23,11 +23,6 @@ public class SinglePlayerTests {
 		return file;
 	}
 
-	internal static string Pref(string file, string key) {
-		string line = File.ReadAllLines(file).FirstOrDefault(l => l.StartsWith(key + "\t"));
-		return line == null ? null : line.Split('\t')[2];
-	}
-
 	// The blocks that each `show` printed, in order.
 	internal static string[] Shows(string output) { return output.Split("-- show at ").Skip(1).ToArray(); }
 
@@ -58,7 +53,7 @@ public class SinglePlayerTests {
 		Assert.Equal(new[] { "Level1", "Level2", "Level4" }, Maps(shows[2]));
 		Assert.Contains("Loaded scene StoryLevel2", output);
 		Assert.Contains("Loaded scene StoryLevel1", shows[2]);
-		Assert.Equal("1", Pref(prefs, "levelCompleted_StoryLevel2"));
+		Assert.Equal("1", HostRun.Pref(prefs, "levelCompleted_StoryLevel2"));
 		File.Delete(prefs);
 	}
 
@@ -87,8 +82,8 @@ public class SinglePlayerTests {
 			"2.8 key Escape; 3.5 key Return; 4.5 show", prefs: prefs);
 		Assert.Equal(new[] { "Level1", "Level2", "Level4", "Level5" }, Maps(Shows(output)[0]));
 		foreach (string level in new[] { "StoryLevel1", "StoryLevel2", "StoryLevel4" }) {
-			Assert.Equal("1", Pref(prefs, "levelCompleted_" + level));
-			Assert.Equal("3", Pref(prefs, "topNumStars_" + level));
+			Assert.Equal("1", HostRun.Pref(prefs, "levelCompleted_" + level));
+			Assert.Equal("3", HostRun.Pref(prefs, "topNumStars_" + level));
 		}
 		File.Delete(prefs);
 	}
@@ -112,7 +107,7 @@ public class SinglePlayerTests {
 		string output = HostRun.Run(ToMaps + "2.5 key Return; 3 mouse 496 432; 3.5 show; 8.5 quit", prefs: prefs);
 		Assert.Contains("MenuSelect Selection: Level2", Shows(output)[0]);
 		Assert.Contains("Loaded scene StoryLevel1", output);
-		Assert.Equal("StoryLevel1", Pref(prefs, "selectedLevel"));
+		Assert.Equal("StoryLevel1", HostRun.Pref(prefs, "selectedLevel"));
 		File.Delete(prefs);
 	}
 
@@ -139,7 +134,7 @@ public class SinglePlayerTests {
 		Assert.Equal(new[] { "Level Complete!" }, Lines(shows[1], "TextMesh LevelComplete:"));
 		Assert.Equal(new[] { "Star2", "Star3" }, Lines(shows[1], "TextMesh Star").Select(s => "Star" + s[0]));
 		Assert.Contains("TextMesh TimeToBeatStatic", shows[1]);
-		Assert.Equal(new[] { "2", "3", "1" }, new[] { "numStars_", "topNumStars_", "levelCompleted_" }.Select(k => Pref(prefs, k + "StoryLevel1")));
+		Assert.Equal(new[] { "2", "3", "1" }, new[] { "numStars_", "topNumStars_", "levelCompleted_" }.Select(k => HostRun.Pref(prefs, k + "StoryLevel1")));
 		Assert.Contains("MenuSelect Selection: SinglePlayerItem", shows[2]);
 		File.Delete(prefs);
 	}
@@ -152,7 +147,7 @@ public class SinglePlayerTests {
 		string block = Shows(output)[0];
 		Assert.Matches(@"^0:2\d\.\d\d$", Lines(block, "TextMesh FinalTime:")[0]);
 		Assert.Empty(Lines(block, "TextMesh Star"));
-		Assert.Equal("3", Pref(prefs, "topNumStars_StoryLevel1"));
+		Assert.Equal("3", HostRun.Pref(prefs, "topNumStars_StoryLevel1"));
 		File.Delete(prefs);
 	}
 
@@ -168,10 +163,10 @@ public class SinglePlayerTests {
 		string output = HostRun.Run(ToMaps + "2.5 key Return; " + Race(3.2f) + "8 show; 8.1 key DownArrow; 8.2 key DownArrow; 8.3 key Return; " +
 			"9.5 key Y; 10.5 show; 10.6 key Escape; 11.5 mouse 208 216; 11.6 click; 12.5 show; 12.6 quit", prefs: prefs);
 		string[] shows = Shows(output);
-		Assert.Equal(new[] { "Alice", "Bob", "Cy", "Dee", "Eve", "Alice", "Fay" }, Enumerable.Range(0, 7).Select(i => Pref(prefs, "highScoreName" + i + "StoryLevel1")));
-		float run = float.Parse(Pref(prefs, "highScore5StoryLevel1"), CultureInfo.InvariantCulture);
+		Assert.Equal(new[] { "Alice", "Bob", "Cy", "Dee", "Eve", "Alice", "Fay" }, Enumerable.Range(0, 7).Select(i => HostRun.Pref(prefs, "highScoreName" + i + "StoryLevel1")));
+		float run = float.Parse(HostRun.Pref(prefs, "highScore5StoryLevel1"), CultureInfo.InvariantCulture);
 		Assert.InRange(run, 3.5f, 6f);
-		Assert.Equal("12", Pref(prefs, "highScore12StoryLevel1"));
+		Assert.Equal("12", HostRun.Pref(prefs, "highScore12StoryLevel1"));
 
 		Assert.Equal(new[] { "#2 Bob", "#3 Cy", "#4 Dee", "#5 Eve", "#6 Alice [bold]", "#7 Fay", "#8 Gus", "#9 Hal", "#10 Ida" }, Rows(shows[0]));
 		string[] top = names.Take(5).Append("Alice").Concat(names.Skip(5).Take(4)).Select((n, i) => "#" + (i + 1) + " " + n + (n == "Alice" ? " [bold]" : "")).ToArray();
