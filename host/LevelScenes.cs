@@ -15,6 +15,12 @@ static partial class Scenes {
 		Physics.IgnoreLayerCollision(Layer("Character"), Layer("MenuItem"));
 	}
 
+	// A layer whose colliders meet only the players' blobs (layer Character).
+	static void TouchesOnlyBlobs(string layerName) {
+		for (int layer = 0; layer < 32; layer++)
+			if (layer != Layer("Character")) Physics.IgnoreLayerCollision(Layer(layerName), layer);
+	}
+
 	static void RegisterPlay() {
 		LayerSettings();
 		Engine.RegisterScene("SinglePlayerMaps", () => SinglePlayerMaps("SinglePlayerMaps", false));

@@ -8,9 +8,7 @@ using UnityEngine;
 static partial class Scenes {
 	static void RegisterMechanics() {
 		// A rock's kill zone is for blobs: hooks catch the rock's body, not the zone around it.
-		// A rock's kill zone touches only the blobs.
-		for (int layer = 0; layer < 32; layer++)
-			if (layer != Layer("Character")) Physics.IgnoreLayerCollision(Layer("Projectile"), layer);
+		TouchesOnlyBlobs("Projectile");
 		Engine.RegisterResource("Rock", () => RockObject("Rock", 0f, 0f));
 	}
 

@@ -7,9 +7,7 @@ using UnityEngine;
 static partial class Scenes {
 	static void RegisterMechanicsPart2() {
 		// Wall rocks light up for the player's own body and sub-blobs only.
-		int wallRock = Layer("WallRock");
-		for (int layer = 0; layer < 32; layer++)
-			if (layer != Layer("Character")) Physics.IgnoreLayerCollision(wallRock, layer);
+		TouchesOnlyBlobs("WallRock");
 		Engine.RegisterScene("StickyCircles", StickyCircles);
 		Engine.RegisterScene("Mushrooms", Mushrooms);
 		Engine.RegisterScene("Platforms", Platforms);
