@@ -8,6 +8,7 @@ using Whale;
 
 static partial class Scenes {
 	const string linkUrl = "http://games.example/vote";
+	const string backUrl = "http://games.example/back";
 	const string helperLevel = "StoryLevel3";
 
 	// The main menu's helpers: off the web the exit item stays (on the web options would link to the link item); a hint

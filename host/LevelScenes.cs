@@ -290,7 +290,7 @@ static partial class Scenes {
 			s.level5veil = Veil(root, "Level5Veil", 10f);
 			s.level5veil2 = Veil(root, "Level5Veil2", 10f);
 			s.getStarsUnlock = Label(Make("GetStarsUnlock", root, 10f, 2f), "");
-			s.getStarsUnlock2 = Label(Make("GetStarsUnlock2", root, 10f, 1.5f), "");
+			s.getStarsUnlock2 = Label(Make("GetStarsUnlock2", root, 10f, 1.5f), "more stars");
 			s.multiplePeopleCannotPlayThisMap = notice;
 			s.select = menu;
 			s.isHardMaps = hard;

@@ -117,8 +117,8 @@ static partial class Scenes {
 		MenuItemRetry retry = Item<MenuItemRetry>(menu, root, "MenuItem1", "Retry", -0.5f);
 		MenuItemLevelSelect levels = Item<MenuItemLevelSelect>(menu, root, "MenuItem2", "Level Select", -1.5f);
 		MenuItemMainMenu main = Item<MenuItemMainMenu>(menu, root, "MenuItem3", "Main Menu", -2.5f);
-		MenuItemOpenURL kickstarter = Item<MenuItemOpenURL>(menu, root, "KickstarterButton", "Back us", -3.5f);
-		MenuItemOpenURL greenlight = Item<MenuItemOpenURL>(menu, root, "GreenlightButton", "Vote for us", -3.5f);
+		MenuItemOpenURL kickstarter = Item<MenuItemOpenURL>(menu, root, "KickstarterButton", "Back us", -3.5f, backUrl);
+		MenuItemOpenURL greenlight = Item<MenuItemOpenURL>(menu, root, "GreenlightButton", "Vote for us", -3.5f, linkUrl);
 		kickstarter.transform.localPosition = new Vector3(-2.5f, -3.5f, 0f);
 		greenlight.transform.localPosition = new Vector3(2.5f, -3.5f, 0f);
 		Link(menu, next, retry, levels, main, kickstarter);
