@@ -44,15 +44,14 @@ public class HelperTests {
 		Assert.Equal(new[] { "CalibrationItem" }, HostRun.Selections(output));
 	}
 
-	// An empty link (the end menu's) does nothing: no URL, no scene, and the menu still moves.
+	// The end menu's link opens its URL, loads no scene, and the menu still moves.
 	[Fact]
-	public void EmptyLinkDoesNothing() {
+	public void EndMenuLinkOpensItsUrl() {
 		string output = Level(SinglePlayerTests.Race(0.5f) + "7 key DownArrow; 7.1 key DownArrow; 7.2 key DownArrow; 7.3 key DownArrow; 7.4 show; " +
 			"7.5 key Return; 8.4 key UpArrow; 8.5 show; 8.6 quit");
 		Assert.Equal(new[] { "KickstarterButton", "MenuItem3" }, HostRun.Selections(output));
 		string after = output.Substring(output.IndexOf("-- show at 7.40"));
-		Assert.Contains("happening:??", after);
-		Assert.DoesNotContain("OpenURL", after);
+		Assert.Single(after.Split('\n'), l => l.StartsWith("OpenURL http://games.example/back"));
 		Assert.DoesNotContain("Loaded scene", after);
 	}
 

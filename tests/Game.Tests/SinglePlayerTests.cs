@@ -59,7 +59,7 @@ public class SinglePlayerTests {
 
 	// J6: the maps open by completed maps and by the best stars of maps 1, 2 and 4 (8 open the bonus map).
 	[Theory]
-	[InlineData("levelCompleted_StoryLevel2", "Level1 Level4", "Get 8|")]
+	[InlineData("levelCompleted_StoryLevel2", "Level1 Level4", "Get 8|more stars")]
 	[InlineData("levelCompleted_StoryLevel1 levelCompleted_StoryLevel2 3 3 1", "Level1 Level2 Level4", "Get 1|more star")]
 	[InlineData("levelCompleted_StoryLevel1 levelCompleted_StoryLevel2 3 3 2", "Level1 Level2 Level4 Level5", "Bonus|Levels")]
 	public void MapsOpenByCompletionAndStars(string saved, string maps, string starsLabel) {
