@@ -2,6 +2,7 @@
 // name, tag, layer or component) or that carry them, wired as the scripts expect; art is a blank placeholder.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Whale;
 
@@ -34,6 +35,11 @@ static partial class Scenes {
 		"Loser", "Menu Back", "Menu Item Activated", "Menu Item Selected", "Murdered", "My team scores", "Other player joined",
 		"Other player leaves", "Other player readied up", "Other team scores", "Pause Menu Closed", "Pause Menu Opened", "Pull Trigger",
 		"Quad Killer", "Respawn", "Return Hook", "Returned hook", "Triple Killer", "Unstoppable Killer", "Winner"
+	};
+
+	// The levels besides the story levels that load the Template, each with a playlist named after it.
+	static readonly string[] ownLevels = {
+		"StickyCircles", "Mushrooms", "Platforms", "Checkpoints", "WallRocks", "Triggers", "CameraZones", "TutorialAgain", ArenaLevel, PitLevel, CourtLevel
 	};
 
 	// Helpers.
@@ -94,7 +100,7 @@ static partial class Scenes {
 		ma.musicPlaylists = new List<Playlist> {
 			new Playlist { playlistName = "Menu", clips = new List<AudioClip> { Clip("Menu Theme", 95f), Clip("Menu Theme 2", 110f) } }
 		};
-		foreach (string level in storyLevels)
+		foreach (string level in storyLevels.Concat(ownLevels))
 			ma.musicPlaylists.Add(new Playlist { playlistName = level, clips = new List<AudioClip> { Clip(level + " Theme", 120f) } });
 		ma.customEvents = new List<CustomEvent>();
 		foreach (string name in soundEvents) {
