@@ -256,9 +256,14 @@ static partial class Scenes {
 		start.hooks = new TextAsset { name = "GhostHooks", text = "" };
 	}
 
-	// By the sticky right wall, a zone that lifts the camera's view by 3 and keeps its centre left of x 17.8.
+	// The level whose zone above the spawn fires "Next Track" (EventSounds) at the music's NextTrackEvent.
+	const string nextTrackLevel = "CameraZones";
+
+	// By the sticky right wall, a zone that lifts the camera's view by 3 and keeps its centre left of x 17.8; above the
+	// spawn, the Next Track zone, which the player passes on the way up to the ceiling and falling back.
 	static void CameraZones() {
 		Room();
+		Zone<EventSounds>("NextTrackZone", 0f, 2.5f, 3f, 1f).customEventName = "Next Track";
 		CameraTrigger zone = Zone<CameraTrigger>("CameraZone", 22f, 2.5f, 8f, 9f);
 		zone.influenceDirection = new Vector3(0f, 3f, 0f);
 		zone.left = -10f; zone.right = 32f; zone.top = 12f; zone.bottom = -8f;

@@ -37,9 +37,10 @@ static partial class Scenes {
 		"Quad Killer", "Respawn", "Return Hook", "Returned hook", "Triple Killer", "Unstoppable Killer", "Winner"
 	};
 
-	// The levels besides the story levels that load the Template, each with a playlist named after it.
+	// Besides the story levels, the levels that load the Template, each with a one-theme playlist named after it (the Next
+	// Track level has songs of its own).
 	static readonly string[] ownLevels = {
-		"StickyCircles", "Mushrooms", "Platforms", "Checkpoints", "WallRocks", "Triggers", "CameraZones", "TutorialAgain", ArenaLevel, PitLevel, CourtLevel
+		"StickyCircles", "Mushrooms", "Platforms", "Checkpoints", "WallRocks", "Triggers", "TutorialAgain", ArenaLevel, PitLevel, CourtLevel
 	};
 
 	// Helpers.
@@ -102,6 +103,10 @@ static partial class Scenes {
 		};
 		foreach (string level in storyLevels.Concat(ownLevels))
 			ma.musicPlaylists.Add(new Playlist { playlistName = level, clips = new List<AudioClip> { Clip(level + " Theme", 120f) } });
+		// The songs of the level with the Next Track zone are short, so that a song changes soon.
+		Playlist songs = new Playlist { playlistName = nextTrackLevel };
+		for (int i = 1; i <= 4; i++) songs.clips.Add(Clip(nextTrackLevel + " Song " + i, 2f));
+		ma.musicPlaylists.Add(songs);
 		ma.customEvents = new List<CustomEvent>();
 		foreach (string name in soundEvents) {
 			ma.customEvents.Add(new CustomEvent { eventName = name, soundGroups = new List<string> { name } });
@@ -115,10 +120,12 @@ static partial class Scenes {
 		return go;
 	}
 
+	// The music; its NextTrackEvent skips a song, or returns to the one kept, at the song change after a "Next Track".
 	static GameObject PlaylistControllerObject() {
 		GameObject go = Make("PlaylistController");
 		Add<PlaylistController>(go, p => p.persistBetweenScenes = true);
 		Add<AudioSource>(go);
+		Add<NextTrackEvent>(go);
 		return go;
 	}
 

@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Whale;
 using Xunit;
@@ -72,5 +75,17 @@ public class AudioTests {
 		MasterAudio.FireCustomEvent("Next Track");
 		RunSeconds(1f);
 		Assert.Equal("A", music.CurrentPlaylistClip.name);
+	}
+
+	// J22, through the host: in CameraZones (2 s songs) the player, pulled up to the ceiling through the zone above the
+	// spawn, skips Song 2 at the first change; falling back through it, the next change returns to Song 1.
+	[Fact]
+	public void NextTrackZoneSkipsASongAndReturns() {
+		string prefs = Path.GetTempFileName();
+		File.WriteAllText(prefs, "isSinglePlayer\ti\t1\ngameType\ti\t3\n");
+		string output = HostRun.Run("0.5 axis 1 2 1; 0.6 hold LeftControl; 1.9 show; 2.2 show; 2.3 release LeftControl; 3.9 show; 4.2 show; 4.3 quit",
+			1, prefs: prefs, extraArgs: "--scene CameraZones");
+		File.Delete(prefs);
+		Assert.Equal("1331", string.Concat(Regex.Matches(output, @"Playing CameraZones Song (\d)").Select(m => m.Groups[1].Value)));
 	}
 }
