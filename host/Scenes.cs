@@ -2,6 +2,7 @@
 // name, tag, layer or component) or that carry them, wired as the scripts expect; art is a blank placeholder.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Whale;
 
@@ -34,6 +35,12 @@ static partial class Scenes {
 		"Loser", "Menu Back", "Menu Item Activated", "Menu Item Selected", "Murdered", "My team scores", "Other player joined",
 		"Other player leaves", "Other player readied up", "Other team scores", "Pause Menu Closed", "Pause Menu Opened", "Pull Trigger",
 		"Quad Killer", "Respawn", "Return Hook", "Returned hook", "Triple Killer", "Unstoppable Killer", "Winner"
+	};
+
+	// Besides the story levels, the levels that load the Template, each with a one-theme playlist named after it (the Next
+	// Track level has songs of its own).
+	static readonly string[] ownLevels = {
+		"StickyCircles", "Mushrooms", "Platforms", "Checkpoints", "WallRocks", "Triggers", "TutorialAgain", ArenaLevel, PitLevel, CourtLevel
 	};
 
 	// Helpers.
@@ -94,8 +101,12 @@ static partial class Scenes {
 		ma.musicPlaylists = new List<Playlist> {
 			new Playlist { playlistName = "Menu", clips = new List<AudioClip> { Clip("Menu Theme", 95f), Clip("Menu Theme 2", 110f) } }
 		};
-		foreach (string level in storyLevels)
+		foreach (string level in storyLevels.Concat(ownLevels))
 			ma.musicPlaylists.Add(new Playlist { playlistName = level, clips = new List<AudioClip> { Clip(level + " Theme", 120f) } });
+		// The songs of the level with the Next Track zone are short, so that a song changes soon.
+		Playlist songs = new Playlist { playlistName = nextTrackLevel };
+		for (int i = 1; i <= 4; i++) songs.clips.Add(Clip(nextTrackLevel + " Song " + i, 2f));
+		ma.musicPlaylists.Add(songs);
 		ma.customEvents = new List<CustomEvent>();
 		foreach (string name in soundEvents) {
 			ma.customEvents.Add(new CustomEvent { eventName = name, soundGroups = new List<string> { name } });
@@ -109,10 +120,12 @@ static partial class Scenes {
 		return go;
 	}
 
+	// The music; its NextTrackEvent skips a song, or returns to the one kept, at the song change after a "Next Track".
 	static GameObject PlaylistControllerObject() {
 		GameObject go = Make("PlaylistController");
 		Add<PlaylistController>(go, p => p.persistBetweenScenes = true);
 		Add<AudioSource>(go);
+		Add<NextTrackEvent>(go);
 		return go;
 	}
 
