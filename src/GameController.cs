@@ -1230,9 +1230,9 @@ public class GameController : MonoBehaviour {
 							// An empty slot above is treated as float.MaxValue, so the new time is
 							// never placed below an empty slot.
 							holderAboveUs = (holderAboveUs == 0) ? float.MaxValue : holderAboveUs;
-							// When the slot above is faster, this is where the new time belongs;
+							// When the slot above is as fast or faster, this is where the new time belongs;
 							// otherwise the slot above moves down one place.
-							if(holderAboveUs < finalGameTime)
+							if(holderAboveUs <= finalGameTime)
 							{
 								PlayerPrefs.SetFloat("highScore" + (i) + Application.loadedLevelName, finalGameTime);
 								PlayerPrefs.SetString("highScoreName" + i + Application.loadedLevelName, PlayerPrefs.GetString("playerName", "J. Doe"));

@@ -175,6 +175,17 @@ public class SinglePlayerTests {
 		File.Delete(prefs);
 	}
 
+	// J9: a run that ties the best time goes in below it under its own name, and its end menu marks it.
+	[Fact]
+	public void TyingRunGoesInBelowTheEqualTime() {
+		string prefs = Profile("isSinglePlayer i 1", "gameType i 3", "playerName s Ann");
+		HostRun.Run(Race(0f) + "5 quit", prefs: prefs, extraArgs: "--scene StoryLevel1");
+		File.AppendAllText(prefs, "playerName\ts\tBob\n");
+		string output = HostRun.Run(Race(0f) + "5 show", prefs: prefs, extraArgs: "--scene StoryLevel1");
+		File.Delete(prefs);
+		Assert.Equal(new[] { "#1 Ann", "#2 Bob [bold]" }, Rows(Shows(output)[0]));
+	}
+
 	// The bonus map (the boss level) is entered without choosing a level; its end menu still lists the run's rows.
 	[Fact]
 	public void BossLevelRunIsListedAtTheEnd() {
