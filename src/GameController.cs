@@ -130,6 +130,7 @@ public class GameController : MonoBehaviour {
 		if(GameObject.Find("Boss"))
 		{
 			isBossLevel = true;
+			PlayerPrefs.SetString("selectedLevel", Application.loadedLevelName);
 		}
 
 		oldFixeDeltaTime = Time.fixedDeltaTime;

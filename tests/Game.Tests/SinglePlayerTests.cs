@@ -186,19 +186,21 @@ public class SinglePlayerTests {
 		Assert.Equal(new[] { "#1 Ann", "#2 Bob [bold]" }, Rows(Shows(output)[0]));
 	}
 
-	// The bonus map (the boss level) is entered without choosing a level; its end menu still lists the run's rows.
+	// The bonus map (the boss level) is entered without choosing a level (the last chosen is map 1); its end menu still
+	// lists the run's rows, and Retry replays it.
 	[Fact]
-	public void BossLevelRunIsListedAtTheEnd() {
-		string prefs = Profile("firstTimePlayingStoryMode i 1", "levelCompleted_StoryLevel1 i 1", "levelCompleted_StoryLevel2 i 1",
+	public void BossLevelRunIsListedAtTheEndAndRetried() {
+		string prefs = Profile("firstTimePlayingStoryMode i 1", "selectedLevel s StoryLevel1", "levelCompleted_StoryLevel1 i 1", "levelCompleted_StoryLevel2 i 1",
 			"topNumStars_StoryLevel1 i 3", "topNumStars_StoryLevel2 i 3", "topNumStars_StoryLevel4 i 2");
 		// The pad aims up and right (the mouse's aim would move with the camera's shake) and the trigger hooks seven times.
 		string hooks = string.Join("; ", Enumerable.Range(0, 7).Select(i => (3.4 + 1.1 * i).ToString(CultureInfo.InvariantCulture) + " axis 1 9 1; " +
 			(4.4 + 1.1 * i).ToString(CultureInfo.InvariantCulture) + " axis 1 9 0"));
 		string output = HostRun.Run("0.5 key Return; 1 key Return; 2 key RightArrow; 2.2 key RightArrow; 2.4 key RightArrow; 2.6 key Return; " +
-			"3.3 axis 1 1 0.855; 3.3 axis 1 2 0.519; " + hooks + "; 12 show; 12.1 quit", 1, prefs: prefs);
+			"3.3 axis 1 1 0.855; 3.3 axis 1 2 0.519; " + hooks + "; 12 show; 12.5 key Return; 12.6 quit", 1, prefs: prefs);
 		string block = Shows(output)[0];
 		Assert.Equal(new[] { "You win!!!" }, Lines(block, "TextMesh EndTitle:"));
 		Assert.Equal(new[] { "#1 J. Doe [bold]" }, Rows(block));
+		Assert.Contains("Loaded scene BossLevel", block);
 		File.Delete(prefs);
 	}
 
