@@ -46,8 +46,7 @@ static partial class Scenes {
 
 	// The spawn stands in the first trigger; the second spans the room on the way up right. A level object (so that the
 	// ghost's replay, which turns the ghost off and on, does not end its wait) puts the player where the NPC ghost ends
-	// its first run. The tutorial's ghost waits high on the left; it is on from the start, so that its own Start, which
-	// makes a new localPlayers array, runs before the local player's.
+	// its first run. The tutorial's ghost waits high on the left, on from the start.
 	static void TutorialAgain() {
 		Room();
 		Player npc = SceneGhost("NPCGhost", "NPC", -5f, -1.5f);

@@ -238,9 +238,9 @@ public class Player : Blob
 			}
 		}
 		if (!shouldUpdate) {
-			// A player not set up through init by other code initialises itself here as local
-			// player 0.
-			localPlayers = new Player[1];
+			// A player not set up through init by other code initialises itself here, and one that
+			// is not a ghost as local player 0.
+			if (!isGhostPlayer) localPlayers = new Player[1];
 			NetworkViewID _00 = NetworkViewID.unassigned;
 			NetworkViewID _01 = NetworkViewID.unassigned;
 			NetworkViewID _02 = NetworkViewID.unassigned;

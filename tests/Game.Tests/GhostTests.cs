@@ -44,11 +44,13 @@ public class GhostTests {
 		Assert.Equal(new[] { -6f, 5f }, At(shows[5], "Tutorial"));
 	}
 
-	// A level start queues the run of the trigger that the player stands in and parks its ghost at the run's first frame.
+	// A level start queues the run of the trigger that the player stands in and parks its ghost at the run's first frame;
+	// the scene's ghosts leave the local player in place.
 	[Fact]
 	public void StartParksTheGhostAtItsRunsFirstFrame() {
 		string output = Level("0.05 inspect NPCGhost; 0.1 quit");
 		Assert.Contains("Object NPCGhost: at 0.00 0.00", output);
+		Assert.DoesNotContain("Exception", output);
 	}
 
 	// J18: the tutorial's run (about 4.3 s) is queued once and loops: its ghost is still there after the first pass,
