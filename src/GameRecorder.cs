@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Records each non-ghost player's frames and hook events while recording is on, and writes them as
-/// text files per player under a level and timestamp folder.
+/// text files per player under a timestamp folder, named time-player-game type-level.
 /// </summary>
 public class GameRecorder : MonoBehaviour
 {
@@ -95,11 +95,9 @@ public class GameRecorder : MonoBehaviour
 		foreach (KeyValuePair<Player,Recording> entry in recordings) {
 			Player player = entry.Key;
 			Recording recording = entry.Value;
-			string path = BASE_PATH + PlayerPrefs.GetString ("selectedLevel");
+			string path = Path.Combine (BASE_PATH, timeString);
 			Directory.CreateDirectory (path);
-			path = path + "\\" + timeString;
-			Directory.CreateDirectory (path);
-			path = path + "\\" + player.playerName;
+			path = Path.Combine (path, timeString + "-" + player.playerName + "-" + (GameType) PlayerPrefs.GetInt ("gameType") + "-" + PlayerPrefs.GetString ("selectedLevel"));
 			// Files are opened in append mode, so a second write with the same timestamp adds to
 			// the file instead of replacing it.
 			using (StreamWriter fileWriter = new StreamWriter(path + "-player.txt", true)) {

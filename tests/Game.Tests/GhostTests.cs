@@ -64,32 +64,38 @@ public class GhostTests {
 	}
 
 	// J19: with the recorder's debug switch on, pad X stops the run's recording and writes it as text files (colour, then
-	// the frames) under GameRecorder's Windows path, which here is one file name in the working folder; X again starts a
-	// new recording. Without the switch X does nothing. The ghost menu looks in c:\ropeHookPlaybacks\, which is no folder
-	// here.
+	// the frames) in a folder per run, named by its time, under GameRecorder's Windows path, which here is a folder of
+	// that name in the working folder; X again starts a new recording. Without the switch X does nothing. The ghost menu
+	// lists the run with its player and map, and A on its row stores the run's folder as ghostFile.
 	[Fact]
-	public void DebugRecorderWritesTheRunAndTheGhostMenuLooksForIt() {
+	public void DebugRecorderWritesTheRunAndTheGhostMenuListsIt() {
 		string dir = Directory.CreateTempSubdirectory().FullName;
 		try {
 			string output = Level("1.5 button 1 2; 2 button 1 2; 2.5 quit", "--recorder-debug on", dir);
 			Assert.Contains("startRecording\nstopRecording\nstartRecording\n", string.Join("\n", output.Split('\n').Where(l => l.EndsWith("Recording"))) + "\n");
-			string[] files = Directory.GetFileSystemEntries(dir).Select(Path.GetFileName).ToArray();
-			Assert.Equal(4, files.Length);
-			string player = files.Single(f => f.EndsWith("-player.txt"));
-			Assert.Matches(@"^c:\\ropeHookPlaybacks\\TutorialAgain\\\d\d_\d\d_\d\d__\d\d_\d\d_\d\d\\Rec-player\.txt$", player);
+			string folder = Directory.GetDirectories(Path.Combine(dir, "c:\\ropeHookPlaybacks\\")).Single();
+			string[] files = Directory.GetFiles(folder).Select(Path.GetFileName).ToArray();
+			Assert.Equal(2, files.Length);
+			string player = Path.GetFileName(folder) + "-Rec-Race-TutorialAgain-player.txt";
+			Assert.Matches(@"^\d\d_\d\d_\d\d__\d\d_\d\d_\d\d-", player);
+			Assert.Contains(player, files);
 			Assert.Contains(player.Replace("player", "hooks"), files);
-			string[] run = File.ReadAllLines(Path.Combine(dir, player));
+			string[] run = File.ReadAllLines(Path.Combine(folder, player));
 			Assert.Equal("0.2,0.6,1", run[0]);
 			Assert.InRange(run.Length, 9, 12);
 			Assert.True(float.Parse(run[^1].Split(',')[0], CultureInfo.InvariantCulture) < 1.5f);
 
 			Assert.DoesNotContain("stopRecording", Level("1.5 button 1 2; 2 quit"));
 			string prefs = Profile("loadMenu s GhostMenu");
-			output = HostRun.Run("0.5 key Return; 1.5 show", pads: 1, prefs: prefs, workDir: dir);
+			output = HostRun.Run("0.5 key Return; 1.5 key DownArrow; 1.7 show; 1.8 button 1 0; 2 quit", pads: 1, prefs: prefs, workDir: dir);
+			string ghostFile = HostRun.Pref(prefs, "ghostFile");
 			File.Delete(prefs);
 			Assert.Contains("Loaded scene GhostMenu\n", output);
-			Assert.Contains("DirectoryNotFoundException: Could not find a part of the path '" + dir + "/c:\\ropeHookPlaybacks\\'", output);
-			Assert.Contains("MenuSelect Selection: Back", Shows(output)[0]);
+			string show = Shows(output)[0];
+			Assert.Equal(new[] { "Rec" }, Lines(show, "TextMesh Name:"));
+			Assert.Equal(new[] { "TutorialAgain" }, Lines(show, "TextMesh Map:"));
+			Assert.Contains("MenuSelect Selection: GhostRow(Clone)", show);
+			Assert.Equal(Path.Combine("c:\\ropeHookPlaybacks\\", Path.GetFileName(folder)), ghostFile);
 		} finally {
 			Directory.Delete(dir, true);
 		}
