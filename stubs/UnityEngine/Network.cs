@@ -80,7 +80,7 @@ namespace UnityEngine {
 		static readonly string ownGuid = Guid.NewGuid().ToString("N").Substring(0, 20);
 		static int nextViewId;
 		public static NetworkPeerType peerType { get; internal set; }
-		public static double time { get { return Time.realtimeSinceStartup + NetworkTransport.timeOffset; } }
+		public static double time { get { return NetworkTransport.clock.Elapsed.TotalSeconds + NetworkTransport.timeOffset; } }
 		public static bool isServer { get { return peerType == NetworkPeerType.Server; } }
 		public static bool isClient { get { return peerType == NetworkPeerType.Client; } }
 		public static NetworkPlayer player { get; private set; } = new NetworkPlayer(0, ownGuid);

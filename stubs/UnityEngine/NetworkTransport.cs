@@ -80,7 +80,8 @@ namespace UnityEngine {
 		}
 
 		static readonly Queue<Action> inbox = new Queue<Action>();
-		static readonly Stopwatch clock = Stopwatch.StartNew();
+		// Real time: the frames' pace while networking, and Network.time (with the offset that the welcome sets).
+		internal static readonly Stopwatch clock = Stopwatch.StartNew();
 		static readonly List<Peer> clients = new List<Peer>();
 		static readonly List<(int view, int sender, byte[] frame)> buffered = new List<(int, int, byte[])>();
 		static readonly Dictionary<Type, MethodInfo> serializers = new Dictionary<Type, MethodInfo>();
@@ -263,7 +264,7 @@ namespace UnityEngine {
 			if (kind == Wire.Welcome && Network.peerType == NetworkPeerType.Connecting) {
 				Network.SetPlayerIndex(r.ReadInt32());
 				server.player = new NetworkPlayer(0, r.ReadString());
-				timeOffset = r.ReadDouble() - Time.realtimeSinceStartup;
+				timeOffset = r.ReadDouble() - clock.Elapsed.TotalSeconds;
 				Network.peerType = NetworkPeerType.Client;
 				Engine.Broadcast("OnConnectedToServer");
 			} else if (kind == Wire.Refuse) {
