@@ -212,6 +212,25 @@ public class MultiplayerTests {
 		}
 	}
 
+	// J15: a guest whose frames stall for 2 s of real time, then hooks the ceiling and swings up to it, is followed on the
+	// host: the host's last sight of him is where he hangs.
+	[Fact]
+	public void GuestIsFollowedAfterAStall() {
+		string prefs = Path.GetTempFileName();
+		File.WriteAllText(prefs, "playerName\ts\tGuest\n");
+		using (GameServerProcess server = new GameServerProcess())
+		using (Peer host = new Peer(HostDefaults + string.Concat(Enumerable.Range(9, 14).Select(t => t + " show; ")) + "24 quit", server.Address)) {
+			host.WaitFor("Server initialized");
+			using (Peer guest = new Peer(ToMultiplayer + Downs(2.5f, 6) + "2.8 key Return; 4 wait 0.5; 4.3 key Return; 7 wait 2; " +
+				"7.1 axis 1 4 -1; 7.1 axis 1 5 1; 7.2 hold Joystick1Button5; 16 show; 16.1 quit", server.Address, 1, prefs)) {
+				float hangs = Xs(Shown(guest.Output(), "16.0"), "Guest")[0];
+				string seen = host.Output().Split("-- show").Last(s => s.Contains("Player Guest"));
+				Assert.InRange(Xs(seen, "Guest")[0], hangs - 1, hangs + 1);
+			}
+		}
+		File.Delete(prefs);
+	}
+
 	// J15: a game that filled up after the joiner listed it refuses the connection: "Game is full", then the menu.
 	[Fact]
 	public void FullGameRefusesTheJoiner() {
