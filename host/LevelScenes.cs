@@ -8,18 +8,27 @@ using Whale;
 static partial class Scenes {
 	static int Layer(string name) { return LayerMask.NameToLayer(name); }
 
+	// The players' layers: the body (and its arms and guns) on Character, the sub-blobs around it on SubBlob.
+	static readonly string[] blobLayers = { "Character", "SubBlob" };
+
 	// The project's layer collision matrix: a player's own parts don't collide with each other nor with the menus
 	// shown over a level; hooks only trigger.
 	static void LayerSettings() {
-		Physics.IgnoreLayerCollision(Layer("Character"), Layer("Character"));
-		Physics.IgnoreLayerCollision(Layer("Character"), Layer("MenuItem"));
+		foreach (string blob in blobLayers) {
+			foreach (string other in blobLayers) Physics.IgnoreLayerCollision(Layer(blob), Layer(other));
+			Physics.IgnoreLayerCollision(Layer(blob), Layer("MenuItem"));
+		}
 	}
 
-	// A layer whose colliders meet only the players' blobs (layer Character).
-	static void TouchesOnlyBlobs(string layerName) {
+	// A layer whose colliders meet only the given layers.
+	static void TouchesOnly(string layerName, params string[] layers) {
+		int[] kept = System.Array.ConvertAll(layers, Layer);
 		for (int layer = 0; layer < 32; layer++)
-			if (layer != Layer("Character")) Physics.IgnoreLayerCollision(Layer(layerName), layer);
+			if (System.Array.IndexOf(kept, layer) < 0) Physics.IgnoreLayerCollision(Layer(layerName), layer);
 	}
+
+	// A layer whose colliders meet the players' blobs (body and sub-blobs) and nothing else.
+	static void TouchesOnlyBlobs(string layerName) { TouchesOnly(layerName, blobLayers); }
 
 	static void RegisterPlay() {
 		LayerSettings();
@@ -71,7 +80,7 @@ static partial class Scenes {
 	static GameObject SubBlobPrefab() {
 		GameObject go = Make("SubBlob");
 		go.tag = "Player";
-		go.layer = Layer("Character");
+		go.layer = Layer("SubBlob");
 		Visible(go);
 		Add<Rigidbody>(go, r => { r.mass = 0.1f; r.drag = 0.5f; r.freezeRotation = true; r.constraints = RigidbodyConstraints.FreezePositionZ; });
 		Add<SphereCollider>(go, c => c.radius = 0.25f);

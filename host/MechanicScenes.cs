@@ -81,19 +81,26 @@ static partial class Scenes {
 		});
 	}
 
-	// A black hole mid-corridor: gravity turns toward it; asteroids circle it; a rock and loose debris fall into it.
+	// A black hole beyond the goal: gravity turns toward it, with a fixed pull on the body and on each sub-blob that the
+	// hooks cannot beat, only steer across. So the pull carries the blob along the corridor, past the checkpoint and over
+	// the spikes, and holds it against a wall short of the goal; a hook to the sticky ceiling above lifts it over the
+	// wall, and the pull takes it on through the goal. Asteroids circle the hole; loose debris falls into it, and so does
+	// the rock once a hook has taken it: it floats low past the wall, out of the blob's way and with a clear fall (one
+	// resting against the wall would kill each blob that the pull brings there).
 	static void BlackHoleLevel() {
-		GameObject hole = Make("BlackHole", null, 15f, 1.5f);
+		GameObject hole = Make("BlackHole", null, 40f, 1.5f);
 		Visible(hole);
 		Add<SphereCollider>(hole, c => c.radius = 1f);
-		Add<AsteroidBelt>(Make("AsteroidBelt", null, 15f, 1.5f), b => {
+		Add<AsteroidBelt>(Make("AsteroidBelt", null, 40f, 1.5f), b => {
 			b.asteroidPrefab1 = AsteroidPrefab("Asteroid1", 0.3f);
 			b.asteroidPrefab2 = AsteroidPrefab("Asteroid2", 0.4f);
 			b.asteroidPrefab3 = AsteroidPrefab("Asteroid3", 0.5f);
 			b.numAsteroids = 4; b.radius = 3; b.thickness = 2;
 			b.velocityMagnitude = 2f; b.velocityVariation = 0.5f;
 		});
-		RockObject("Rock", -2f, 3.5f);
+		// From the floor up to 2 below the ceiling: the blob rests against it, level with the hole, until hooked up.
+		Block("HoleWall", "Untagged", 22f, 0.5f, 1f, 5f, false);
+		RockObject("Rock", 26f, -1f);
 		GameObject debris = Make("Debris", null, 24f, 3f);
 		Visible(debris);
 		Add<Rigidbody>(debris, r => { r.useGravity = false; r.constraints = RigidbodyConstraints.FreezePositionZ; });

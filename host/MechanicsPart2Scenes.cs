@@ -6,8 +6,10 @@ using UnityEngine;
 
 static partial class Scenes {
 	static void RegisterMechanicsPart2() {
-		// Wall rocks light up for the player's own body and sub-blobs only.
-		TouchesOnlyBlobs("WallRock");
+		// The wall rocks and the particle checkpoint take the Player from the collider that enters them: their layers meet
+		// the players' bodies only, not the sub-blobs (nor the hooks' aiming cast, which looks at the Default layer).
+		TouchesOnly("WallRock", "Character");
+		TouchesOnly("ParticleCheckpoint", "Character");
 		Engine.RegisterScene("StickyCircles", StickyCircles);
 		Engine.RegisterScene("Mushrooms", Mushrooms);
 		Engine.RegisterScene("Platforms", Platforms);
@@ -152,6 +154,7 @@ static partial class Scenes {
 		Coin(coins, "FlowCoin2", 3.5f, 2.05f);
 		Coin(coins, "FlowCoin3", 4.9f, 2f);
 		GameObject checkpoint = Block("ParticleCheckpoint", "Checkpoint", 4f, 2f, 1f, 8f, true);
+		checkpoint.layer = Layer("ParticleCheckpoint");
 		checkpoint.renderer.sharedMaterial.color = new Color(1f, 0.5f, 0f);
 		Add<Checkpoint>(checkpoint, c => c.spawnPosition = Make("CheckpointSpawn", checkpoint, 0f, -2f));
 		GameObject before = Make("BeforeTexture", checkpoint), after = Make("AfterTexture", checkpoint);

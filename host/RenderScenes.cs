@@ -1,6 +1,7 @@
 // What the renderer is fed (J21): the second story level gets the level art that the renderer's scripts build and move
 // (procedural meshes, hair and colour trails over a small outline mesh, parallax layers, colour pulses, an earthquake)
-// and its camera a start zoom; `show` prints what these scripts hand the renderer.
+// and its camera a start zoom; the HighScore screen a pulse from the player's colour; `show` prints what these scripts
+// hand the renderer.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -91,14 +92,22 @@ static partial class Scenes {
 		for (int i = 0; i < 3; i++) Art("Cloud" + (i + 1), clouds, -5f + 10f * i, 4f, 0f);
 		Add<ParallaxWithVariation>(clouds, p => { p.amount = 0.3f; p.variation = 0.05f; });
 
-		// Colour pulses.
+		// Colour pulses, from white and from the player's current colour (the HighScore screen has the one that keeps the
+		// colour its player had when it was made).
 		Add<ColorPulse>(Art("Pulse", root, -4f, 4f, 10f), p => p.duration = 2f);
 		GameObject playerPulse = Art("PlayerPulse", root, 0f, 4f, 10f);
 		Add<ParticleSystem>(playerPulse);
 		Add<ColorPulse>(playerPulse, p => { p.usePlayerColor = true; p.duration = 2f; });
-		Add<playerColorPulse>(Art("PlayerColourPulse", root, 4f, 4f, 10f), p => { p.colorEnd = Color.black; p.duration = 2f; });
 
 		Add<Earthquake>(Make("Earthquake"), e => e.delay = 3f);
+	}
+
+	// A pulse from the first local player's colour to black. playerColorPulse reads that colour as it is made, so it goes
+	// in a scene built only once that player has started: the HighScore screen, opened from the maps over the menu
+	// template, whose player has run by then however the menus were reached (boot, a level's Main Menu or Quit Map). A
+	// level, or a menu that the template loads with it, is built before its player starts, with no local player yet.
+	static void PlayerColourPulse(GameObject parent, float x, float y) {
+		Add<playerColorPulse>(Art("PlayerColourPulse", parent, x, y, 10f), p => { p.colorEnd = Color.black; p.duration = 2f; });
 	}
 }
 
@@ -152,6 +161,7 @@ static class RenderShow {
 		}
 		GameObject parts = GameObject.Find("RenderParts");
 		if (parts) foreach (MeshFilter f in parts.GetComponentsInChildren<MeshFilter>()) Part(f);
+		foreach (playerColorPulse p in UnityEngine.Object.FindObjectsOfType<playerColorPulse>()) Part(p.GetComponent<MeshFilter>());
 		string[] splats = UnityEngine.Object.FindObjectsOfType<GameObject>().Where(s => s.transform.parent != null && s.transform.parent.name == "SplatPool")
 			.Select(s => s.name.Replace("(Clone)", "") + " " + F(s.transform.position.x) + " " + F(s.transform.position.y) + " " + F(s.transform.position.z) + " rot " + F(s.transform.eulerAngles.z)).ToArray();
 		if (splats.Length > 0) Console.WriteLine("Splats: " + string.Join("; ", splats));

@@ -1,6 +1,7 @@
 // Single player around the levels: the menu player in MenuTemplate, the stars and high-score button of the maps,
 // the race maps (the hard maps, where several pads hide the first map), the end-of-level menu in the Template, the
-// HighScore screen with its local and global lists, and the ghost that replays a picked run. Art is a blank placeholder.
+// HighScore screen with its local and global lists (and a pulse from the player's colour), and the ghost that replays
+// a picked run. Art is a blank placeholder.
 using UnityEngine;
 using Whale;
 
@@ -12,13 +13,13 @@ static partial class Scenes {
 		Engine.RegisterResource("DeathMarker", () => { GameObject m = Make("DeathMarker"); Visible(m); return m; });
 	}
 
-	// A player that only replays a run; when its replay ends, the local players take its place.
+	// A player that only replays a picked run beside the local player, and goes when the run ends. It carries no
+	// ReplaceGhostWithPlayerWhenDonePlaying: that belongs on a level object that hands a scene ghost's end to the player
+	// (TutorialAgain), as the replay switches the ghost off and on, which would end its wait with the camera held.
 	static GameObject GhostPlayerPrefab() {
 		GameObject go = PlayerPrefab();
 		go.name = "GhostPlayer";
-		Player ghost = go.GetComponent<Player>();
-		ghost.isGhostPlayer = true;
-		Add<ReplaceGhostWithPlayerWhenDonePlaying>(go, r => r.ghostPlayer = ghost);
+		go.GetComponent<Player>().isGhostPlayer = true;
 		return go;
 	}
 
@@ -91,6 +92,7 @@ static partial class Scenes {
 		Label(separator, "...");
 		separator.SetActive(false);
 		Add<LoadGlobalHighScores>(global, l => { l.rowPrefab = GlobalScoreRow(menu); l.menuSelect = menu; l.separator = separator; });
+		PlayerColourPulse(root, 0f, 5f);
 	}
 
 	// What the end menu makes when it opens: the high-score panel with the global rows closest to the run, and a child

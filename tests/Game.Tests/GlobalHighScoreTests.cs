@@ -62,3 +62,38 @@ public class GlobalHighScoreTests : IClassFixture<GameServerProcess> {
 		Assert.DoesNotContain("Player :", replay.Last());
 	}
 }
+
+public class HighScoreGhostCameraTests : IClassFixture<GameServerProcess> {
+	readonly GameServerProcess server;
+	public HighScoreGhostCameraTests(GameServerProcess server) { this.server = server; }
+
+	// J10: Ann's run is the only row. Bob opens the high scores from the maps (Y) and picks her row; her ghost replays
+	// beside him while he sets off a second behind it, and the camera follows Bob during the ghost's run and after it.
+	// The waits (real time, no frames) let the list, then her run, arrive on a known frame: Return at 3.1 s activates the
+	// row at 3.82 s, so the level's first frame runs a physics step, in which the ghost is made before Bob's player; a
+	// ghost that starts after that player was set up drops him from the local players (issue 22), so the run is laid out
+	// so that it does not.
+	[Fact]
+	public void CameraFollowsThePlayerDuringAndAfterAPickedGhostsRun() {
+		string ann = Profile("firstTimePlayingStoryMode i 1", "playerName s Ann"), bob = Profile("firstTimePlayingStoryMode i 1", "playerName s Bob");
+		HostRun.Run(ToMaps + "2.5 key Return; " + Race(3.2f) + "12 quit", server: server.Address, prefs: ann);
+		string output = HostRun.Run(ToMaps + "2.5 key Y; 2.6 wait 1; 3.1 key Return; 3.82 wait 1; 3.84 wait 1; " + Race(4.9f) +
+			"6.99 inspect Player Camera Target; 7 show; 9.49 inspect Player Camera Target; 9.5 show; 9.6 quit", server: server.Address, prefs: bob);
+		File.Delete(ann);
+		File.Delete(bob);
+		Assert.DoesNotContain("Exception", output);
+		// Each inspect comes in the frame of the show after it.
+		string[] shows = Shows(output), targets = Lines(output, "Object Player Camera Target: at");
+		float X(string line) { return float.Parse(line.Split(' ')[0], CultureInfo.InvariantCulture); }
+		float Of(string block, string prefix) { return X(Lines(block, prefix)[0]); }
+		for (int i = 0; i < 2; i++) {
+			float player = Of(shows[i], "Player Bob:");
+			Assert.InRange(X(targets[i]), player - 0.5f, player + 0.5f);
+			Assert.InRange(Of(shows[i], "Camera Main Camera:"), player - 3f, player);
+		}
+		Assert.True(Of(shows[0], "Player :") > Of(shows[0], "Player Bob:") + 5f);
+		Assert.True(Of(shows[0], "Player Bob:") > 8f);
+		Assert.Empty(Lines(shows[1], "Player :"));
+		Assert.True(Of(shows[1], "Player Bob:") > 25f);
+	}
+}

@@ -105,6 +105,18 @@ public class MechanicsPart2Tests {
 		Assert.All(all.Skip(1), l => Assert.Contains("playing", l));
 	}
 
+	// J20: the particle checkpoint and the wall rocks take the Player from the collider that enters them, so their layers
+	// meet the player's body only: the 16 sub-blobs (on a layer of their own) pass through them without a throw, and the
+	// body still lights the checkpoint and each rock on its way up.
+	[Fact]
+	public void CheckpointAndWallRocksMeetOnlyThePlayersBody() {
+		string checkpoint = Level("Checkpoints", Hook(1f, 0.7f, 0.7f, 2.3f) + "2.5 inspect AfterTexture; 2.6 quit");
+		string rocks = Level("WallRocks", Hook(1f, 0.7f, 0.7f, 2.3f) + "2.4 inspect WallRock1,WallRock2,WallRock3; 2.5 quit");
+		Assert.DoesNotContain("Exception", checkpoint + rocks);
+		Assert.DoesNotContain("inactive", At(checkpoint, "2.50")[0]);
+		Assert.Equal(3, At(rocks, "2.40").Count(l => l.Contains("shown, sprite Rock Glow colour 1.00 0.00 0.50 1.00")));
+	}
+
 	// Pulled along the floor to the goal, the player passes each helper: the zone it leaves goes, crates drop, the
 	// hanging block goes, the cover clears as the ground pieces fall, the gate behind closes, the empty zone does nothing,
 	// and the goal spins faster; the links dropped one after another, and the ghost lost its colliders for a while.

@@ -144,19 +144,43 @@ public class MechanicsTests {
 		Assert.True(Jumps(shows.Skip(zone).Take(30)) > 0.3f);
 	}
 
-	static float ToHole((float x, float y) p) { return (float)Math.Sqrt((p.x - 15f) * (p.x - 15f) + (p.y - 1.5f) * (p.y - 1.5f)); }
+	// The black hole of map 4, beyond its goal.
+	const float HoleX = 40f, HoleY = 1.5f;
+
+	static float ToHole((float x, float y) p) { return (float)Math.Sqrt((p.x - HoleX) * (p.x - HoleX) + (p.y - HoleY) * (p.y - HoleY)); }
+
+	// Map 4 from the maps (the level starts at about 3.4 s): the hole's pull carries the blob to the wall short of the
+	// goal by 4 s; a hook to the ceiling above (from 5.1 s) lifts it over.
+	const string OverTheWall = "5 mouse 700 700; 5.1 hold Mouse0; ";
 
 	// Black-hole gravity: with a BlackHole in the level, gravity turns toward it for the player's blobs, for a body
-	// that carries PutOnBlackHoleGravity and for a rock once it has been hooked.
+	// that carries PutOnBlackHoleGravity and for a rock once it has been hooked (the blue hook, fired down at the rock
+	// past the wall as the blob comes over it, then let go).
 	[Fact]
 	public void BlackHoleDrawsBlobsRocksAndDebris() {
-		var shows = Shows(Play(Level4 + "3.3 axis 1 1 -0.6; 3.3 axis 1 2 0.8; 3.3 axis 1 9 1; 3.5 axis 1 9 0; " + Every(3.5f, 6f, 0.25f), 1));
+		var shows = Shows(Play(Level4 + OverTheWall + "5.75 release Mouse0; 5.75 mouse 900 100; 5.75 hold Mouse1; 6.05 release Mouse1; " + Every(3.5f, 9f, 0.25f)));
 		foreach (string name in new[] { "Player", "Falling Debris", "Rock Rock" }) {
 			var distances = shows.Select(s => ToHole(At(Line(s.lines, name)))).ToList();
 			Assert.True(distances[0] > 8f, name);
 			Assert.True(distances.Min() < 3.5f, name);
 		}
-		Assert.EndsWith(", pulled, last touch 1", Line(shows[0].lines, "Rock Rock"));
+		Assert.Contains(shows, s => Line(s.lines, "Rock Rock").EndsWith(", pulled, last touch 1"));
+	}
+
+	// J7, J6: map 4 can be finished. The pull holds the blob against the wall, level with the hole; hooked up over it, the
+	// blob is taken on through the goal, and the level's stars are saved (3 for the fast run, over the 2 saved before).
+	[Fact]
+	public void Map4IsFinishedOverTheWallAndItsStarsSaved() {
+		string prefs = Progress();
+		string output = HostRun.Run(Level4 + "4.6 show; 5 show; " + OverTheWall + "6.5 show; 6.6 quit", prefs: prefs);
+		var shows = Shows(output);
+		Assert.All(shows.Take(2), s => Assert.InRange(At(Line(s.lines, "Player")).x, 20f, 21.5f));
+		Assert.Null(Line(shows[1].lines, "TextMesh LevelComplete"));
+		Assert.NotNull(Line(shows[2].lines, "TextMesh LevelComplete"));
+		Assert.DoesNotContain("Exception", output);
+		Assert.Equal("1", HostRun.Pref(prefs, "levelCompleted_StoryLevel4"));
+		Assert.Equal("3", HostRun.Pref(prefs, "topNumStars_StoryLevel4"));
+		File.Delete(prefs);
 	}
 
 	// The belt sets its asteroids out evenly round the ring, each at a radius within the belt's thickness.
@@ -164,7 +188,7 @@ public class MechanicsTests {
 	public void AsteroidsStartSpreadEvenlyRoundTheRing() {
 		var first = Shows(Play(Level4 + Every(3.2f, 3.6f, 1f / 60f))).First(s => s.lines.Any(l => l.StartsWith("Asteroid")));
 		List<string> belt = first.lines.Where(l => l.StartsWith("Asteroid")).ToList();
-		List<double> angles = belt.Select(l => { var p = At(l); return (Math.Atan2(p.x - 15, p.y - 1.5) * 180 / Math.PI + 360) % 360; }).OrderBy(a => a).ToList();
+		List<double> angles = belt.Select(l => { var p = At(l); return (Math.Atan2(p.x - HoleX, p.y - HoleY) * 180 / Math.PI + 360) % 360; }).OrderBy(a => a).ToList();
 		for (int i = 0; i < angles.Count; i++)
 			Assert.InRange(((i + 1 < angles.Count ? angles[i + 1] : angles[0] + 360) - angles[i]), 80, 100);
 		List<float> radii = belt.Select(l => float.Parse(l.Substring(l.LastIndexOf(' ') + 1), CultureInfo.InvariantCulture)).ToList();
@@ -184,7 +208,7 @@ public class MechanicsTests {
 			(float x, float y) a = At(before[i]), b = At(after[i]);
 			Assert.InRange(ToHole(a), radius - 0.05f, radius + 0.05f);
 			Assert.InRange(ToHole(b), radius - 0.05f, radius + 0.05f);
-			double turn = Math.Atan2(b.y - 1.5, b.x - 15) - Math.Atan2(a.y - 1.5, a.x - 15);
+			double turn = Math.Atan2(b.y - HoleY, b.x - HoleX) - Math.Atan2(a.y - HoleY, a.x - HoleX);
 			Assert.InRange((turn + 4 * Math.PI) % (2 * Math.PI), 0.2, 2.0);
 		}
 	}

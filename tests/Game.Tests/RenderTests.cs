@@ -165,23 +165,44 @@ public class RenderTests {
 		Assert.Equal(0, splats.Length % 2);
 	}
 
-	// The pulses go from their start colour to black and back every 4 s (from white, from the player's colour); the
-	// player-colour pulse starts from the colour of the first local player when the level is built (the menu's blob).
+	// The pulses go from their start colour to black and back every 4 s (from white, from the player's colour).
 	[Fact]
 	public void ColourPulsesSwingToBlackAndBack() {
 		string output = level2.Value;
-		List<string> pulse = Lines(output, "Part Pulse: "), player = Lines(output, "Part PlayerPulse: "), start = Lines(output, "Part PlayerColourPulse: ");
-		float[] shows = { 3.6f, 4.6f }, toBlackAt = new float[2];
+		List<string> pulse = Lines(output, "Part Pulse: "), player = Lines(output, "Part PlayerPulse: ");
+		float[] shows = { 3.6f, 4.6f };
 		for (int s = 0; s < 2; s++) {
 			float t = shows[s] - 1f / 60f, toBlack = (2f - Math.Abs(t % 4f - 2f)) / 2f;
 			Near(1f - toBlack, After(pulse[s], "colour ")[0], 0.01f, "pulse");
 			float[] p = After(player[s], "colour ");
 			Near(1f - toBlack, p[0], 0.01f, "player pulse");
 			Assert.Equal(new[] { 0f, 0f, 1f, 1f, 0f, 0f, 1f }, p.Skip(1));
-			toBlackAt[s] = toBlack;
 		}
-		float[] first = After(start[0], "colour "), second = After(start[1], "colour ");
-		for (int c = 0; c < 3; c++)
-			if (first[c] > 0.05f) Near(first[c] * (1f - toBlackAt[1]) / (1f - toBlackAt[0]), second[c], 0.02f, "player-colour pulse");
+		Assert.Empty(Lines(output, "Part PlayerColourPulse: "));
+	}
+
+	// The pulse that keeps the colour of the first local player as it is made is the HighScore screen's, built over the
+	// menu template once its player has started, however the maps were reached: here at boot, and by Quit Map from a
+	// level (which empties the local players). Each time it swings from the menu player's colour toward black and back,
+	// and nothing throws.
+	[Fact]
+	public void HighScorePulseSwingsFromTheMenuPlayersColour() {
+		string output = Run(ToLevel1.Replace("2.5 key Return", "2.5 key Y") + "3 show; 3.4 show; 3.8 show; 4 key Return; 5.5 key Return; " +
+			"7.5 key Escape; 8 key DownArrow; 8.2 key DownArrow; 8.4 key DownArrow; 8.6 key Return; 10.5 key Y; 11 show; 11.4 show; 11.8 show");
+		Assert.DoesNotContain("Exception", output);
+		Assert.Equal(2, Regex.Matches(output, "Loaded scene HighScore").Count);
+		string[] shows = output.Split("-- show at ").Skip(1).ToArray();
+		for (int visit = 0; visit < 2; visit++) {
+			List<float> toward = new List<float>();
+			foreach (string show in shows.Skip(3 * visit).Take(3)) {
+				float[] player = Numbers(Lines(show, "Colour J. Doe: ")[0]), pulse = After(Lines(show, "Part PlayerColourPulse: ")[0], "colour ");
+				int top = Array.IndexOf(player, player.Max());
+				float share = pulse[top] / player[top];
+				for (int c = 0; c < 3; c++) Near(share * player[c], pulse[c], 0.02f, "pulse channel " + c);
+				toward.Add(share);
+			}
+			Assert.All(toward, share => Assert.InRange(share, 0f, 1.01f));
+			Assert.True(toward.Max() - toward.Min() > 0.1f, string.Join(" ", toward));
+		}
 	}
 }
