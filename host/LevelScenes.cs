@@ -8,8 +8,9 @@ using Whale;
 static partial class Scenes {
 	static int Layer(string name) { return LayerMask.NameToLayer(name); }
 
-	// The players' layers: the body (and its arms and guns) on Character, the sub-blobs around it on SubBlob.
-	static readonly string[] blobLayers = { "Character", "SubBlob" };
+	// The players' layers: the body on Player, the sub-blobs around it (and its arms and guns) on Character, which the
+	// hooks' rock check (Hook.cs) reads as the sub-blobs' layer.
+	static readonly string[] blobLayers = { "Player", "Character" };
 
 	// The project's layer collision matrix: a player's own parts don't collide with each other nor with the menus
 	// shown over a level; hooks only trigger.
@@ -80,7 +81,7 @@ static partial class Scenes {
 	static GameObject SubBlobPrefab() {
 		GameObject go = Make("SubBlob");
 		go.tag = "Player";
-		go.layer = Layer("SubBlob");
+		go.layer = Layer("Character");
 		Visible(go);
 		Add<Rigidbody>(go, r => { r.mass = 0.1f; r.drag = 0.5f; r.freezeRotation = true; r.constraints = RigidbodyConstraints.FreezePositionZ; });
 		Add<SphereCollider>(go, c => c.radius = 0.25f);
@@ -116,7 +117,7 @@ static partial class Scenes {
 	static GameObject PlayerPrefab() {
 		GameObject go = Make("Player");
 		go.tag = "Player";
-		go.layer = Layer("Character");
+		go.layer = Layer("Player");
 		Visible(go);
 		Add<Rigidbody>(go, r => { r.mass = 1f; r.drag = 0.2f; r.freezeRotation = true; r.constraints = RigidbodyConstraints.FreezePositionZ; });
 		Add<SphereCollider>(go, c => c.radius = 0.5f);

@@ -8,8 +8,8 @@ static partial class Scenes {
 	static void RegisterMechanicsPart2() {
 		// The wall rocks and the particle checkpoint take the Player from the collider that enters them: their layers meet
 		// the players' bodies only, not the sub-blobs (nor the hooks' aiming cast, which looks at the Default layer).
-		TouchesOnly("WallRock", "Character");
-		TouchesOnly("ParticleCheckpoint", "Character");
+		TouchesOnly("WallRock", "Player");
+		TouchesOnly("ParticleCheckpoint", "Player");
 		Engine.RegisterScene("StickyCircles", StickyCircles);
 		Engine.RegisterScene("Mushrooms", Mushrooms);
 		Engine.RegisterScene("Platforms", Platforms);

@@ -106,7 +106,7 @@ public class MechanicsPart2Tests {
 	}
 
 	// J20: the particle checkpoint and the wall rocks take the Player from the collider that enters them, so their layers
-	// meet the player's body only: the 16 sub-blobs (on a layer of their own) pass through them without a throw, and the
+	// meet the player's body only: the 16 sub-blobs (on another layer) pass through them without a throw, and the
 	// body still lights the checkpoint and each rock on its way up.
 	[Fact]
 	public void CheckpointAndWallRocksMeetOnlyThePlayersBody() {
