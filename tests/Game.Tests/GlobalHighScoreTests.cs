@@ -37,17 +37,23 @@ public class GlobalHighScoreTests : IClassFixture<GameServerProcess> {
 	readonly GameServerProcess server;
 	public GlobalHighScoreTests(GameServerProcess server) { this.server = server; }
 
+	// Ann races map 1 in 3.2 s; then Bob's input runs from the splash. Returns what Bob's run printed.
+	internal static string AfterAnnsRun(GameServerProcess server, string bobInput) {
+		string ann = Profile("firstTimePlayingStoryMode i 1", "playerName s Ann"), bob = Profile("firstTimePlayingStoryMode i 1", "playerName s Bob");
+		HostRun.Run(ToMaps + "2.5 key Return; " + Race(3.2f) + "12 quit", server: server.Address, prefs: ann);
+		string output = HostRun.Run(bobInput, server: server.Address, prefs: bob);
+		File.Delete(ann);
+		File.Delete(bob);
+		return output;
+	}
+
 	// J10: after Ann's run and Bob's slower one, Bob's end menu shows his local row, then the global rows around his run;
 	// the HighScore screen lists both globally in time order, Bob's row marked. Picking Ann's row downloads her run,
 	// loads the level, and a ghost replays it (moving, hooking) and leaves when done.
 	[Fact]
 	public void GlobalListShowsBothRunsAndAPickedRunReplaysAsAGhost() {
-		string ann = Profile("firstTimePlayingStoryMode i 1", "playerName s Ann"), bob = Profile("firstTimePlayingStoryMode i 1", "playerName s Bob");
-		HostRun.Run(ToMaps + "2.5 key Return; " + Race(3.2f) + "12 quit", server: server.Address, prefs: ann);
-		string output = HostRun.Run(ToMaps + "2.5 key Return; 2.6 mouse 400 250; " + Race(9.2f) + "16 show; 16.1 key DownArrow; 16.2 key DownArrow; " +
-			"16.3 key Return; 17.5 key Y; 19 show; 19.1 key Return; 20.5 show; 21.5 show; 22.5 show; 23.5 show; 26 show; 26.1 quit", server: server.Address, prefs: bob);
-		File.Delete(ann);
-		File.Delete(bob);
+		string output = AfterAnnsRun(server, ToMaps + "2.5 key Return; 2.6 mouse 400 250; " + Race(9.2f) + "16 show; 16.1 key DownArrow; 16.2 key DownArrow; " +
+			"16.3 key Return; 17.5 key Y; 19 show; 19.1 key Return; 20.5 show; 21.5 show; 22.5 show; 23.5 show; 26 show; 26.1 quit");
 		string[] shows = Shows(output);
 		Assert.Equal(new[] { "#1 Bob [bold]", "#1 Ann", "#2 Bob [bold]" }, Rows(shows[0]));
 		Assert.Equal(new[] { "#1 Bob [bold]", "#1 Ann", "#2 Bob [bold]" }, Rows(shows[1]));
@@ -70,17 +76,11 @@ public class HighScoreGhostCameraTests : IClassFixture<GameServerProcess> {
 	// J10: Ann's run is the only row. Bob opens the high scores from the maps (Y) and picks her row; her ghost replays
 	// beside him while he sets off a second behind it, and the camera follows Bob during the ghost's run and after it.
 	// The waits (real time, no frames) let the list, then her run, arrive on a known frame: Return at 3.1 s activates the
-	// row at 3.82 s, so the level's first frame runs a physics step, in which the ghost is made before Bob's player; a
-	// ghost that starts after that player was set up drops him from the local players (issue 22), so the run is laid out
-	// so that it does not.
+	// row at 3.82 s.
 	[Fact]
 	public void CameraFollowsThePlayerDuringAndAfterAPickedGhostsRun() {
-		string ann = Profile("firstTimePlayingStoryMode i 1", "playerName s Ann"), bob = Profile("firstTimePlayingStoryMode i 1", "playerName s Bob");
-		HostRun.Run(ToMaps + "2.5 key Return; " + Race(3.2f) + "12 quit", server: server.Address, prefs: ann);
-		string output = HostRun.Run(ToMaps + "2.5 key Y; 2.6 wait 1; 3.1 key Return; 3.82 wait 1; 3.84 wait 1; " + Race(4.9f) +
-			"6.99 inspect Player Camera Target; 7 show; 9.49 inspect Player Camera Target; 9.5 show; 9.6 quit", server: server.Address, prefs: bob);
-		File.Delete(ann);
-		File.Delete(bob);
+		string output = GlobalHighScoreTests.AfterAnnsRun(server, ToMaps + "2.5 key Y; 2.6 wait 1; 3.1 key Return; 3.82 wait 1; 3.84 wait 1; " + Race(4.9f) +
+			"6.99 inspect Player Camera Target; 7 show; 9.49 inspect Player Camera Target; 9.5 show; 9.6 quit");
 		Assert.DoesNotContain("Exception", output);
 		// Each inspect comes in the frame of the show after it.
 		string[] shows = Shows(output), targets = Lines(output, "Object Player Camera Target: at");
