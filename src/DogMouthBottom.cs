@@ -11,7 +11,7 @@ public class DogMouthBottom : MonoBehaviour {
 			yield break;
 		}
 		
-		while(!GameController.instance.gameOver){
+		while(!GameController.instance || !GameController.instance.gameOver){
 			
 			// Each bite comes after a random wait of 1 to 1.5 s. The spring opens the jaw for 0.3
 			// s, then the motor slams it shut.
@@ -41,9 +41,9 @@ public class DogMouthBottom : MonoBehaviour {
 		Player player = Player.localPlayers[0];
 		
 		// The parent is turned to face the first local player along x.
-		if(player.transform.position.x < transform.position.x && transform.parent.rotation.y != 180){
+		if(player.transform.position.x < transform.position.x && transform.parent.eulerAngles.y != 180){
 			transform.parent.rotation = Quaternion.Euler(0, 180, 0);
-		} else if(player.transform.position.x > transform.position.x && transform.parent.rotation.y != 0){
+		} else if(player.transform.position.x > transform.position.x && transform.parent.eulerAngles.y != 0){
 			transform.parent.rotation = Quaternion.Euler(0, 0, 0);
 		}
 	}

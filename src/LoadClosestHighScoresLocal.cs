@@ -31,14 +31,14 @@ public class LoadClosestHighScoresLocal : MonoBehaviour {
 		
 		// Worked numbers: rank 1, 4 worse and 4 better, 20 scores gives min -3, so 3 extra slots
 		// go to the end, showing 0 through 8.
-		int minCheckRank = playerRank - numWorsePlayers;
+		int minCheckRank = playerRank - numBetterPlayers;
 		int extraAtBeginning = 0;
 		if(minCheckRank < 0) {
 			extraAtBeginning = -minCheckRank;
 			minCheckRank = 0;
 		}
 		
-		int maxCheckRank = playerRank + numBetterPlayers;
+		int maxCheckRank = playerRank + numWorsePlayers;
 		int extraAtEnd = 0;
 		if(maxCheckRank > maxScoreIndex) {
 			extraAtEnd = maxCheckRank - maxScoreIndex;

@@ -16,8 +16,8 @@ public class LoadMultiplayerGameStats : MonoBehaviour {
 			return;
 		GameController gc = GameController.instance;
 		
-		// The Points column is shown only in Points games; Time only in single player or Race.
-		if(GameController.instance.gameType != GameType.Points)
+		// The Points column is shown only in Points and Basketball games; Time only in single player or Race.
+		if(GameController.instance.gameType != GameType.Points && GameController.instance.gameType != GameType.Basketball)
 			transform.FindChild("Points").gameObject.SetActive(false);
 		if(!GameController.instance.isSinglePlayer && GameController.instance.gameType != GameType.Race) {
 			transform.FindChild("Time").gameObject.SetActive(false);

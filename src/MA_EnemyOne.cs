@@ -17,11 +17,10 @@ public class MA_EnemyOne : MonoBehaviour
 
         trans = transform;
 
-        // Per-frame steps are fixed from the spawn frame's deltaTime and never rescaled, so the
-        // actual speed depends on frame rate.
-        speed = UnityEngine.Random.Range(-3, -8) * Time.deltaTime;
+        // Speeds in units a second, applied each frame with that frame's deltaTime.
+        speed = UnityEngine.Random.Range(-3, -8);
 
-        horizSpeed = UnityEngine.Random.Range(-3, 3) * Time.deltaTime;
+        horizSpeed = UnityEngine.Random.Range(-3, 3);
     }
 
     private void OnCollisionEnter(Collision collision)
@@ -33,8 +32,8 @@ public class MA_EnemyOne : MonoBehaviour
     private void Update()
     {
         var pos = trans.position;
-        pos.x += horizSpeed;
-        pos.y += speed;
+        pos.x += horizSpeed * Time.deltaTime;
+        pos.y += speed * Time.deltaTime;
         trans.position = pos;
         trans.Rotate(Vector3.down * 300 * Time.deltaTime);
 

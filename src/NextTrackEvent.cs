@@ -47,6 +47,10 @@ public class NextTrackEvent : MonoBehaviour, ICustomEventReceiver {
 		RegisterReceiver();
 	}
 
+	void OnDestroy() {
+		if (PlaylistController.Instances.Count > 0) PlaylistController.Instances[0].SongChanged -= SongChanged;
+	}
+
 	void OnDisable() {
 		UnregisterReceiver();
 	}

@@ -52,11 +52,15 @@ public class Snake : MonoBehaviour {
 	static List<Snake> allSnakes = new List<Snake>();
 
 	void Awake() {
-		// Only snakes under a Hydra join the static list used by resetAllSnakes; the list is never
-		// cleared, so destroyed snakes remain in it.
+		// Only snakes under a Hydra join the static list used by resetAllSnakes; each leaves it when
+		// destroyed.
 		if(transform.parent.GetComponent<Hydra>()) {
 			allSnakes.Add(this);
 		}
+	}
+
+	void OnDestroy() {
+		allSnakes.Remove(this);
 	}
 	
 	// Use this for initialization
