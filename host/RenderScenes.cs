@@ -102,10 +102,9 @@ static partial class Scenes {
 		Add<Earthquake>(Make("Earthquake"), e => e.delay = 3f);
 	}
 
-	// A pulse from the first local player's colour to black. playerColorPulse reads that colour as it is made, so it goes
-	// in a scene built only once that player has started: the HighScore screen, opened from the maps over the menu
-	// template, whose player has run by then however the menus were reached (boot, a level's Main Menu or Quit Map). A
-	// level, or a menu that the template loads with it, is built before its player starts, with no local player yet.
+	// A pulse from the first local player's colour to black. playerColorPulse takes that colour in its first frame with
+	// that player and keeps it; it stands on the HighScore screen, opened from the maps over the menu template, whose
+	// player has run by then however the menus were reached (boot, a level's Main Menu or Quit Map).
 	static void PlayerColourPulse(GameObject parent, float x, float y) {
 		Add<playerColorPulse>(Art("PlayerColourPulse", parent, x, y, 10f), p => { p.colorEnd = Color.black; p.duration = 2f; });
 	}

@@ -88,7 +88,7 @@ public class Blob : MonoBehaviour {
 	virtual public void setColor(Color c) {
 		for (int i = 0; i < subBlobs.Length; i++) {
 			subBlobs[i].renderer.material.color = c;
-			((SubBlob)subBlobs[i].GetComponent<SubBlob>()).ball.shouldUpdateColor = true;
+			if (metaballRenderer) ((SubBlob)subBlobs[i].GetComponent<SubBlob>()).ball.shouldUpdateColor = true;
 		}
 	}
 

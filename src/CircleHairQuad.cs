@@ -50,7 +50,7 @@ public class CircleHairQuad : MonoBehaviour
 		}
 	}
 
-	public virtual void FixedUpdate()
+	public virtual void Update()
 	{
 		// Rebuilds only in the editor, when the padded collider size no longer matches the stored
 		// size.
@@ -113,6 +113,7 @@ public class CircleHairQuad : MonoBehaviour
 				vertexIndex++;
 			}
 		}
+		meshFilter.sharedMesh.Clear();
 		meshFilter.sharedMesh.vertices = vertices;
 		meshFilter.sharedMesh.uv = uv;
 		int[] triangles = new int[this.uDiv * this.vDiv * 2 * 3];

@@ -132,6 +132,7 @@ public class CircleHairQuadInstance : MonoBehaviour {
 			}
 		}
 		
+		thisMesh.sharedMesh.Clear();
 		thisMesh.sharedMesh.vertices = vertices;
 		thisMesh.sharedMesh.uv = uvs;
 		

@@ -33,8 +33,8 @@ public class CircleMesh : MonoBehaviour {
 		}
 	}
 	
-	private void OnDetroy() {
-            DestroyImmediate(renderer.sharedMaterial);
+	private void OnDestroy() {
+            DestroyImmediate(GetComponent<MeshFilter>().sharedMesh);
 		GetComponent<MeshFilter>().sharedMesh = null;
 	}
 

@@ -82,10 +82,9 @@ public class EndOfSinglePlayerLevelMenu : MonoBehaviour
 		star2OriginalScale = star2.transform.localScale;
 		star3OriginalScale = star3.transform.localScale;
 		
-		// These copy the star scales, not the outline scales.
-		star1OutlineOriginalScale = star1.transform.localScale;
-		star2OutlineOriginalScale = star2.transform.localScale;
-		star3OutlineOriginalScale = star3.transform.localScale;
+		star1OutlineOriginalScale = star1Outline.transform.localScale;
+		star2OutlineOriginalScale = star2Outline.transform.localScale;
+		star3OutlineOriginalScale = star3Outline.transform.localScale;
 		
 		// The boss level has no Continue item, so Retry and the two link buttons are rewired
 		// around it.

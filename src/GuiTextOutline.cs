@@ -14,7 +14,7 @@ public class GuiTextOutline : MonoBehaviour {
 	private string originalText;
 	private GUIText parentGUIText;
         
-    private bool outlineEnabled;
+    private bool outlineEnabled = true;
  
     void Awake()
 	{

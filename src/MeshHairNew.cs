@@ -132,7 +132,7 @@ public class MeshHairNew : MonoBehaviour {
 				unmanagedVertices[index] = vertices[currentLayer][currentVertex];
 				// uv.x carries path distance and uv.y the layer fraction from 0 on the first layer
 				// to 1 on the last.
-				unmanagedUvs[index] = new Vector2(pathDistances[currentLayer][currentVertex], ((float)currentLayer) / ((float)(numLayers - 1)));
+				unmanagedUvs[index] = new Vector2(pathDistances[currentLayer][currentVertex], ((float)currentLayer) / ((float)Mathf.Max(numLayers - 1, 1)));
 				index++;
 			}
 		}
@@ -150,11 +150,11 @@ public class MeshHairNew : MonoBehaviour {
 			int t2 = 0;
 			// Walks both neighbouring layers together, always stepping the side whose next vertex
 			// is nearer along the path, so trimmed layers with fewer points still stitch up.
-			while(t1 < vertices[currentSet].Count - 2 || t2 < vertices[currentSet + 1].Count - 2) {
+			while(t1 < vertices[currentSet].Count - 1 || t2 < vertices[currentSet + 1].Count - 1) {
 				int v1 = tempTotalVertices + t1;
 				int v2 = tempTotalVertices + vertices[currentSet].Count + t2;
 				int v3;
-				if(t1 + 1 < pathDistances[currentSet].Count && (pathDistances[currentSet][t1 + 1] < pathDistances[currentSet + 1][t2 + 1] || t2 + 1 > pathDistances[currentSet + 1].Count)) {
+				if(t1 + 1 < pathDistances[currentSet].Count && (t2 + 1 >= pathDistances[currentSet + 1].Count || pathDistances[currentSet][t1 + 1] < pathDistances[currentSet + 1][t2 + 1])) {
 					v3 = v1 + 1;
 					t1++;
 				} else {

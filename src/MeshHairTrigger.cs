@@ -58,8 +58,8 @@ public class MeshHairTrigger : MonoBehaviour {
 					meshHairs[i].colorTint[currentVertex].a = meshHairs[0].colorTint[currentVertex].a;
 				}
 				// move it onto the mesh
-				meshHairs[i].mesh.uv2 = meshHairs[0].heightReductions;
-				meshHairs[i].mesh.colors = meshHairs[0].colorTint;
+				meshHairs[i].mesh.uv2 = meshHairs[i].heightReductions;
+				meshHairs[i].mesh.colors = meshHairs[i].colorTint;
 			}
 		}
 

@@ -375,7 +375,7 @@ public class MetaballRenderer : MonoBehaviour
         float r_1 = kEncodeMul[1] - (int)kEncodeMul[1];
         kEncodeMul[2] = 65025.0f * val;
         float r_2 = kEncodeMul[2] - (int)kEncodeMul[2];
-        kEncodeMul[3] = 160581370f * val;
+        kEncodeMul[3] = 16581375f * val;
         float r_3 = kEncodeMul[3] - (int)kEncodeMul[3];
 
         float low = r_3 * kEncodeBit;

@@ -46,7 +46,7 @@ public class PauseMenuListener : MonoBehaviour
             MenuItem menuItemRestart = pauseMenu.transform.parent.FindChild("MenuItem2").GetComponent<MenuItem>();
             MenuItem menuItemQuitMap = pauseMenu.transform.parent.FindChild("MenuItem3").GetComponent<MenuItem>();
             // MenuItem2 becomes the selection. With only two entries left, up and down on each
-            // point to the other, so navigation wraps.
+            // point to the other, so navigation wraps; in single player MenuItem0 is kept below.
             pauseMenu.startItem = pauseMenu.currentItem = menuItemRestart;
             pauseMenu.updateTarget();
 
@@ -55,6 +55,18 @@ public class PauseMenuListener : MonoBehaviour
             menuItemRestart.down = menuItemQuitMap;
             menuItemQuitMap.up = menuItemRestart;
             menuItemQuitMap.down = menuItemRestart;
+
+            // In single player MenuItem0 stays, first and between MenuItem3 and MenuItem2.
+            if (GameController.instance.isSinglePlayer)
+            {
+                MenuItem menuItemLastCheckpoint = pauseMenu.transform.parent.FindChild("MenuItem0").GetComponent<MenuItem>();
+                pauseMenu.startItem = pauseMenu.currentItem = menuItemLastCheckpoint;
+                pauseMenu.updateTarget();
+                menuItemLastCheckpoint.up = menuItemQuitMap;
+                menuItemLastCheckpoint.down = menuItemRestart;
+                menuItemRestart.up = menuItemLastCheckpoint;
+                menuItemQuitMap.down = menuItemLastCheckpoint;
+            }
         }
     }
 }

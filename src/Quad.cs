@@ -85,9 +85,9 @@ public class Quad : MonoBehaviour {
 			filter.sharedMesh = new Mesh();
         }
 
-        // Buffers are reallocated only when the grid vertex count changes, e.g. uDiv 2 and vDiv 3
-        // give 12 vertices and 36 triangle indices.
-        if (vertices == null || vertices.Length != (uDiv + 1) * (vDiv + 1)) {
+        // Buffers are reallocated only when the grid vertex or triangle count changes, e.g. uDiv 2
+        // and vDiv 3 give 12 vertices and 36 triangle indices.
+        if (vertices == null || vertices.Length != (uDiv + 1) * (vDiv + 1) || tri.Length != uDiv * vDiv * 6) {
             vertices = new Vector3[(uDiv + 1) * (vDiv + 1)];
             textureCoords = new Vector2[(uDiv + 1) * (vDiv + 1)];
             tri = new int[uDiv * vDiv * 6];
@@ -111,6 +111,7 @@ public class Quad : MonoBehaviour {
         }
 
 
+		filter.sharedMesh.Clear();
 		filter.sharedMesh.vertices = vertices;
 		filter.sharedMesh.uv = textureCoords;
 

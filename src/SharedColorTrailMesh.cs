@@ -50,6 +50,9 @@ public class SharedColorTrailMesh {
 				normals.Insert(j, sourceNormals[i]);
 			}
 		}
+		// Each layer holds the vertices kept, which are fewer than half when collider ones are skipped.
+		verticesPerLayer = vertices.Count;
+		totalVertices = verticesPerLayer * numLayers;
 
 		this.vertices = new Vector3[totalVertices];
 		for(int i = 0; i < numLayers; i++) {

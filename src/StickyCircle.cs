@@ -100,7 +100,7 @@ public class StickyCircle : MonoBehaviour {
 			circleHair2.SetActive(false);
 			circleHair3.SetActive(false);
 			circleHair4.SetActive(false);
-		}else if(length != 0 && !circleHair1.activeSelf){
+		}else if(length > 0 && !circleHair1.activeSelf){
 			circleHair1.SetActive(true);
 			circleHair2.SetActive(true);
 			circleHair3.SetActive(true);

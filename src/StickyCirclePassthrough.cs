@@ -172,7 +172,7 @@ public class StickyCirclePassthrough : MonoBehaviour {
 			circleHair2.SetActive(false);
 			circleHair3.SetActive(false);
 			circleHair4.SetActive(false);
-		}else if(length != 0 && !circleHair1.activeSelf){
+		}else if(length > 0 && !circleHair1.activeSelf){
 			circleHair1.SetActive(true);
 			circleHair2.SetActive(true);
 			circleHair3.SetActive(true);
@@ -181,10 +181,10 @@ public class StickyCirclePassthrough : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// ball is set only when setup took the metaball path.
+	/// ball is set only when setup took the metaball path; otherwise there is no ball to hide.
 	/// </summary>
 	public void goAway(){
-		ball.disabled = true;
+		if(ball != null) ball.disabled = true;
 	}
 	
 	/// <summary>

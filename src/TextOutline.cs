@@ -48,6 +48,8 @@ public class TextOutline : MonoBehaviour
                 float y = borderOffsetWorldSpace * Mathf.Cos(coefficient);
 
                 GameObject instance = new GameObject();
+                // Made anew at each Awake, also in the editor, so the copies are never saved with the scene.
+                instance.hideFlags = HideFlags.DontSave;
                 TextMesh instanceMesh = instance.AddComponent<TextMesh>();
 
                 instance.transform.parent = gameObject.transform;

@@ -3,12 +3,12 @@ using UnityEngine;
 namespace Whale {
 public class MenuItemOptionsBack : MenuItem {
 	public void Update(){
-		if(Calibration.negativeButtonPressedAny) {goBack();}//allows B button to replace esc button
+		if(Calibration.negativeButtonPressedAny && GameObject.Find("GameController") != null) {goBack();}//allows B button to replace esc button, in game only as activated
 	}
 
 	public override void activated () {
-		// Outside a game nothing happens here; only the B or escape path in Update closes the
-		// options.
+		// Outside a game nothing happens here, nor on B or escape in Update: there is no pause
+		// menu to go back to.
 		if(GameObject.Find("GameController") != null)//if in game
 		{
 			goBack();

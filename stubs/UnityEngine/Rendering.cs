@@ -88,7 +88,15 @@ namespace UnityEngine {
 		Color[] colorsValue = new Color[0];
 		int[] trianglesValue = new int[0];
 		static T[] Copy<T>(T[] a) { return a == null ? new T[0] : (T[])a.Clone(); }
-		public Vector3[] vertices { get { return Copy(verticesValue); } set { verticesValue = Copy(value); } }
+		// As the engine: fewer vertices than the triangles reference are refused, with an error.
+		public Vector3[] vertices {
+			get { return Copy(verticesValue); }
+			set {
+				Vector3[] v = Copy(value);
+				foreach (int t in trianglesValue) if (t >= v.Length) { Debug.LogError("Mesh.vertices is too small. The supplied vertex array has less vertices than are referenced by the triangles array."); return; }
+				verticesValue = v;
+			}
+		}
 		public Vector3[] normals { get { return Copy(normalsValue); } set { normalsValue = Copy(value); } }
 		public Vector2[] uv { get { return Copy(uvValue); } set { uvValue = Copy(value); } }
 		public Vector2[] uv2 { get { return Copy(uv2Value); } set { uv2Value = Copy(value); } }

@@ -89,4 +89,16 @@ public class PlayTests {
 		Assert.Equal(2, Lines(output, "Loaded scene StoryLevel1").Count);
 		Assert.EndsWith("Loaded scene SinglePlayerMaps", Lines(output, "Loaded scene").Last());
 	}
+
+	// J12 in a single-player level of a type other than Race: without Restart, the arrows go round Last Checkpoint
+	// (selected first), Options and Quit Map.
+	[Fact]
+	public void PauseMenuWithoutRestartKeepsLastCheckpoint() {
+		string prefs = Path.GetTempFileName();
+		File.WriteAllText(prefs, "isSinglePlayer\ti\t1\ngameType\ti\t0\n");
+		string output = HostRun.Run("1 key Escape; 1.5 show; 1.7 key DownArrow; 2 show; 2.2 key DownArrow; 2.5 show; 2.7 key DownArrow; 3 show",
+			prefs: prefs, extraArgs: "--scene StoryLevel1");
+		File.Delete(prefs);
+		Assert.Equal(new[] { "MenuItem0", "MenuItem2", "MenuItem3", "MenuItem0" }, HostRun.Selections(output));
+	}
 }
