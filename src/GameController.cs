@@ -968,7 +968,14 @@ public class GameController : MonoBehaviour {
 		{
 			for(int i = 0; i < Player.localPlayers.Length; i++)
 			{ 
-				Player.localPlayers[i].networkView.RPC("respawn", RPCMode.All, UnityEngine.Random.value);
+				if(isLocalOnly)
+				{
+					Player.localPlayers[i].respawn(UnityEngine.Random.value);
+				}
+				else
+				{
+					Player.localPlayers[i].networkView.RPC("respawn", RPCMode.All, UnityEngine.Random.value);
+				}
 			}
 		}
 	

@@ -1137,11 +1137,21 @@ public class Player : Blob
 			if (p) {
 				if (p.hookScriptBlue.playerAttachedTo == this.gameObject) {
 					print ("yes");
-					p.hookScriptBlue.networkView.RPC("returnHook", RPCMode.All);
+					if (gameController.isLocalOnly) {
+						p.hookScriptBlue.returnHook();
+					}
+					else {
+						p.hookScriptBlue.networkView.RPC("returnHook", RPCMode.All);
+					}
 				}
 				if (p.hookScriptRed.playerAttachedTo == this.gameObject) {
 					print ("yes");
-					p.hookScriptRed.networkView.RPC("returnHook", RPCMode.All);
+					if (gameController.isLocalOnly) {
+						p.hookScriptRed.returnHook();
+					}
+					else {
+						p.hookScriptRed.networkView.RPC("returnHook", RPCMode.All);
+					}
 				}
 			}
 		}

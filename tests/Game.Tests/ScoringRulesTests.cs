@@ -1,10 +1,12 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 // The scoring rules of GameController per game type, on a game hosted in the test process: the pit arena with three
-// pads, so three local players (teams: the first and third on team 1, the second on team 0), and the match started.
+// pads, so three local players (teams: the first and third on team 1, the second on team 0), and the match started; a
+// few cases play it on this machine alone, with no server.
 [Collection("Network")]
 public class ScoringRulesTests : IDisposable {
 	static bool registered;
@@ -17,7 +19,8 @@ public class ScoringRulesTests : IDisposable {
 			if (t && t.parent == null) UnityEngine.Object.DestroyImmediate(t.gameObject);
 	}
 
-	static GameController Host(GameType type, bool teams, int goal = 5) {
+	// local: a game on this machine alone, as single player starts one (a player a pad, no server).
+	static GameController Host(GameType type, bool teams, int goal = 5, bool local = false) {
 		Environment.SetEnvironmentVariable("GAME_SERVER", null);
 		Environment.SetEnvironmentVariable("PLAYER_PREFS", null);
 		if (!registered) {
@@ -31,7 +34,7 @@ public class ScoringRulesTests : IDisposable {
 		PlayerPrefs.SetInt("maxPlayers", 4);
 		PlayerPrefs.SetInt("hostMultiplayer", 1);
 		PlayerPrefs.DeleteKey("joinMultiplayer");
-		PlayerPrefs.DeleteKey("isSinglePlayer");
+		if (local) PlayerPrefs.SetInt("isSinglePlayer", 1); else PlayerPrefs.DeleteKey("isSinglePlayer");
 		Application.LoadLevel("Cross");
 		Engine.Step();
 		for (int i = 0; i < 300 && (GameController.instance == null || GameController.instance.players.Count < 3); i++) Engine.Step();
@@ -104,6 +107,22 @@ public class ScoringRulesTests : IDisposable {
 			Assert.Equal(new[] { 1, 1, 1 }, sent("endMatch").Select(r => r.Split("winner_id=").Length - 1));
 			Assert.Equal(new[] { 1, 1, 1 }, sent("storeGameRecording").Select(r => r.Split("filename=").Length - 1));
 		}
+	}
+
+	// In a game on this machine alone, with no network to send to: a player who dies just before the countdown's respawn
+	// lets go of the hooks on it and is respawned by the countdown.
+	[Fact]
+	public void LocalGameReleasesHooksAndRespawnsAtTheCountdown() {
+		GameController gc = Host(GameType.Kills, false, local: true);
+		Player a = gc.players[0], hooker = gc.players[1];
+		typeof(GameController).GetMethod("startGameRPC", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(gc, new object[] { false });
+		for (int i = 0; i < 60; i++) Engine.Step();
+		typeof(Hook).GetMethod("attachToPlayer", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(Player) }, null)
+			.Invoke(hooker.hookScriptRed, new object[] { a });
+		a.death(0.5f, null, Vector3.zero);
+		Assert.False(hooker.hookScriptRed.isAttachedToPlayer);
+		for (int i = 0; i < 70; i++) Engine.Step();
+		Assert.InRange(a.transform.position.x, -100f, 100f);
 	}
 
 	// Race: the first goal after the start ends the match with that player as the winner; a later goal leaves it.
