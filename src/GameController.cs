@@ -1243,7 +1243,7 @@ public class GameController : MonoBehaviour {
 							if(holderAboveUs <= finalGameTime)
 							{
 								PlayerPrefs.SetFloat("highScore" + (i) + Application.loadedLevelName, finalGameTime);
-								PlayerPrefs.SetString("highScoreName" + i + Application.loadedLevelName, PlayerPrefs.GetString("playerName", "J. Doe"));
+								PlayerPrefs.SetString("highScoreName" + i + Application.loadedLevelName, winnerLoser.playerName);
 								localPlayerRank = i;
 							}
 							else
@@ -1257,7 +1257,7 @@ public class GameController : MonoBehaviour {
 						else
 						{
 							PlayerPrefs.SetFloat("highScore" + i + Application.loadedLevelName, finalGameTime);
-							PlayerPrefs.SetString("highScoreName" + i + Application.loadedLevelName, PlayerPrefs.GetString("playerName", "J. Doe"));
+							PlayerPrefs.SetString("highScoreName" + i + Application.loadedLevelName, winnerLoser.playerName);
 							localPlayerRank = i;
 		
 							bestTimeText.gameObject.SetActive(true);
@@ -1698,13 +1698,13 @@ public class GameController : MonoBehaviour {
 				form.AddField("guid", PlayerPrefs.GetString("currentGameGUID"));
 			}
 			form.AddField("ip", Network.player.ipAddress);
-			form.AddField("name", PlayerPrefs.GetString("playerName", "J. Doe"));
+			form.AddField("name", localPlayer.playerName);
 			form.AddField("scores", localPlayer.score);
 			form.AddField("deaths", localPlayer.deaths);
 			form.AddField("kills", localPlayer.kills);
 			form.AddField("suicides", localPlayer.suicides);
-			// The race time is only sent once the match is over; otherwise 0 is sent.
-			if(gameOver)
+			// The race time is only sent for the winner once the match is over; otherwise 0 is sent.
+			if(gameOver && localPlayer == winnerPlayer)
 			{
 				form.AddField("raceTime", finalGameTime.ToString());
 			}

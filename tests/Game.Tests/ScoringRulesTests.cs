@@ -109,6 +109,27 @@ public class ScoringRulesTests : IDisposable {
 		}
 	}
 
+	// A race won by another player: the time goes into the local table and up to the server under the winner's name,
+	// and only the winner's leave report carries it.
+	[Fact]
+	public void RaceTimeGoesUnderTheWinnersName() {
+		GameController gc = Host(GameType.Race, false);
+		string[] names = { "Ann", "Bob", "Cy" };
+		for (int i = 0; i < 3; i++) gc.players[i].playerName = names[i];
+		using (RecordingServer server = new RecordingServer()) {
+			Environment.SetEnvironmentVariable("GAME_SERVER", server.Url);
+			gc.startGame();
+			for (int i = 0; i < 30; i++) Engine.Step();
+			gc.playerScored(gc.players[1]);
+			Func<string[]> sent = () => { lock (server.Requests) return server.Requests.Where(r => r.StartsWith("/services/leaveMatch")).ToArray(); };
+			for (int i = 0; i < 2000 && sent().Length < 3; i++) { Engine.Step(); System.Threading.Thread.Sleep(2); }
+			Environment.SetEnvironmentVariable("GAME_SERVER", null);
+			Assert.Equal("Bob", PlayerPrefs.GetString("highScoreName" + gc.localPlayerRank + "Cross"));
+			Assert.Equal(3, sent().Length);
+			Assert.Equal(new[] { "Bob" }, names.Where(n => sent().Any(r => r.Contains("name=" + n + "&") && !r.EndsWith("raceTime=0"))));
+		}
+	}
+
 	// In a game on this machine alone, with no network to send to: a player who dies just before the countdown's respawn
 	// lets go of the hooks on it and is respawned by the countdown.
 	[Fact]
