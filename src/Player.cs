@@ -377,8 +377,10 @@ public class Player : Blob
 		
 		if (Application.loadedLevelName == "CalibrateController" || Application.loadedLevelName == "MenuTemplate") {
 			// In these scenes there is one slot per input device, at least 1, indexed by
-			// localPlayerNumber.
-			localPlayers = new Player[Mathf.Max(InputManager.Devices.Count, 1)];
+			// localPlayerNumber; players initialised earlier keep their slots.
+			if (localPlayers == null || localPlayers.Length != Mathf.Max(InputManager.Devices.Count, 1)) {
+				localPlayers = new Player[Mathf.Max(InputManager.Devices.Count, 1)];
+			}
 		}
 		
 		if (!isGhostPlayer && networkPlayer == Network.player && localPlayers != null) {

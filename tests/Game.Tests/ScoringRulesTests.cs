@@ -146,6 +146,19 @@ public class ScoringRulesTests : IDisposable {
 		Assert.InRange(a.transform.position.x, -100f, 100f);
 	}
 
+	// Local players initialised one after another in the menu scene each keep their slot.
+	[Fact]
+	public void MenuPlayersInitialisedInTurnKeepTheirSlots() {
+		Host(GameType.Points, false, local: true);
+		Application.LoadLevel("MenuTemplate");
+		Engine.Step();
+		Player first = Player.localPlayers[0];
+		Player second = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Player"))).GetComponent<Player>();
+		second.init(Network.player, NetworkViewID.unassigned, Color.red, NetworkViewID.unassigned, NetworkViewID.unassigned,
+			NetworkViewID.unassigned, NetworkViewID.unassigned, NetworkViewID.unassigned, NetworkViewID.unassigned, NetworkViewID.unassigned, 1);
+		Assert.Equal(new[] { first, second }, Player.localPlayers.Take(2));
+	}
+
 	// Race: the first goal after the start ends the match with that player as the winner; a later goal leaves it.
 	[Fact]
 	public void RaceEndsAtTheFirstGoalAfterTheStart() {
