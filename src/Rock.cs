@@ -310,7 +310,11 @@ public class Rock : MonoBehaviour {
 						}
 					}
 
-					Network.Destroy(this.gameObject);
+					if (GameController.instance.isLocalOnly) {
+						Destroy(this.gameObject);
+					} else {
+						Network.Destroy(this.gameObject);
+					}
 				}
 				if (collider.name == "Goal1") {
 					bool found = false;
@@ -361,7 +365,11 @@ public class Rock : MonoBehaviour {
 						}
 					}
 
-					Network.Destroy(this.gameObject);
+					if (GameController.instance.isLocalOnly) {
+						Destroy(this.gameObject);
+					} else {
+						Network.Destroy(this.gameObject);
+					}
 				}
 			}
 		}
