@@ -1464,6 +1464,7 @@ public class GameController : MonoBehaviour {
 		
 
 		Player.localPlayers = null;
+		canAimGunWhileStarting = false;
 		if(!applicationQuit)
 		{
 			
@@ -1613,7 +1614,7 @@ public class GameController : MonoBehaviour {
 				foreach(Player player in players)
 				{
 					WWWForm form = new WWWForm();
-					form.AddField("name", PlayerPrefs.GetString("playerName", "J. Doe"));
+					form.AddField("name", player.playerName);
 					form.AddField("ip", Network.player.ipAddress);
 					form.AddField("guid", Network.player.guid);
 					form.AddField("winner_id", 0);
@@ -1681,10 +1682,13 @@ public class GameController : MonoBehaviour {
 			yield break;
 		}
 		
-		for(int i = 0; i < Player.localPlayers.Length; i++)
+		// exitGame clears Player.localPlayers while the uploads below are pending, so the loop
+		// keeps its own reference.
+		Player[] localPlayers = Player.localPlayers;
+		for(int i = 0; i < localPlayers.Length; i++)
 		{
 			
-			Player localPlayer = Player.localPlayers[i];
+			Player localPlayer = localPlayers[i];
 
 			WWWForm form = new WWWForm();
 			// Host and local games use the machine's own guid; clients send the guid stored for
