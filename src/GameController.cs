@@ -968,7 +968,14 @@ public class GameController : MonoBehaviour {
 		{
 			for(int i = 0; i < Player.localPlayers.Length; i++)
 			{ 
-				Player.localPlayers[i].networkView.RPC("respawn", RPCMode.All, UnityEngine.Random.value);
+				if(isLocalOnly)
+				{
+					Player.localPlayers[i].respawn(UnityEngine.Random.value);
+				}
+				else
+				{
+					Player.localPlayers[i].networkView.RPC("respawn", RPCMode.All, UnityEngine.Random.value);
+				}
 			}
 		}
 	
@@ -1236,7 +1243,7 @@ public class GameController : MonoBehaviour {
 							if(holderAboveUs <= finalGameTime)
 							{
 								PlayerPrefs.SetFloat("highScore" + (i) + Application.loadedLevelName, finalGameTime);
-								PlayerPrefs.SetString("highScoreName" + i + Application.loadedLevelName, PlayerPrefs.GetString("playerName", "J. Doe"));
+								PlayerPrefs.SetString("highScoreName" + i + Application.loadedLevelName, winnerLoser.playerName);
 								localPlayerRank = i;
 							}
 							else
@@ -1250,7 +1257,7 @@ public class GameController : MonoBehaviour {
 						else
 						{
 							PlayerPrefs.SetFloat("highScore" + i + Application.loadedLevelName, finalGameTime);
-							PlayerPrefs.SetString("highScoreName" + i + Application.loadedLevelName, PlayerPrefs.GetString("playerName", "J. Doe"));
+							PlayerPrefs.SetString("highScoreName" + i + Application.loadedLevelName, winnerLoser.playerName);
 							localPlayerRank = i;
 		
 							bestTimeText.gameObject.SetActive(true);
@@ -1457,6 +1464,7 @@ public class GameController : MonoBehaviour {
 		
 
 		Player.localPlayers = null;
+		canAimGunWhileStarting = false;
 		if(!applicationQuit)
 		{
 			
@@ -1606,7 +1614,7 @@ public class GameController : MonoBehaviour {
 				foreach(Player player in players)
 				{
 					WWWForm form = new WWWForm();
-					form.AddField("name", PlayerPrefs.GetString("playerName", "J. Doe"));
+					form.AddField("name", player.playerName);
 					form.AddField("ip", Network.player.ipAddress);
 					form.AddField("guid", Network.player.guid);
 					form.AddField("winner_id", 0);
@@ -1674,10 +1682,13 @@ public class GameController : MonoBehaviour {
 			yield break;
 		}
 		
-		for(int i = 0; i < Player.localPlayers.Length; i++)
+		// exitGame clears Player.localPlayers while the uploads below are pending, so the loop
+		// keeps its own reference.
+		Player[] localPlayers = Player.localPlayers;
+		for(int i = 0; i < localPlayers.Length; i++)
 		{
 			
-			Player localPlayer = Player.localPlayers[i];
+			Player localPlayer = localPlayers[i];
 
 			WWWForm form = new WWWForm();
 			// Host and local games use the machine's own guid; clients send the guid stored for
@@ -1691,13 +1702,13 @@ public class GameController : MonoBehaviour {
 				form.AddField("guid", PlayerPrefs.GetString("currentGameGUID"));
 			}
 			form.AddField("ip", Network.player.ipAddress);
-			form.AddField("name", PlayerPrefs.GetString("playerName", "J. Doe"));
+			form.AddField("name", localPlayer.playerName);
 			form.AddField("scores", localPlayer.score);
 			form.AddField("deaths", localPlayer.deaths);
 			form.AddField("kills", localPlayer.kills);
 			form.AddField("suicides", localPlayer.suicides);
-			// The race time is only sent once the match is over; otherwise 0 is sent.
-			if(gameOver)
+			// The race time is only sent for the winner once the match is over; otherwise 0 is sent.
+			if(gameOver && localPlayer == winnerPlayer)
 			{
 				form.AddField("raceTime", finalGameTime.ToString());
 			}

@@ -377,8 +377,10 @@ public class Player : Blob
 		
 		if (Application.loadedLevelName == "CalibrateController" || Application.loadedLevelName == "MenuTemplate") {
 			// In these scenes there is one slot per input device, at least 1, indexed by
-			// localPlayerNumber.
-			localPlayers = new Player[Mathf.Max(InputManager.Devices.Count, 1)];
+			// localPlayerNumber; players initialised earlier keep their slots.
+			if (localPlayers == null || localPlayers.Length != Mathf.Max(InputManager.Devices.Count, 1)) {
+				localPlayers = new Player[Mathf.Max(InputManager.Devices.Count, 1)];
+			}
 		}
 		
 		if (!isGhostPlayer && networkPlayer == Network.player && localPlayers != null) {
@@ -1137,11 +1139,21 @@ public class Player : Blob
 			if (p) {
 				if (p.hookScriptBlue.playerAttachedTo == this.gameObject) {
 					print ("yes");
-					p.hookScriptBlue.networkView.RPC("returnHook", RPCMode.All);
+					if (gameController.isLocalOnly) {
+						p.hookScriptBlue.returnHook();
+					}
+					else {
+						p.hookScriptBlue.networkView.RPC("returnHook", RPCMode.All);
+					}
 				}
 				if (p.hookScriptRed.playerAttachedTo == this.gameObject) {
 					print ("yes");
-					p.hookScriptRed.networkView.RPC("returnHook", RPCMode.All);
+					if (gameController.isLocalOnly) {
+						p.hookScriptRed.returnHook();
+					}
+					else {
+						p.hookScriptRed.networkView.RPC("returnHook", RPCMode.All);
+					}
 				}
 			}
 		}
