@@ -150,15 +150,17 @@ public class Disappear : MonoBehaviour {
 		
 		if(trackPlayerDistance){
 			
+			bool allPlayersAway = true;
 			for(int i = 0; i < Player.localPlayers.Length; i++){
-				// The collider, disabled on reappear, comes back once a local player is farther
+				// The collider, disabled on reappear, comes back once every local player is farther
 				// away than playerRadius plus the half-width, so nobody spawns inside it.
-				if(Vector2.Distance(gameObject.transform.position, Player.localPlayers[i].gameObject.transform.position) > playerRadius + collider.bounds.extents.x){
-					
-					collider.enabled = true;
-					trackPlayerDistance = false;
-					
+				if(Vector2.Distance(gameObject.transform.position, Player.localPlayers[i].gameObject.transform.position) <= playerRadius + collider.bounds.extents.x){
+					allPlayersAway = false;
 				}
+			}
+			if(allPlayersAway){
+				collider.enabled = true;
+				trackPlayerDistance = false;
 			}
 			
 		}
@@ -217,7 +219,7 @@ public class Disappear : MonoBehaviour {
 				trackedHookScript = null;
 				trackedHook = null;
 				
-				if(GameController.instance.isLocalOnly){
+				if(GameController.instance && GameController.instance.isLocalOnly){
 					increaseDisappearing();
 				} else {
 					networkView.RPC("increaseDisappearing", RPCMode.All);
@@ -229,7 +231,7 @@ public class Disappear : MonoBehaviour {
 			if(currentTime - disappearZeroTime >= disappearInSeconds && disappearZeroTime != -1){
 				//disappear
 				
-				if(GameController.instance.isLocalOnly){
+				if(GameController.instance && GameController.instance.isLocalOnly){
 					disappearSticky();
 				} else {
 					networkView.RPC("disappearSticky", RPCMode.All);

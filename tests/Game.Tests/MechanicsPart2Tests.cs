@@ -6,10 +6,10 @@ using Xunit;
 // J20, part 2: each mechanic in a level of its own, started with --scene from a profile that plays single-player, the
 // player aiming with a pad's left stick and hooking with the left Ctrl key.
 public class MechanicsPart2Tests {
-	static string Level(string scene, string input) {
+	static string Level(string scene, string input, int pads = 1) {
 		string prefs = Path.GetTempFileName();
 		File.WriteAllText(prefs, "isSinglePlayer\ti\t1\ngameType\ti\t3\ncolorR\tf\t1\ncolorG\tf\t0\ncolorB\tf\t0.5\n");
-		try { return HostRun.Run(input, pads: 1, prefs: prefs, extraArgs: "--scene " + scene); } finally { File.Delete(prefs); }
+		try { return HostRun.Run(input, pads: pads, prefs: prefs, extraArgs: "--scene " + scene); } finally { File.Delete(prefs); }
 	}
 
 	// Aims at (x, y) from t, hooks from t + 0.1 until `release`, then lets the stick go.
@@ -47,12 +47,15 @@ public class MechanicsPart2Tests {
 	}
 
 	// A mushroom fades while hooked, vanishes with the hook returned, and comes back without its collider while the
-	// player is near, which returns once the player has gone; one that nobody is near comes back whole.
-	[Fact]
-	public void MushroomsFadeVanishAndComeBackWhenNobodyIsInside() {
+	// player is near, which returns once the player has gone; one that nobody is near comes back whole. A second pad's
+	// player, idle at the spawn far from the mushroom, does not bring the collider back while the first is near.
+	[Theory]
+	[InlineData(1)]
+	[InlineData(2)]
+	public void MushroomsFadeVanishAndComeBackWhenNobodyIsInside(int pads) {
 		string output = Level("Mushrooms", Hook(1f, -0.95f, 0.31f, 2.2f) + Hook(3.9f, 0.83f, 0.56f, 5.2f) +
 			"1.5 inspect DisappearStickyCircle; 2 inspect DisappearStickyCircle,Hook(Clone); 3.9 inspect DisappearStickyCircle; " +
-			"5.3 inspect DisappearStickyCircle; 7.5 inspect DisappearStickyCircle");
+			"5.3 inspect DisappearStickyCircle; 7.5 inspect DisappearStickyCircle", pads);
 		Assert.Matches(@"at -4.50 0.00, shown, colour 1.00 1.00 1.00 0\.[0-8]", At(output, "1.50")[0]);
 		Assert.Contains("at 999.00 666.00, hidden", At(output, "2.00")[0]);
 		Assert.All(Of(At(output, "2.00"), "Hook(Clone)"), l => Assert.Contains("at -666.00 -666.00", l));
