@@ -18,8 +18,8 @@ public class PutOnBlackHoleGravity : MonoBehaviour {
 		}
 	}
 	
-	// Update is called once per frame
-	void Update () {
+	// FixedUpdate is called once per physics step, so the pull does not depend on the frame rate
+	void FixedUpdate () {
 		if(blackHole) {
 			// Pulls toward the black hole with a fixed force of 2 × 9.8, whatever the distance.
 			rigidbody.AddForce(Vector3.Normalize(transform.position - blackHolePosition) * -9.8f * 2f);

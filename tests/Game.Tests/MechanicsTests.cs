@@ -167,6 +167,17 @@ public class MechanicsTests {
 		Assert.Contains(shows, s => Line(s.lines, "Rock Rock").EndsWith(", pulled, last touch 1"));
 	}
 
+	// The debris's pull is a force of 2 x 9.8 toward the hole at each physics step, not at each frame: from rest its speed
+	// grows by about 19.6 a second. The samples are 15 physics steps (0.3 s) apart.
+	[Fact]
+	public void DebrisIsPulledAtEachPhysicsStep() {
+		string prefs = SinglePlayerTests.Profile("isSinglePlayer i 1", "gameType i 3");
+		string output = HostRun.Run("0.1417 inspect Debris; 0.4417 inspect Debris; 0.7417 inspect Debris; 0.75 quit", prefs: prefs, extraArgs: "--scene StoryLevel4");
+		File.Delete(prefs);
+		float[] x = output.Split('\n').Where(l => l.StartsWith("Object Debris: at ")).Select(l => float.Parse(l.Split(' ')[3], CultureInfo.InvariantCulture)).ToArray();
+		Assert.InRange((x[2] - 2 * x[1] + x[0]) / 0.09f, 18.5f, 20.5f);
+	}
+
 	// J7, J6: map 4 can be finished. The pull holds the blob against the wall, level with the hole; hooked up over it, the
 	// blob is taken on through the goal, and the level's stars are saved (3 for the fast run, over the 2 saved before).
 	[Fact]
