@@ -196,7 +196,7 @@ public class CameraScrolling : MonoBehaviour {
     Vector2 furthestDisplacement = Vector2.zero;
 
     for (int i = 0; i < Player.localPlayers.Length; i++) {
-      if (!Player.localPlayers[i].activePlayer)
+      if (Player.localPlayers[i] == null || Player.localPlayers[i].cameraTarget == null || !Player.localPlayers[i].activePlayer)
         continue;
 
       float distance = Vector2.Distance(cameraCenter, (Vector2) Player.localPlayers[i].cameraTarget.transform.position);

@@ -268,7 +268,7 @@ public class Hook: MonoBehaviour {
 					  Disappear disappearScript = collider.GetComponent<Disappear>();
 					  // Remote peers are told to start disappearing; this peer sets up the
 					  // disappear tracking directly below.
-					  if (!GameController.instance.isLocalOnly) disappearScript.networkView.RPC("startDisappearActions", RPCMode.Others);
+					  if (GameController.instance != null && !GameController.instance.isLocalOnly) disappearScript.networkView.RPC("startDisappearActions", RPCMode.Others);
 					    
 					//set init zero time
 					  if (disappearScript.canReZero) {
