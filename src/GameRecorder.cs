@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.IO;
+using System.Globalization;
 using System.Collections.Generic;
 
 /// <summary>
@@ -103,7 +104,7 @@ public class GameRecorder : MonoBehaviour
 			using (StreamWriter fileWriter = new StreamWriter(path + "-player.txt", true)) {
 				//This is a bit janky, but we need to write the R, G, and B values
 
-				fileWriter.WriteLine (player.playerColor.r + "," + player.playerColor.g + "," + player.playerColor.b);
+				fileWriter.WriteLine (string.Format (CultureInfo.InvariantCulture, "{0},{1},{2}", player.playerColor.r, player.playerColor.g, player.playerColor.b));
 
 				foreach (PlayerFrame frame in recording.playerFrames) {
 					fileWriter.WriteLine (frame);

@@ -79,8 +79,9 @@ public class GhostController : MonoBehaviour
 			}
 			print ("download done");
 
-			//Get the recording
-			playbackRecordings.Add (lastDownloadedRecording);
+			//Get the recording, if the download produced one
+			if (lastDownloadedRecording != null)
+				playbackRecordings.Add (lastDownloadedRecording);
 				
 		}
 
@@ -94,13 +95,13 @@ public class GhostController : MonoBehaviour
 		yield return new WaitForFixedUpdate ();
 		
 		foreach (Recording rec in playbackRecordings) {
+			if (rec.playerFrames.Count == 0)
+				continue;
 			GameObject ghostPlayerObject = Instantiate (
 				Resources.Load ("GhostPlayer")) as GameObject;
 			
 			Player ghostPlayer = ghostPlayerObject.GetComponent<Player> ();
 			
-			if (rec.playerFrames.Count == 0)
-				continue;
 			PlayerFrame firstFrame = rec.playerFrames [0];
 			
 			ghostPlayer.transform.position =
@@ -122,6 +123,8 @@ public class GhostController : MonoBehaviour
 	static IEnumerator	downloadRecordingData (int playerID, int matchID)
 	{
 		
+		// A skipped or failed download leaves no recording for the caller.
+		lastDownloadedRecording = null;
 		if (!GlobalPersistent.instance.analyticsEnabled) {
 			downloadFinished = true;
 			yield break;
@@ -210,6 +213,11 @@ public class GhostController : MonoBehaviour
 		StopCoroutine ("playHighScoreRecording");
 		StopCoroutine ("playHighScoreHookRecording");
 		
+		// The ghost is destroyed once its run has ended, so it is spawned again.
+		if (!highScoreGhost) {
+			StartCoroutine (spawnHighScoreGhostInAWhile ());
+			return;
+		}
 		
 		// Assumes the high score recording has at least one frame.
 		PlayerFrame firstFrame = highScoreRecording.playerFrames [0];
@@ -318,6 +326,12 @@ public class GhostController : MonoBehaviour
 			float frameDuration = nextFrame.t - frame.t;
 
 
+
+			// Playback waits for a pair that starts later, such as a first frame above zero.
+			while (timeSinceStart < frame.t) {
+				yield return new WaitForFixedUpdate ();
+				timeSinceStart = Time.time - playbackStartTime;
+			}
 
 			// If playback is already past nextFrame.t this loop is skipped and the next pair is
 			// tried, so late frames are dropped rather than replayed.

@@ -22,8 +22,8 @@ public class GhostMenu : MonoBehaviour
 	
 	void Start ()
 	{
-		// Directory.GetDirectories throws if the folder is missing.
-		folders = Directory.GetDirectories("c:\\ropeHookPlaybacks\\", "*");
+		// Without the folder (no run saved yet) there is nothing to list.
+		folders = Directory.Exists("c:\\ropeHookPlaybacks\\") ? Directory.GetDirectories("c:\\ropeHookPlaybacks\\", "*") : new string[0];
 		Debug.Log("filescount " + folders.Length);
 		
 		if(GameObject.Find("Back"))
@@ -85,11 +85,17 @@ public class GhostMenu : MonoBehaviour
 				// Rows are spaced 2.25 units apart, going down.
 				playerChoice.transform.localPosition = Vector3.zero - (Vector3.up * i * 2.25f);
 				
-				// Each folder needs a file ending in "-player.txt" whose name has at least four
-				// dash-separated parts; token 1 is the name, 2 the type and 3 the map.
+				// A folder's file ending in "-player.txt" has a name of at least four dash-separated
+				// parts; token 1 is the name, 2 the type and 3 the map. A folder without one keeps
+				// its row's labels blank.
 				string[] metafile = Directory.GetFiles(folders[i], "*-player.txt");
-				// The path goes into the split, so a dash in a folder name shifts the tokens.
-				string[] tokens = metafile[0].Split('-');
+				if(metafile.Length == 0)
+				{
+					previous = playerChoice;
+					continue;
+				}
+				// Only the file name is split, so a dash in the folder path shifts no token.
+				string[] tokens = Path.GetFileName(metafile[0]).Split('-');
 				
 				playerChoice.transform.FindChild("Name").GetComponent<TextMesh>().text = tokens[1];
 				playerChoice.transform.FindChild("Players").GetComponent<TextMesh>().text = null;

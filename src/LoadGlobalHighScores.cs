@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 using Whale;
 
 /// <summary>
@@ -97,7 +98,7 @@ public class LoadGlobalHighScores : MonoBehaviour {
 	
 	void addRow(string[] row, float i, int playerRank) {
 		string playerName = row[2];
-		float raceTime = float.Parse(row[3]);
+		float raceTime = float.Parse(row[3], CultureInfo.InvariantCulture);
 		string rank = "#" + row[4];
 		int intRank = int.Parse(row[4]);
 		

@@ -3,6 +3,7 @@ using System.Collections;
 using UnityEngine;
 using System.Linq;
 using System;
+using System.Globalization;
 
 public class NPCController : MonoBehaviour {
 	private Dictionary<NPCTrigger, Recording> recordings = new Dictionary<NPCTrigger, Recording> ();
@@ -49,7 +50,7 @@ public class NPCController : MonoBehaviour {
 			// frame.
 			if(lineNum == 0) {
 				string[] colors = line.Split (',');
-				rec.playerColor = new Color(float.Parse (colors [0]), float.Parse(colors [1]), float.Parse (colors [2]));
+				rec.playerColor = new Color(float.Parse (colors [0], CultureInfo.InvariantCulture), float.Parse(colors [1], CultureInfo.InvariantCulture), float.Parse (colors [2], CultureInfo.InvariantCulture));
 			}else{
 				PlayerFrame pf = new PlayerFrame (line);
 				rec.playerFrames.Add (pf);
@@ -111,7 +112,8 @@ public class NPCController : MonoBehaviour {
 		// A trigger starts its recording once per reset; entering it again does nothing.
 		if(newRec.playedOnce) {return;}
 
-		if(!ghostPlayerRecordingQueue[trigger.ghostPlayer].Contains(newRec)){
+		// A trigger without a ghost player has no queue to add to.
+		if(trigger.ghostPlayer != null && !ghostPlayerRecordingQueue[trigger.ghostPlayer].Contains(newRec)){
 			ghostPlayerRecordingQueue[trigger.ghostPlayer].Enqueue(newRec);
 		}
 
@@ -143,6 +145,7 @@ public class NPCController : MonoBehaviour {
 		if (Physics.Raycast (Player.localPlayers [0].transform.position + Vector3.forward * 100, -Vector3.forward, out hit, 100f, 1 << LayerMask.NameToLayer ("PlaybackTrigger"))) {
 			NPCTrigger trigger = hit.collider.gameObject.GetComponent<NPCTrigger>();
 			Recording rec = recordings[trigger];
+			if (trigger.ghostPlayer == null) return;
 			ghostPlayerRecordingQueue[trigger.ghostPlayer].Enqueue (rec);
 			// Moves the ghost to the first recorded frame, where its playback starts.
 			trigger.ghostPlayer.transform.position = new Vector3 (rec.playerFrames[0].x, rec.playerFrames[0].y, trigger.ghostPlayer.transform.position.z);

@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 using static SinglePlayerTests;
 
@@ -99,5 +100,111 @@ public class GhostTests {
 		} finally {
 			Directory.Delete(dir, true);
 		}
+	}
+
+	// J19: without the runs' folder (no run saved yet) the ghost menu still opens and B goes back; a run's folder without
+	// its player file keeps a blank row, and the other runs are listed.
+	[Fact]
+	public void GhostMenuOpensWithoutRunsAndListsRunsBesideAFolderWithoutItsFile() {
+		string dir = Directory.CreateTempSubdirectory().FullName, prefs = Profile("loadMenu s GhostMenu");
+		const string input = "0.5 key Return; 1.5 show; 1.7 button 1 1; 2 quit";
+		try {
+			Assert.Contains("Loaded scene MainMenu\n", HostRun.Run(input, pads: 1, prefs: prefs, workDir: dir));
+			File.WriteAllText(prefs, "loadMenu\ts\tGhostMenu\n");
+			string runs = Path.Combine(dir, "c:\\ropeHookPlaybacks\\"), run = Path.Combine(runs, "12_01_26__10_00_00");
+			Directory.CreateDirectory(Path.Combine(runs, "empty"));
+			Directory.CreateDirectory(run);
+			File.WriteAllText(Path.Combine(run, "12_01_26__10_00_00-Ann-Race-StoryLevel1-player.txt"), "0.2,0.6,1\n");
+			string output = HostRun.Run(input, pads: 1, prefs: prefs, workDir: dir);
+			Assert.DoesNotContain("Exception", output);
+			Assert.Contains("Ann", Lines(Shows(output)[0], "TextMesh Name:"));
+			Assert.Contains("Loaded scene MainMenu\n", output);
+		} finally {
+			File.Delete(prefs);
+			Directory.Delete(dir, true);
+		}
+	}
+}
+
+// The host's scenes in this process, one test at a time, from an empty profile and no pads; what a test leaves (also
+// what is kept across loads) goes at its end.
+[Collection("Engine")]
+public class GhostEngineTests : System.IDisposable {
+	public GhostEngineTests() {
+		System.Environment.SetEnvironmentVariable("GAME_SERVER", null);
+		System.Environment.SetEnvironmentVariable("PLAYER_PREFS", null);
+		PlayerPrefs.Reload();
+		Input.SetJoystickNames(new string[0]);
+		Scenes.Register();
+		Engine.RegisterScene("Empty", () => { });
+		Engine.Start("Empty");
+	}
+
+	public void Dispose() {
+		foreach (Transform t in Object.FindObjectsOfType<Transform>())
+			if (t && t.parent == null) Object.DestroyImmediate(t.gameObject);
+		Player.localPlayers = null;
+		GlobalPersistent.instance = null;
+	}
+
+	internal static void Run(float seconds) { for (int i = 0; i < seconds * 60; i++) Engine.Step(); }
+
+	static Player Ghost() { return Object.FindObjectsOfType<Player>().FirstOrDefault(p => p.isGhostPlayer); }
+
+	// J10: a high-score run whose first frame is 0.5 s in: its ghost waits for it, replays from x 1 to 3 and leaves; a
+	// restart from the pause panel after that brings it back to replay the run again.
+	[Fact]
+	public void HighScoreGhostWaitsForItsFirstFrameAndComesBackOnRestart() {
+		Recording run = new Recording();
+		for (int i = 0; i < 3; i++) run.playerFrames.Add(new PlayerFrame { t = 0.5f + 0.2f * i, x = 1 + i, rotation = Quaternion.identity });
+		PlayerPrefs.SetInt("isSinglePlayer", 1);
+		PlayerPrefs.SetInt("gameType", 3);
+		Engine.Start("StoryLevel1");
+		Object.FindObjectOfType<GlobalPersistent>().highScoreRecording = run;
+		for (int i = 0; i < 300 && !Ghost(); i++) Engine.Step();
+		Run(0.3f);
+		Assert.True(Ghost());
+		Run(0.35f);
+		Assert.InRange(Ghost().transform.position.x, 1.1f, 2.9f);
+		Run(1f);
+		Assert.False(Ghost());
+		Object.FindObjectOfType<GhostController>().restartHighScoreRecording();
+		Run(0.1f);
+		Assert.Equal(1f, Ghost().transform.position.x, 2);
+	}
+
+	// J18: a playback trigger without a ghost player takes a player's entry, with nothing queued.
+	[Fact]
+	public void TriggerWithoutAGhostTakesAnEntry() {
+		NPCTrigger trigger = new GameObject("Trigger").AddComponent<NPCTrigger>();
+		trigger.player = new TextAsset { text = "0.2,0.6,1\n0,0,0,0,1,0,0,0,0,0,0,0,0\n" };
+		trigger.hooks = new TextAsset();
+		NPCController controller = new GameObject("NPCController").AddComponent<NPCController>();
+		controller.onTriggerEnter(trigger);
+		Assert.Empty(controller.ghostPlayerRecordingQueue);
+	}
+
+	// J19: on a machine whose locale writes decimal commas, the recorder's colour line keeps its three values apart.
+	[Fact]
+	public void RecorderWritesTheColourLineWithDotsUnderACommaLocale() {
+		Player player = new GameObject("Rec").AddComponent<Player>();
+		player.playerName = "Rec";
+		player.playerColor = new Color(0.2f, 0.6f, 1f);
+		GameRecorder recorder = new GameObject("PositionRecorder").AddComponent<GameRecorder>();
+		recorder.recordings[player] = new Recording();
+		string dir = Directory.CreateTempSubdirectory().FullName, cwd = System.Environment.CurrentDirectory;
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		try {
+			System.Environment.CurrentDirectory = dir;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			Assert.Equal("0,2", 0.2f.ToString());
+			recorder.writeRecordingsToDisk();
+		} finally {
+			CultureInfo.CurrentCulture = culture;
+			System.Environment.CurrentDirectory = cwd;
+		}
+		string file = Directory.GetFiles(dir, "*-player.txt", SearchOption.AllDirectories).Single();
+		Assert.Equal("0.2,0.6,1", File.ReadAllLines(file)[0]);
+		Directory.Delete(dir, true);
 	}
 }

@@ -97,3 +97,36 @@ public class HighScoreGhostCameraTests : IClassFixture<GameServerProcess> {
 		Assert.True(Of(shows[1], "Player Bob:") > 25f);
 	}
 }
+
+// J10 in this process, on a machine whose locale writes decimal commas: from the main menu, the HighScore screen reads
+// the times that the server sends with a dot.
+[Collection("Engine")]
+public class GlobalListLocaleTests : IClassFixture<GameServerProcess>, IDisposable {
+	readonly GameServerProcess server;
+	readonly GhostEngineTests engine = new GhostEngineTests();
+	public GlobalListLocaleTests(GameServerProcess server) { this.server = server; }
+	public void Dispose() { engine.Dispose(); }
+
+	[Fact]
+	public void HighScoreScreenShowsTheServersTimeUnderACommaLocale() {
+		server.Race("StoryLevel1", "Ann", 3.25f);
+		UnityEngine.PlayerPrefs.SetString("selectedLevel", "StoryLevel1");
+		UnityEngine.GameObject row = null;
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		try {
+			Environment.SetEnvironmentVariable("GAME_SERVER", server.Address);
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			UnityEngine.Engine.Start("Splash");
+			GhostEngineTests.Run(2.5f);
+			UnityEngine.Application.LoadLevelAdditive("HighScore");
+			for (int i = 0; i < 500 && !(row = UnityEngine.GameObject.Find("GlobalHighScoreRow(Clone)")); i++) {
+				UnityEngine.Engine.Step();
+				System.Threading.Thread.Sleep(10);
+			}
+		} finally {
+			CultureInfo.CurrentCulture = culture;
+			Environment.SetEnvironmentVariable("GAME_SERVER", null);
+		}
+		Assert.Equal("0:03.25", row.transform.FindChild("Time").GetComponent<UnityEngine.TextMesh>().text.Trim());
+	}
+}
