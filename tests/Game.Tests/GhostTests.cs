@@ -135,6 +135,7 @@ public class GhostEngineTests : System.IDisposable {
 		System.Environment.SetEnvironmentVariable("PLAYER_PREFS", null);
 		PlayerPrefs.Reload();
 		Input.SetJoystickNames(new string[0]);
+		InControl.InputManager.Setup();
 		Scenes.Register();
 		Engine.RegisterScene("Empty", () => { });
 		Engine.Start("Empty");
