@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Text;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Collections;
 
@@ -1540,7 +1541,7 @@ public class GameController : MonoBehaviour {
 						//So slow
 						playerString = new StringBuilder();
 						hookString = new StringBuilder();
-						playerString.AppendLine(player.playerColor.r + "," + player.playerColor.g + "," + player.playerColor.b);
+						playerString.AppendLine(string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", player.playerColor.r, player.playerColor.g, player.playerColor.b));
 						foreach(PlayerFrame frame in rec.playerFrames)
 						{
 							playerString.AppendLine(frame.ToString());
@@ -1710,7 +1711,7 @@ public class GameController : MonoBehaviour {
 			// The race time is only sent for the winner once the match is over; otherwise 0 is sent.
 			if(gameOver && localPlayer == winnerPlayer)
 			{
-				form.AddField("raceTime", finalGameTime.ToString());
+				form.AddField("raceTime", finalGameTime.ToString(CultureInfo.InvariantCulture));
 			}
 			else
 			{

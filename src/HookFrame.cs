@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// A hook's position and velocity at a time, plus which hook; the field order is shared by every
@@ -53,11 +54,11 @@ public struct HookFrame {
     public HookFrame(string serializedData) {
         // Expects six comma-separated values in the order ToString writes them.
         string[] args = serializedData.Split(',');
-        this.t = float.Parse(args[0]);
-        this.x = float.Parse(args[1]);
-        this.y = float.Parse(args[2]);
-        this.vx = float.Parse(args[3]);
-        this.vy = float.Parse(args[4]);
+        this.t = float.Parse(args[0], CultureInfo.InvariantCulture);
+        this.x = float.Parse(args[1], CultureInfo.InvariantCulture);
+        this.y = float.Parse(args[2], CultureInfo.InvariantCulture);
+        this.vx = float.Parse(args[3], CultureInfo.InvariantCulture);
+        this.vy = float.Parse(args[4], CultureInfo.InvariantCulture);
         this.whichHook = int.Parse(args[5]);
     }
 
@@ -73,9 +74,9 @@ public struct HookFrame {
     public override string ToString() {
         return string.Join(",",
             new string[]{
-                this.t.ToString(),
-                this.x.ToString(), this.y.ToString(),
-                this.vx.ToString(), this.vy.ToString(),
+                this.t.ToString(CultureInfo.InvariantCulture),
+                this.x.ToString(CultureInfo.InvariantCulture), this.y.ToString(CultureInfo.InvariantCulture),
+                this.vx.ToString(CultureInfo.InvariantCulture), this.vy.ToString(CultureInfo.InvariantCulture),
                 this.whichHook.ToString()
             });
     }

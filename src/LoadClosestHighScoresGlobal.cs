@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 /// <summary>
 /// Shows the player's global rank among nearby scores, after posting the finished race time;
@@ -21,7 +22,7 @@ public class LoadClosestHighScoresGlobal : MonoBehaviour {
 		
 		form.AddField( "name", PlayerPrefs.GetString("playerName", "J. Doe") );
 		form.AddField( "level", PlayerPrefs.GetString("selectedLevel") );
-		form.AddField( "raceTime", GameController.instance.finalGameTime.ToString() );
+		form.AddField( "raceTime", GameController.instance.finalGameTime.ToString(CultureInfo.InvariantCulture) );
 		form.AddField( "numTopScores", 5);
 		form.AddField( "numWorsePlayers", 4 );
 		form.AddField( "numBetterPlayers", 4 );
@@ -90,7 +91,7 @@ public class LoadClosestHighScoresGlobal : MonoBehaviour {
 	/// </summary>
 	void addRow(string[] row, float i, int playerRank) {
 		string playerName = row[2];
-		float raceTime = float.Parse(row[3]);
+		float raceTime = float.Parse(row[3], CultureInfo.InvariantCulture);
 		string rank = "#" + row[4];
 		int intRank = int.Parse(row[4]);
 		

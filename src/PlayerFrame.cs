@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 /// <summary>
 /// A snapshot of a ghost player's pose; the byte layout, the string layout and copyBytes must keep
@@ -92,23 +93,22 @@ public struct PlayerFrame {
     public PlayerFrame(string serializedData) {
         string[] args = serializedData.Split(',');
         int argIndex = 0;
-        // float.Parse follows the current culture, as does ToString, so both ends must share one
-        // culture.
-        this.t = float.Parse(args[argIndex]); argIndex++;
-        this.x = float.Parse(args[argIndex]); argIndex++;
-        this.y = float.Parse(args[argIndex]); argIndex++;
+        // Read with the invariant culture, as ToString writes, whatever the machine's locale.
+        this.t = float.Parse(args[argIndex], CultureInfo.InvariantCulture); argIndex++;
+        this.x = float.Parse(args[argIndex], CultureInfo.InvariantCulture); argIndex++;
+        this.y = float.Parse(args[argIndex], CultureInfo.InvariantCulture); argIndex++;
         this.rotation.x = 0;
         this.rotation.y = 0;
-        this.rotation.z = float.Parse(args[argIndex]); argIndex++;
-        this.rotation.w = float.Parse(args[argIndex]); argIndex++;
-        this.redHandleX = float.Parse(args[argIndex]); argIndex++;
-        this.redHandleY = float.Parse(args[argIndex]); argIndex++;
-        this.blueHandleX = float.Parse(args[argIndex]); argIndex++;
-        this.blueHandleY = float.Parse(args[argIndex]); argIndex++;
-        this.redGunArmX = float.Parse(args[argIndex]); argIndex++;
-        this.redGunArmY = float.Parse(args[argIndex]); argIndex++;
-        this.blueGunArmX = float.Parse(args[argIndex]); argIndex++;
-        this.blueGunArmY = float.Parse(args[argIndex]); argIndex++;
+        this.rotation.z = float.Parse(args[argIndex], CultureInfo.InvariantCulture); argIndex++;
+        this.rotation.w = float.Parse(args[argIndex], CultureInfo.InvariantCulture); argIndex++;
+        this.redHandleX = float.Parse(args[argIndex], CultureInfo.InvariantCulture); argIndex++;
+        this.redHandleY = float.Parse(args[argIndex], CultureInfo.InvariantCulture); argIndex++;
+        this.blueHandleX = float.Parse(args[argIndex], CultureInfo.InvariantCulture); argIndex++;
+        this.blueHandleY = float.Parse(args[argIndex], CultureInfo.InvariantCulture); argIndex++;
+        this.redGunArmX = float.Parse(args[argIndex], CultureInfo.InvariantCulture); argIndex++;
+        this.redGunArmY = float.Parse(args[argIndex], CultureInfo.InvariantCulture); argIndex++;
+        this.blueGunArmX = float.Parse(args[argIndex], CultureInfo.InvariantCulture); argIndex++;
+        this.blueGunArmY = float.Parse(args[argIndex], CultureInfo.InvariantCulture); argIndex++;
     }
 
     // FLOAT_SIZE is 4
@@ -151,13 +151,13 @@ public struct PlayerFrame {
     public override string ToString() {
         return string.Join(",",
             new string[]{
-                this.t.ToString(),
-                this.x.ToString(), this.y.ToString(),
-                this.rotation.z.ToString(), this.rotation.w.ToString(),
-                this.redHandleX.ToString(), this.redHandleY.ToString(),
-                this.blueHandleX.ToString(), this.blueHandleY.ToString(),
-                this.redGunArmX.ToString(), this.redGunArmY.ToString(),
-                this.blueGunArmX.ToString(), this.blueGunArmY.ToString()
+                this.t.ToString(CultureInfo.InvariantCulture),
+                this.x.ToString(CultureInfo.InvariantCulture), this.y.ToString(CultureInfo.InvariantCulture),
+                this.rotation.z.ToString(CultureInfo.InvariantCulture), this.rotation.w.ToString(CultureInfo.InvariantCulture),
+                this.redHandleX.ToString(CultureInfo.InvariantCulture), this.redHandleY.ToString(CultureInfo.InvariantCulture),
+                this.blueHandleX.ToString(CultureInfo.InvariantCulture), this.blueHandleY.ToString(CultureInfo.InvariantCulture),
+                this.redGunArmX.ToString(CultureInfo.InvariantCulture), this.redGunArmY.ToString(CultureInfo.InvariantCulture),
+                this.blueGunArmX.ToString(CultureInfo.InvariantCulture), this.blueGunArmY.ToString(CultureInfo.InvariantCulture)
             });
     }
 }

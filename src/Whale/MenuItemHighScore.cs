@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Text;
+using System.Globalization;
 using System.Collections;
 
 namespace Whale
@@ -114,7 +115,7 @@ namespace Whale
 						if(i == 0)
 						{
 							string[] c = line.Split(',');
-							newRecording.playerColor = new Color(float.Parse(c[0]), float.Parse(c[1]), float.Parse(c[2]));
+							newRecording.playerColor = new Color(float.Parse(c[0], CultureInfo.InvariantCulture), float.Parse(c[1], CultureInfo.InvariantCulture), float.Parse(c[2], CultureInfo.InvariantCulture));
 							i++;
 							continue;
 						}

@@ -185,7 +185,8 @@ public class GhostEngineTests : System.IDisposable {
 		Assert.Empty(controller.ghostPlayerRecordingQueue);
 	}
 
-	// J19: on a machine whose locale writes decimal commas, the recorder's colour line keeps its three values apart.
+	// J19: on a machine whose locale writes decimal commas, the recorder's colour and frame lines keep their values
+	// apart, and read back as written.
 	[Fact]
 	public void RecorderWritesTheColourLineWithDotsUnderACommaLocale() {
 		Player player = new GameObject("Rec").AddComponent<Player>();
@@ -193,6 +194,9 @@ public class GhostEngineTests : System.IDisposable {
 		player.playerColor = new Color(0.2f, 0.6f, 1f);
 		GameRecorder recorder = new GameObject("PositionRecorder").AddComponent<GameRecorder>();
 		recorder.recordings[player] = new Recording();
+		string frame = "0.5,1.5,-2.25,0,1,0,0,0,0,0,0,0,0", hook = "0.5,1.5,-2.25,3,4,1";
+		recorder.recordings[player].playerFrames.Add(new PlayerFrame(frame));
+		recorder.recordings[player].hookFrames.Add(new HookFrame(hook));
 		string dir = Directory.CreateTempSubdirectory().FullName, cwd = System.Environment.CurrentDirectory;
 		CultureInfo culture = CultureInfo.CurrentCulture;
 		try {
@@ -200,12 +204,15 @@ public class GhostEngineTests : System.IDisposable {
 			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 			Assert.Equal("0,2", 0.2f.ToString());
 			recorder.writeRecordingsToDisk();
+			Assert.Equal(frame, new PlayerFrame(frame).ToString());
+			Assert.Equal(hook, new HookFrame(hook).ToString());
 		} finally {
 			CultureInfo.CurrentCulture = culture;
 			System.Environment.CurrentDirectory = cwd;
 		}
 		string file = Directory.GetFiles(dir, "*-player.txt", SearchOption.AllDirectories).Single();
-		Assert.Equal("0.2,0.6,1", File.ReadAllLines(file)[0]);
+		Assert.Equal(new[] { "0.2,0.6,1", frame }, File.ReadAllLines(file));
+		Assert.Equal(hook, File.ReadAllLines(file.Replace("-player.txt", "-hooks.txt")).Single());
 		Directory.Delete(dir, true);
 	}
 }
