@@ -128,6 +128,8 @@ public class CornerQuad : MonoBehaviour {
       }
     }
 
+    // Clears the old triangles, which may reference more vertices than the new grid has
+    filter.sharedMesh.Clear();
     // Assigns the vertices to the mesh verts
     filter.sharedMesh.vertices = vertices;
     // Assignes the UVs to the mesh UVs

@@ -357,7 +357,7 @@ public class Disappear : MonoBehaviour {
 		
 		for(int i = 0; i < colliders.Length; i++){
 			
-			if(colliders[i].tag == "OtherPlayer" || colliders[i].tag == "Player"){
+			if(colliders[i].tag == "Other Player" || colliders[i].tag == "Player"){
 				trackPlayerDistance = true;
 				collider.enabled = false;
 			}

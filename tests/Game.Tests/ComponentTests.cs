@@ -20,13 +20,14 @@ public class ComponentTests {
 	}
 
 	// A grid rebuilt with other divisions of the same vertex count, and then with fewer, has that grid's vertices and
-	// triangles, in each of the three grid scripts.
+	// triangles, in each of the four grid scripts.
 	[Fact]
 	public void GridsTakeNewDivisions() {
 		EmptyScene();
 		Quad quad = Make("Quad").AddComponent<Quad>();
 		CircleHairQuad hair = Make("Hair").AddComponent<CircleHairQuad>();
 		CircleHairQuadInstance instance = Make("Instance").AddComponent<CircleHairQuadInstance>();
+		CornerQuad corner = Make("Corner").AddComponent<CornerQuad>();
 		Engine.Step();
 		quad.updateMesh(1, 5);
 		quad.updateMesh(2, 3);
@@ -36,7 +37,9 @@ public class ComponentTests {
 		hair.updateMesh(1, 1);
 		instance.updateMesh(7, 7);
 		instance.updateMesh(1, 1);
-		foreach (Component c in new Component[] { quad, hair, instance }) {
+		corner.updateMesh(7, 7);
+		corner.updateMesh(1, 1);
+		foreach (Component c in new Component[] { quad, hair, instance, corner }) {
 			Mesh mesh = c.GetComponent<MeshFilter>().sharedMesh;
 			Assert.Equal(4, mesh.vertexCount);
 			Assert.Equal(new[] { 0, 2, 1, 1, 2, 3 }, mesh.triangles);
