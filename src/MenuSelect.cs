@@ -90,9 +90,10 @@ public class MenuSelect : MonoBehaviour {
 			
 			targetPos.x += boxCollider.center.x * currentItem.transform.localScale.x;
 			targetPos.y += boxCollider.center.y * currentItem.transform.localScale.y;
+			
+			// Added only to fresh dimensions, so an item without a collider keeps the last box.
+			targetDimensions += borders;
 		}
-		
-		targetDimensions += borders;
 	}
 	
 	float realDeltaTime, lastRealTime;

@@ -143,7 +143,7 @@ public class Rock : MonoBehaviour {
 		}
 
 		// In last-touch games the last toucher is forgotten after killTime without a fresh touch.
-		if (GameController.instance.lastTouchRockGame && Time.time - lastPlayerToTouchRockZeroTime > killTime) {
+		if (GameController.instance && GameController.instance.lastTouchRockGame && Time.time - lastPlayerToTouchRockZeroTime > killTime) {
 			lastPlayerToTouchRock =null;
 		}
 

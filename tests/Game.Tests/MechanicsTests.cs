@@ -50,10 +50,11 @@ public class MechanicsTests {
 
 	// Rocks: pad 1 hooks the spawned rock above the start and it is pulled in; let go near the puller, it flies on into
 	// player 2, who dies, the kill going to its last toucher; it then breaks on the neutral platform, and the spawner
-	// brings a new one.
+	// brings a new one. Quit Map then leaves the level with the rocks in it, and nothing throws.
 	[Fact]
 	public void ThrownRockKillsForItsLastToucherAndBreaksOnTheNeutralPlatform() {
-		string output = Play(Level2 + "3.9 axis 1 1 -0.6; 3.9 axis 1 2 0.8; 4 axis 1 9 1; 4.2 show; 4.6 show; 5.2 show", 2);
+		string output = Play(Level2 + "3.9 axis 1 1 -0.6; 3.9 axis 1 2 0.8; 4 axis 1 9 1; 4.2 show; 4.6 show; 5.2 show; " +
+			"5.3 axis 1 1 0; 5.3 axis 1 2 0; 5.3 axis 1 9 0; 5.4 key Escape; 5.6 key DownArrow; 5.8 key DownArrow; 6 key DownArrow; 6.2 key Return; 7 show", 2);
 		var shows = Shows(output);
 		string pulled = Line(shows[0].lines, "Rock Rock");
 		Assert.EndsWith(", pulled, last touch 1", pulled);
@@ -65,6 +66,8 @@ public class MechanicsTests {
 		string respawned = Line(shows[2].lines, "Rock Rock");
 		Assert.Equal((-3f, 2.5f), At(respawned));
 		Assert.DoesNotContain("pulled", respawned);
+		Assert.EndsWith("Loaded scene SinglePlayerMaps", output.Split('\n').Last(l => l.StartsWith("Loaded scene")));
+		Assert.DoesNotContain("Exception", output);
 	}
 
 	// The boss level: the boss rock drops once touched; the Hydra takes its snakes in turn through their states;
