@@ -1,4 +1,4 @@
-// Menu and scene helpers (J23): the main menu's link item, its exit item that the web hides and the hints for pad or
+// Menu and scene helpers: the main menu's link item, its exit item that the web hides and the hints for pad or
 // mouse users; the menu template's logo and its full-screen button in the screen's corner; in the third story level
 // the widescreen bars of its start, the story text, a camera that keeps to the player, a crate with its tracking marker
 // that crunches the grass, and the debug scripts on the goal and on their own. Art is a blank placeholder.

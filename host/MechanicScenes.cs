@@ -1,4 +1,4 @@
-// Level mechanics, part 1, in the levels that reach them: rocks, a neutral platform, a rock spawner, the dog mouth
+// Level mechanics in the levels that reach them: rocks, a neutral platform, a rock spawner, the dog mouth
 // and earthquakes in StoryLevel2; black-hole gravity and the asteroid belt in StoryLevel4; the boss level (the
 // Hydra's snakes, the boss's laugh, a boss rock). Art is a blank placeholder.
 using System;

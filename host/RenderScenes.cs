@@ -1,4 +1,4 @@
-// What the renderer is fed (J21): the second story level gets the level art that the renderer's scripts build and move
+// What the renderer is fed: the second story level gets the level art that the renderer's scripts build and move
 // (procedural meshes, hair and colour trails over a small outline mesh, parallax layers, colour pulses, an earthquake)
 // and its camera a start zoom; the HighScore screen a pulse from the player's colour; `show` prints what these scripts
 // hand the renderer.

@@ -19,7 +19,7 @@ static partial class Scenes {
 		Engine.RegisterResource("PlaylistController", PlaylistControllerObject);
 		Engine.RegisterResource("Blob", () => Shader.Find("Blob"));
 		RegisterPlay();
-		RegisterMechanicsPart2();
+		RegisterMechanicRooms();
 		RegisterSinglePlayer();
 		RegisterGhosts();
 		RegisterMultiplayer();

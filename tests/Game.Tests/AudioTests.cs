@@ -38,7 +38,7 @@ public class AudioTests {
 		for (int i = 0; i < seconds * 60; i++) Engine.Step();
 	}
 
-	// J4: the volume items apply their sliders to the music and to the sound groups' buses.
+	// The volume items apply their sliders to the music and to the sound groups' buses.
 	[Fact]
 	public void VolumeItemsApplyTheirSliders() {
 		MasterAudio ma = AudioScene("VolumeTest", AudioClip.Create("Song", 60f));
@@ -59,7 +59,7 @@ public class AudioTests {
 		Assert.Equal(0.3f, shot.volume, 3);
 	}
 
-	// J22: a "Next Track" event reaches NextTrackEvent, which moves on a song at the next change and returns at the one after.
+	// A "Next Track" event reaches NextTrackEvent, which moves on a song at the next change and returns at the one after.
 	[Fact]
 	public void NextTrackEventMovesOnAndReturns() {
 		AudioScene("MusicTest", AudioClip.Create("A", 1f), AudioClip.Create("B", 1f), AudioClip.Create("C", 1f), AudioClip.Create("D", 1f));
@@ -77,7 +77,7 @@ public class AudioTests {
 		Assert.Equal("A", music.CurrentPlaylistClip.name);
 	}
 
-	// J22, through the host: in CameraZones (2 s songs) the player, pulled up to the ceiling through the zone above the
+	// Through the host: in CameraZones (2 s songs) the player, pulled up to the ceiling through the zone above the
 	// spawn, skips Song 2 at the first change; falling back through it, the next change returns to Song 1.
 	[Fact]
 	public void NextTrackZoneSkipsASongAndReturns() {

@@ -2,7 +2,7 @@ using System.Linq;
 using Xunit;
 
 public class BootAndMenuTests {
-	// J1: a click leaves the splash at once, and the session start is posted.
+	// A click leaves the splash at once, and the session start is posted.
 	[Fact]
 	public void ClickLeavesSplashAndSessionStartIsPosted() {
 		using (RecordingServer server = new RecordingServer()) {
@@ -12,7 +12,7 @@ public class BootAndMenuTests {
 		}
 	}
 
-	// J1: with no input the splash gives way to the menu after 2 s.
+	// With no input the splash gives way to the menu after 2 s.
 	[Fact]
 	public void SplashMovesOnAfterTwoSeconds() {
 		string output = HostRun.Run("1.9 show; 2.1 show");
@@ -21,7 +21,7 @@ public class BootAndMenuTests {
 		Assert.Contains("Loaded scene MainMenu", output);
 	}
 
-	// J2: arrows, WASD and mouse hover move the highlight; Return opens a menu and Esc returns.
+	// Arrows, WASD and mouse hover move the highlight; Return opens a menu and Esc returns.
 	[Fact]
 	public void HighlightMovesAndMenusOpenAndReturn() {
 		string output = HostRun.Run("0.5 key Return; 1 key DownArrow; 1.1 show; 1.2 key S; 1.3 show; 1.4 key W; 1.5 show; " +
@@ -30,7 +30,7 @@ public class BootAndMenuTests {
 		Assert.Contains("Loaded scene SinglePlayerMaps", output);
 	}
 
-	// J3: the exit item quits the run, and the session end is posted.
+	// The exit item quits the run, and the session end is posted.
 	[Fact]
 	public void ExitItemQuitsAndPostsSessionEnd() {
 		using (RecordingServer server = new RecordingServer()) {

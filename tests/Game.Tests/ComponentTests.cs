@@ -2,8 +2,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Scripts called in this process on plain objects of an empty scene: the drawing ones (J21, J23) on meshes, texts and
-// sub-blobs, and the in-game options' back item (J12) with no game.
+// Scripts called in this process on plain objects of an empty scene: the drawing ones on meshes, texts and
+// sub-blobs, and the in-game options' back item with no game.
 [Collection("Engine")]
 public class ComponentTests {
 	static GameObject Make(string name) {

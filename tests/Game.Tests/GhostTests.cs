@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static SinglePlayerTests;
 
-// J18 and J19: the level TutorialAgain, started with --scene from a single-player profile (player Rec), aiming with a
+// The level TutorialAgain, started with --scene from a single-player profile (player Rec), aiming with a
 // pad's left stick and hooking with the left Ctrl key; the GhostMenu, loaded by the menu template from the profile.
 public class GhostTests {
 	static string Level(string input, string extraArgs = "", string workDir = null) {
@@ -21,7 +21,7 @@ public class GhostTests {
 	// Up right from the spawn through the second trigger; the arm that aims moves at 1 s.
 	const string UpRight = "1 axis 1 1 0.5; 1 axis 1 2 0.86; 1.1 hold LeftControl; 2.3 release LeftControl; 2.3 axis 1 1 0; 2.3 axis 1 2 0; ";
 
-	// J18: the spawn's trigger queues the first run (up left, hooking), which the ghost plays; the second trigger queues
+	// The spawn's trigger queues the first run (up left, hooking), which the ghost plays; the second trigger queues
 	// the next run (from the left wall to the right), played once the first ends, when the player takes the ghost's place.
 	// The tutorial's ghost starts hooking up by the left wall a second after the arm moved. A restart queues the spawn's
 	// run again, and the tutorial ghost waits.
@@ -54,7 +54,7 @@ public class GhostTests {
 		Assert.DoesNotContain("Exception", output);
 	}
 
-	// J18: the tutorial's run (about 4.3 s) is queued once and loops: its ghost is still there after the first pass,
+	// The tutorial's run (about 4.3 s) is queued once and loops: its ghost is still there after the first pass,
 	// back by the left wall.
 	[Fact]
 	public void TutorialGhostLoops() {
@@ -64,7 +64,7 @@ public class GhostTests {
 		Assert.True(At(shows[1], "Tutorial")[0] < -5f);
 	}
 
-	// J19: with the recorder's debug switch on, pad X stops the run's recording and writes it as text files (colour, then
+	// With the recorder's debug switch on, pad X stops the run's recording and writes it as text files (colour, then
 	// the frames) in a folder per run, named by its time, under GameRecorder's Windows path, which here is a folder of
 	// that name in the working folder; X again starts a new recording. Without the switch X does nothing. The ghost menu
 	// lists the run with its player and map, and A on its row stores the run's folder as ghostFile.
@@ -102,7 +102,7 @@ public class GhostTests {
 		}
 	}
 
-	// J19: without the runs' folder (no run saved yet) the ghost menu still opens and B goes back; a run's folder without
+	// Without the runs' folder (no run saved yet) the ghost menu still opens and B goes back; a run's folder without
 	// its player file keeps a blank row, and the other runs are listed.
 	[Fact]
 	public void GhostMenuOpensWithoutRunsAndListsRunsBesideAFolderWithoutItsFile() {
@@ -152,7 +152,7 @@ public class GhostEngineTests : System.IDisposable {
 
 	static Player Ghost() { return Object.FindObjectsOfType<Player>().FirstOrDefault(p => p.isGhostPlayer); }
 
-	// J10: a high-score run whose first frame is 0.5 s in: its ghost waits for it, replays from x 1 to 3 and leaves; a
+	// A high-score run whose first frame is 0.5 s in: its ghost waits for it, replays from x 1 to 3 and leaves; a
 	// restart from the pause panel after that brings it back to replay the run again.
 	[Fact]
 	public void HighScoreGhostWaitsForItsFirstFrameAndComesBackOnRestart() {
@@ -174,7 +174,7 @@ public class GhostEngineTests : System.IDisposable {
 		Assert.Equal(1f, Ghost().transform.position.x, 2);
 	}
 
-	// J18: a playback trigger without a ghost player takes a player's entry, with nothing queued.
+	// A playback trigger without a ghost player takes a player's entry, with nothing queued.
 	[Fact]
 	public void TriggerWithoutAGhostTakesAnEntry() {
 		NPCTrigger trigger = new GameObject("Trigger").AddComponent<NPCTrigger>();
@@ -185,7 +185,7 @@ public class GhostEngineTests : System.IDisposable {
 		Assert.Empty(controller.ghostPlayerRecordingQueue);
 	}
 
-	// J19: on a machine whose locale writes decimal commas, the recorder's colour and frame lines keep their values
+	// On a machine whose locale writes decimal commas, the recorder's colour and frame lines keep their values
 	// apart, and read back as written.
 	[Fact]
 	public void RecorderWritesTheColourLineWithDotsUnderACommaLocale() {

@@ -5,12 +5,12 @@ using System.Linq;
 using Xunit;
 using static SinglePlayerTests;
 
-// J11: each test class has its own server stand-in on a free loopback port.
+// Each test class has its own server stand-in on a free loopback port.
 public class RecordingUploadTests : IClassFixture<GameServerProcess> {
 	readonly GameServerProcess server;
 	public RecordingUploadTests(GameServerProcess server) { this.server = server; }
 
-	// J11: a finished run reports the match on the level and the race time, and uploads the recording packed as
+	// A finished run reports the match on the level and the race time, and uploads the recording packed as
 	// colour, player frames (up to the goal) and hook frames (both shots).
 	[Fact]
 	public void FinishedRunIsReportedAndItsRecordingUploaded() {
@@ -47,7 +47,7 @@ public class GlobalHighScoreTests : IClassFixture<GameServerProcess> {
 		return output;
 	}
 
-	// J10: after Ann's run and Bob's slower one, Bob's end menu shows his local row, then the global rows around his run;
+	// After Ann's run and Bob's slower one, Bob's end menu shows his local row, then the global rows around his run;
 	// the HighScore screen lists both globally in time order, Bob's row marked. Picking Ann's row downloads her run,
 	// loads the level, and a ghost replays it (moving, hooking) and leaves when done.
 	[Fact]
@@ -73,7 +73,7 @@ public class HighScoreGhostCameraTests : IClassFixture<GameServerProcess> {
 	readonly GameServerProcess server;
 	public HighScoreGhostCameraTests(GameServerProcess server) { this.server = server; }
 
-	// J10: Ann's run is the only row. Bob opens the high scores from the maps (Y) and picks her row; her ghost replays
+	// Ann's run is the only row. Bob opens the high scores from the maps (Y) and picks her row; her ghost replays
 	// beside him while he sets off a second behind it, and the camera follows Bob during the ghost's run and after it.
 	// The waits (real time, no frames) let the list, then her run, arrive on a known frame: Return at 3.1 s activates the
 	// row at 3.82 s.
@@ -98,7 +98,7 @@ public class HighScoreGhostCameraTests : IClassFixture<GameServerProcess> {
 	}
 }
 
-// J10 in this process, on a machine whose locale writes decimal commas: from the main menu, the HighScore screen reads
+// In this process, on a machine whose locale writes decimal commas: from the main menu, the HighScore screen reads
 // the times that the server sends with a dot.
 [Collection("Engine")]
 public class GlobalListLocaleTests : IClassFixture<GameServerProcess>, IDisposable {

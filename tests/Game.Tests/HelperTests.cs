@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
-// J23: the menu and scene helpers, in the main menu, the menu template and the third story level.
+// The menu and scene helpers, in the main menu, the menu template and the third story level.
 public class HelperTests {
 	// The third story level started with --scene from a single-player profile.
 	static string Level(string input) {

@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
-// J20, part 1: the level mechanics in the levels that hold them, reached through the single-player maps with the
+// The level mechanics in the levels that hold them, reached through the single-player maps with the
 // progress that unlocks them saved from earlier play.
 public class MechanicsTests {
 	const string ToMaps = "0.5 key Return; 1 key Return; ";
@@ -181,7 +181,7 @@ public class MechanicsTests {
 		Assert.InRange((x[2] - 2 * x[1] + x[0]) / 0.09f, 18.5f, 20.5f);
 	}
 
-	// J7, J6: map 4 can be finished. The pull holds the blob against the wall, level with the hole; hooked up over it, the
+	// Map 4 can be finished. The pull holds the blob against the wall, level with the hole; hooked up over it, the
 	// blob is taken on through the goal, and the level's stars are saved (3 for the fast run, over the 2 saved before).
 	[Fact]
 	public void Map4IsFinishedOverTheWallAndItsStarsSaved() {

@@ -81,7 +81,7 @@ public class MultiplayerTests {
 			})).Result.EnsureSuccessStatusCode();
 	}
 
-	// J13: a map, then the game name typed, fewer players, a higher goal and teams; Start saves them and hosts the map.
+	// A map, then the game name typed, fewer players, a higher goal and teams; Start saves them and hosts the map.
 	[Fact]
 	public void OptionsAreSavedAndStartHostsTheMap() {
 		string prefs = Path.GetTempFileName();
@@ -98,7 +98,7 @@ public class MultiplayerTests {
 		File.Delete(prefs);
 	}
 
-	// J13: in campaign mode a single-player map opens the options for a race (no goal row); Back returns without hosting.
+	// In campaign mode a single-player map opens the options for a race (no goal row); Back returns without hosting.
 	[Fact]
 	public void CampaignPickOpensRaceOptionsAndBackDoesNotHost() {
 		string prefs = Path.GetTempFileName();
@@ -113,7 +113,7 @@ public class MultiplayerTests {
 		File.Delete(prefs);
 	}
 
-	// J14: with two pads the host's server starts, registers under the comment map-type-goal-team-max-players-version,
+	// With two pads the host's server starts, registers under the comment map-type-goal-team-max-players-version,
 	// spawns a player per pad and reports the hosted match with the host's red packed as RGBA bytes.
 	[Fact]
 	public void HostRegistersSpawnsAPlayerPerPadAndReportsTheMatch() {
@@ -130,7 +130,7 @@ public class MultiplayerTests {
 		File.Delete(prefs);
 	}
 
-	// J15: the lobby lists the open game (not the closed, full or other-version ones), Refresh lists a game hosted
+	// The lobby lists the open game (not the closed, full or other-version ones), Refresh lists a game hosted
 	// since; picking it joins: the joiner's two players spawn on both peers, the host sees them move and re-registers.
 	[Fact]
 	public void LobbyListsOpenGamesRefreshesAndJoins() {
@@ -177,7 +177,7 @@ public class MultiplayerTests {
 			"4 wait 0.5; 4.1 show; 4.2 wait " + seconds + "; 4.3 key Return; 5 show; 9.5 show; 10 quit";
 	}
 
-	// J15: a game that started its countdown after the joiner listed it closes the joiner's connection; the joiner sees
+	// A game that started its countdown after the joiner listed it closes the joiner's connection; the joiner sees
 	// the error and is back in the multiplayer menu.
 	[Fact]
 	public void StartedGameRefusesTheJoiner() {
@@ -194,7 +194,7 @@ public class MultiplayerTests {
 		}
 	}
 
-	// J16: a guest who leaves is removed on the host and on the other guest.
+	// A guest who leaves is removed on the host and on the other guest.
 	[Fact]
 	public void GuestWhoLeavesIsRemovedOnEveryPeer() {
 		using (GameServerProcess server = new GameServerProcess())
@@ -212,7 +212,7 @@ public class MultiplayerTests {
 		}
 	}
 
-	// J15: a guest whose frames stall for 2 s of real time, then hooks the ceiling and swings up to it, is followed on the
+	// A guest whose frames stall for 2 s of real time, then hooks the ceiling and swings up to it, is followed on the
 	// host: the host's last sight of him is where he hangs.
 	[Fact]
 	public void GuestIsFollowedAfterAStall() {
@@ -231,7 +231,7 @@ public class MultiplayerTests {
 		File.Delete(prefs);
 	}
 
-	// J15: a game that filled up after the joiner listed it refuses the connection: "Game is full", then the menu.
+	// A game that filled up after the joiner listed it refuses the connection: "Game is full", then the menu.
 	[Fact]
 	public void FullGameRefusesTheJoiner() {
 		string twoPlayers = ToMultiplayer + "2.5 key Return; 4 key DownArrow; 4.1 key LeftArrow; 4.2 key LeftArrow; 4.3 key DownArrow; " +
@@ -268,7 +268,7 @@ public class MatchTests {
 		return string.Join("", steps.Select(s => (g + float.Parse(s.Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture)).ToString(System.Globalization.CultureInfo.InvariantCulture) + s.Substring(s.IndexOf(' ')) + "; "));
 	}
 
-	// J16: a guest joins, the host starts with Y, the countdown runs on both; the host pulls the guest into the pit: the
+	// A guest joins, the host starts with Y, the countdown runs on both; the host pulls the guest into the pit: the
 	// kill counts on both peers and ends the match; the end menu names the winner and the loser, the stats list both,
 	// the results are posted; the guest leaves from the end menu and is removed at the host.
 	[Fact]
@@ -298,7 +298,7 @@ public class MatchTests {
 		}
 	}
 
-	// J17: with two pads, pad 2 names its player and picks red in the in-game options; after quitting the map and hosting
+	// With two pads, pad 2 names its player and picks red in the in-game options; after quitting the map and hosting
 	// again the two local players carry their own names and colours, and each moves by its own pad in the match.
 	[Fact]
 	public void TwoPadsPlayTwoLocalPlayersWithTheirOwnNamesAndColours() {

@@ -11,7 +11,7 @@ public class OptionsAndCalibrationTests {
 		"4 button 1 4; 4.1 axis 1 9 1; 4.2 axis 1 9 0; 4.3 axis 1 5 1; 4.4 axis 1 5 0; 4.5 axis 1 4 1; 4.6 axis 1 4 0; 4.7 button 1 5; " +
 		"4.8 axis 1 10 1; 4.9 axis 1 10 0; 5 show; ";
 
-	// J4: sliders move with keys, the name is typed after a click, a preset is picked; Back saves them and a new run shows them.
+	// Sliders move with keys, the name is typed after a click, a preset is picked; Back saves them and a new run shows them.
 	[Fact]
 	public void OptionsAreSavedOnBackAndShownInANewRun() {
 		string prefs = Path.GetTempFileName();
@@ -28,7 +28,7 @@ public class OptionsAndCalibrationTests {
 		File.Delete(prefs);
 	}
 
-	// J5: each control pressed in turn is mapped; A (as just mapped) saves; in a new run the remapped button acts as A.
+	// Each control pressed in turn is mapped; A (as just mapped) saves; in a new run the remapped button acts as A.
 	[Fact]
 	public void CalibrationIsSavedAndTheRemappedButtonActsInANewRun() {
 		string prefs = Path.GetTempFileName();
@@ -44,7 +44,7 @@ public class OptionsAndCalibrationTests {
 		File.Delete(prefs);
 	}
 
-	// J5: B at the end starts over; Esc leaves without saving and opens the options.
+	// B at the end starts over; Esc leaves without saving and opens the options.
 	[Fact]
 	public void CalibrationRestartsOnBAndEscLeavesWithoutSaving() {
 		string prefs = Path.GetTempFileName();
@@ -56,7 +56,7 @@ public class OptionsAndCalibrationTests {
 		Assert.True(!File.Exists(prefs) || HostRun.Pref(prefs, "button_action_0_a") == null);
 	}
 
-	// J1, J2 with a pad: A leaves the splash, stick and d-pad move the highlight, A opens, B returns.
+	// With a pad: A leaves the splash, stick and d-pad move the highlight, A opens, B returns.
 	[Fact]
 	public void PadDrivesSplashAndMenu() {
 		string output = HostRun.Run("0.5 button 1 0; 1 axis 1 2 -1; 1.1 show; 1.2 axis 1 2 0; 1.3 axis 1 7 -1; 1.4 show; 1.5 axis 1 7 0; " +

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
-// J7 and J12 in the first story level: a corridor with a floor (top at y -2), a sticky ceiling (bottom at y 5), the
+// Play and the pause menu in the first story level: a corridor with a floor (top at y -2), a sticky ceiling (bottom at y 5), the
 // checkpoint at x 8 (respawn at 8, 0.5), spikes at x 14-18 and the goal at x 30.
 public class PlayTests {
 	// Main menu, single player, the first map; the prefs say the controls hint was seen, so the level loads at 3.3 s.
@@ -33,7 +33,7 @@ public class PlayTests {
 		return output.Split('\n').Where(l => l.StartsWith(start)).Select(l => l.Trim()).ToList();
 	}
 
-	// J7: the mouse aims, the left button fires a hook that sticks to the ceiling and pulls; the player comes to rest on
+	// The mouse aims, the left button fires a hook that sticks to the ceiling and pulls; the player comes to rest on
 	// the floor, dies on the spikes after the checkpoint, respawns there, and the hooks take it to the goal, which ends
 	// the race and shows its time.
 	[Fact]
@@ -51,7 +51,7 @@ public class PlayTests {
 		Assert.Matches(@"TextMesh FinalTime: +0:1\d\.\d\d", output);
 	}
 
-	// J7 with a pad: the left stick aims the red gun and the left trigger fires and pulls.
+	// With a pad: the left stick aims the red gun and the left trigger fires and pulls.
 	[Fact]
 	public void PadStickAndTriggerFireAndPull() {
 		string output = Run("0.5 button 1 0; 1.5 button 1 0; 2.5 button 1 0; 3.8 axis 1 1 0.8; 3.8 axis 1 2 0.6; 4 show; " +
@@ -70,7 +70,7 @@ public class PlayTests {
 		Assert.Contains("Sound Attempting to swing well", output);
 	}
 
-	// J12: Esc opens the pause menu and time stops; Esc resumes; after the checkpoint, "last checkpoint" respawns the
+	// Esc opens the pause menu and time stops; Esc resumes; after the checkpoint, "last checkpoint" respawns the
 	// player there; options opens the in-game options and Esc returns to the pause menu; restart reloads the level;
 	// quit returns to the maps.
 	[Fact]
@@ -90,7 +90,7 @@ public class PlayTests {
 		Assert.EndsWith("Loaded scene SinglePlayerMaps", Lines(output, "Loaded scene").Last());
 	}
 
-	// J12 in a single-player level of a type other than Race: without Restart, the arrows go round Last Checkpoint
+	// In a single-player level of a type other than Race: without Restart, the arrows go round Last Checkpoint
 	// (selected first), Options and Quit Map.
 	[Fact]
 	public void PauseMenuWithoutRestartKeepsLastCheckpoint() {

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// J21: what the scripts hand the renderer, read from `show`. The prefs unlock the second map, whose level holds the
+// What the scripts hand the renderer, read from `show`. The prefs unlock the second map, whose level holds the
 // render art (grass of hair and a colour trail under the spawn, procedural meshes, parallax layers, colour pulses and
 // an earthquake) and zooms its camera in at the start; the player's colour is red.
 public class RenderTests {

@@ -60,7 +60,7 @@ public class ServerTests : IClassFixture<GameServerProcess> {
 
 	static string NameRank(string row) { string[] f = row.Split(','); return f.Length < 5 ? row : f[2] + "#" + f[4]; }
 
-	// J10: one row per player (the best time), ranked fastest first; the player's row and neighbours, then the top ten.
+	// One row per player (the best time), ranked fastest first; the player's row and neighbours, then the top ten.
 	[Fact]
 	public void HighScoreListRanksBestTimesAroundThePlayer() {
 		for (int i = 0; i < 14; i++) server.Race("Ranks", "P" + (i * 5 % 14 + 1), 10f + (i * 5 % 14 + 1) * 1.25f);
@@ -71,7 +71,7 @@ public class ServerTests : IClassFixture<GameServerProcess> {
 		Assert.Equal(25f, float.Parse(rows[1].Split(',')[3], CultureInfo.InvariantCulture));
 	}
 
-	// J10: the end-of-race window counts the finished time once: rank, 4 better rows, the player, 4 worse, the top 5.
+	// The end-of-race window counts the finished time once: rank, 4 better rows, the player, 4 worse, the top 5.
 	[Fact]
 	public void MiniListCentresTheFinishedRace() {
 		for (int i = 1; i <= 12; i++) server.Race("Mini", "Q" + i, 10f + i);
@@ -82,7 +82,7 @@ public class ServerTests : IClassFixture<GameServerProcess> {
 		Assert.Equal(new[] { "14", "Q11#12", "Q12#13", "Last#14", "", "" }, rows.Take(1).Concat(rows.Skip(3).Take(5)).Select(NameRank));
 	}
 
-	// J10/J11: an uploaded run comes back byte for byte under the ids of its high-score row; the run's player is the one
+	// An uploaded run comes back byte for byte under the ids of its high-score row; the run's player is the one
 	// at the end of the file name, as the host posts its own name with every player's recording.
 	[Fact]
 	public void RecordingRoundTripsUnderTheListedIds() {

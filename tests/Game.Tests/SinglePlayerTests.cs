@@ -40,7 +40,7 @@ public class SinglePlayerTests {
 		return ranks.Select((r, i) => r.Replace(" [bold]", "") + " " + names[i]).ToArray();
 	}
 
-	// J6: a fresh profile shows only map 1; its first start waits 5 s on the controls hint; finishing it opens map 2,
+	// A fresh profile shows only map 1; its first start waits 5 s on the controls hint; finishing it opens map 2,
 	// finishing map 2 (Continue) opens map 4; from the maps again, a start no longer waits.
 	[Fact]
 	public void FinishedMapsUnlockTheNextAndTheHintShowsOnce() {
@@ -57,7 +57,7 @@ public class SinglePlayerTests {
 		File.Delete(prefs);
 	}
 
-	// J6: the maps open by completed maps and by the best stars of maps 1, 2 and 4 (8 open the bonus map).
+	// The maps open by completed maps and by the best stars of maps 1, 2 and 4 (8 open the bonus map).
 	[Theory]
 	[InlineData("levelCompleted_StoryLevel2", "Level1 Level4", "Get 8|more stars")]
 	[InlineData("levelCompleted_StoryLevel1 levelCompleted_StoryLevel2 3 3 1", "Level1 Level2 Level4", "Get 1|more star")]
@@ -74,7 +74,7 @@ public class SinglePlayerTests {
 		File.Delete(prefs);
 	}
 
-	// J6: holding B, R and A on the maps writes the unlock keys; back and in again, every map is open.
+	// Holding B, R and A on the maps writes the unlock keys; back and in again, every map is open.
 	[Fact]
 	public void HoldingBRAUnlocksEveryMap() {
 		string prefs = Profile();
@@ -88,7 +88,7 @@ public class SinglePlayerTests {
 		File.Delete(prefs);
 	}
 
-	// J6: on the race maps (the hard maps) a second pad hides map 1 behind its notice and opens and selects map 2.
+	// On the race maps (the hard maps) a second pad hides map 1 behind its notice and opens and selects map 2.
 	[Theory]
 	[InlineData(1, "Level1", false)]
 	[InlineData(2, "Level2", true)]
@@ -111,7 +111,7 @@ public class SinglePlayerTests {
 		File.Delete(prefs);
 	}
 
-	// J8: the goal opens the end menu with the run's time, the best time, "New Fastest Time!" and three stars; progress
+	// The goal opens the end menu with the run's time, the best time, "New Fastest Time!" and three stars; progress
 	// is saved. Retry replays the level; a slower run earns two stars and no record, keeps the best time and the top
 	// star count; Main menu leaves.
 	[Fact]
@@ -151,7 +151,7 @@ public class SinglePlayerTests {
 		File.Delete(prefs);
 	}
 
-	// J9: a run enters the top-100 table in time order under the player's name; the end menu lists the nine rows
+	// A run enters the top-100 table in time order under the player's name; the end menu lists the nine rows
 	// around it, marking the run; the HighScore screen (by Y on the maps, and by its button) lists the top ten,
 	// marking every row under the player's name.
 	[Fact]
@@ -175,7 +175,7 @@ public class SinglePlayerTests {
 		File.Delete(prefs);
 	}
 
-	// J9: a run that ties the best time goes in below it under its own name, and its end menu marks it.
+	// A run that ties the best time goes in below it under its own name, and its end menu marks it.
 	[Fact]
 	public void TyingRunGoesInBelowTheEqualTime() {
 		string prefs = Profile("isSinglePlayer i 1", "gameType i 3", "playerName s Ann");

@@ -1,11 +1,11 @@
-// Single-player levels that hold the level mechanics of issue 14 (sticky circles and node clusters, disappearing
+// Single-player levels that each hold level mechanics of their own (sticky circles and node clusters, disappearing
 // mushrooms, moving platforms, flow coins, particle checkpoints, wall rocks, fade overlays, camera triggers and the
 // trigger helpers), each a small room around the spawn; and the audio plug-in's demo shooter. Art is a blank placeholder.
 using System.Collections.Generic;
 using UnityEngine;
 
 static partial class Scenes {
-	static void RegisterMechanicsPart2() {
+	static void RegisterMechanicRooms() {
 		// The wall rocks and the particle checkpoint take the Player from the collider that enters them: their layers meet
 		// the players' bodies only, not the sub-blobs (nor the hooks' aiming cast, which looks at the Default layer).
 		TouchesOnly("WallRock", "Player");

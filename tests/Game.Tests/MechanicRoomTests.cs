@@ -3,9 +3,9 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
-// J20, part 2: each mechanic in a level of its own, started with --scene from a profile that plays single-player, the
+// Each mechanic in a level of its own, started with --scene from a profile that plays single-player, the
 // player aiming with a pad's left stick and hooking with the left Ctrl key.
-public class MechanicsPart2Tests {
+public class MechanicRoomTests {
 	static string Level(string scene, string input, int pads = 1) {
 		string prefs = Path.GetTempFileName();
 		File.WriteAllText(prefs, "isSinglePlayer\ti\t1\ngameType\ti\t3\ncolorR\tf\t1\ncolorG\tf\t0\ncolorB\tf\t0.5\n");
@@ -108,7 +108,7 @@ public class MechanicsPart2Tests {
 		Assert.All(all.Skip(1), l => Assert.Contains("playing", l));
 	}
 
-	// J20: the particle checkpoint and the wall rocks take the Player from the collider that enters them, so their layers
+	// The particle checkpoint and the wall rocks take the Player from the collider that enters them, so their layers
 	// meet the player's body only: the 16 sub-blobs (on another layer) pass through them without a throw, and the
 	// body still lights the checkpoint and each rock on its way up.
 	[Fact]
