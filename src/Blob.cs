@@ -36,8 +36,8 @@ public class Blob : MonoBehaviour {
 		// Sub-blobs sit evenly on a circle of radius around the centre, starting from the top.
 		subBlobs = new GameObject[numSubBlobs];
 		for (int i = 0; i < subBlobs.Length; i++) {
-			float x = Mathf.Sin(Mathf.PI * 2 * i / (float)subBlobs.Length) * radius;
-			float y = Mathf.Cos(Mathf.PI * 2 * i / (float)subBlobs.Length) * radius;
+			float x = Mathf.Sin(Mathf.PI * 2 * i / subBlobs.Length) * radius;
+			float y = Mathf.Cos(Mathf.PI * 2 * i / subBlobs.Length) * radius;
 			subBlobs[i] = (GameObject)Instantiate(subBlobPrefab);
 			subBlobs[i].transform.parent = transform;
 			subBlobs[i].transform.localPosition = new Vector3(x, y, 0);
@@ -88,7 +88,7 @@ public class Blob : MonoBehaviour {
 	virtual public void setColor(Color c) {
 		for (int i = 0; i < subBlobs.Length; i++) {
 			subBlobs[i].renderer.material.color = c;
-			if (metaballRenderer) ((SubBlob)subBlobs[i].GetComponent<SubBlob>()).ball.shouldUpdateColor = true;
+			if (metaballRenderer) subBlobs[i].GetComponent<SubBlob>().ball.shouldUpdateColor = true;
 		}
 	}
 

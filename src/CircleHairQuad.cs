@@ -79,8 +79,8 @@ public class CircleHairQuad : MonoBehaviour
 		int vertexIndex = 0;
 		// uDiv and vDiv must be at least 1. Zero gives an infinite cell size, and negative values
 		// make the array sizes invalid.
-		float cellWidth = this.width / (float)this.uDiv;
-		float cellHeight = this.height / (float)this.vDiv;
+		float cellWidth = this.width / this.uDiv;
+		float cellHeight = this.height / this.vDiv;
 		for (int i = 0; i < this.vDiv + 1; i++)
 		{
 			for (int j = 0; j < this.uDiv + 1; j++)
@@ -92,20 +92,20 @@ public class CircleHairQuad : MonoBehaviour
 				{
 					if (i == this.vDiv / 2)
 					{
-						vertices[vertexIndex] = new Vector3(cellWidth * (float)j - this.width / 2f, -1E-06f, this.zOffset);
+						vertices[vertexIndex] = new Vector3(cellWidth * j - this.width / 2f, -1E-06f, this.zOffset);
 					}
 					else if (i == this.vDiv / 2 + 1)
 					{
-						vertices[vertexIndex] = new Vector3(cellWidth * (float)j - this.width / 2f, 1E-06f, this.zOffset);
+						vertices[vertexIndex] = new Vector3(cellWidth * j - this.width / 2f, 1E-06f, this.zOffset);
 					}
 					else
 					{
-						vertices[vertexIndex] = new Vector3(cellWidth * (float)j - this.width / 2f, cellHeight * (float)i - this.height / 2f, this.zOffset);
+						vertices[vertexIndex] = new Vector3(cellWidth * j - this.width / 2f, cellHeight * i - this.height / 2f, this.zOffset);
 					}
 				}
 				else
 				{
-					vertices[vertexIndex] = new Vector3(cellWidth * (float)j - this.width / 2f, cellHeight * (float)i - this.height / 2f, this.zOffset);
+					vertices[vertexIndex] = new Vector3(cellWidth * j - this.width / 2f, cellHeight * i - this.height / 2f, this.zOffset);
 				}
 				// UVs copy the vertex x and y in local units, centered on zero, so they run from
 				// -width/2 to width/2 rather than 0 to 1.

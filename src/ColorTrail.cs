@@ -97,7 +97,7 @@ public class ColorTrail : MonoBehaviour {
 			// Each contact moves the vertex 10% toward the new colour, so repeated contact builds
 			// the colour up gradually.
 			colors[layerVertexIndex] = colors[layerVertexIndex]*0.9f + color*0.1f;
-			colors[layerVertexIndex].a = ((float)(numLayers-layer - 1))/((float)(numLayers-1));
+			colors[layerVertexIndex].a = (float)(numLayers-layer - 1)/(numLayers-1);
 		}
 		
 	}

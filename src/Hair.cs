@@ -35,7 +35,7 @@ public class Hair : MonoBehaviour {
 				if(!Application.isPlaying){
 
 					Quad parent = transform.parent.GetComponent<Quad>();
-					BoxCollider parentBoxCollider = (transform.parent.GetComponent("BoxCollider") as BoxCollider);
+					BoxCollider parentBoxCollider = transform.parent.GetComponent("BoxCollider") as BoxCollider;
 					
 					float width = parentBoxCollider.size.x + parent.bufferWidth/2;
 					float height = parentBoxCollider.size.y + parent.bufferHeight/2;

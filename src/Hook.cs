@@ -80,9 +80,9 @@ public class Hook: MonoBehaviour {
             // Shader levels below 30 get a 15 by 40 subdivided quad mesh; higher levels get a
             // single 1 by 1 quad.
             if (SystemInfo.graphicsShaderLevel < 30) {
-                ((lineQuad.GetComponent("Quad") as Quad)).updateMesh(1f, 1f, 15, 40);
+                (lineQuad.GetComponent("Quad") as Quad).updateMesh(1f, 1f, 15, 40);
             } else {
-                ((lineQuad.GetComponent("Quad") as Quad)).updateMesh(1f, 1f, 1, 1);  
+                (lineQuad.GetComponent("Quad") as Quad).updateMesh(1f, 1f, 1, 1);  
             }
             playerScript.metaballRenderer.addQuad(lineQuad);
             

@@ -132,7 +132,7 @@ public class MeshHairNew : MonoBehaviour {
 				unmanagedVertices[index] = vertices[currentLayer][currentVertex];
 				// uv.x carries path distance and uv.y the layer fraction from 0 on the first layer
 				// to 1 on the last.
-				unmanagedUvs[index] = new Vector2(pathDistances[currentLayer][currentVertex], ((float)currentLayer) / ((float)Mathf.Max(numLayers - 1, 1)));
+				unmanagedUvs[index] = new Vector2(pathDistances[currentLayer][currentVertex], (float)currentLayer / Mathf.Max(numLayers - 1, 1));
 				index++;
 			}
 		}

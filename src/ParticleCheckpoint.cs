@@ -51,11 +51,11 @@ public class ParticleCheckpoint : MonoBehaviour {
 
 		// Both colours come from this object's own material. The two particle systems and
 		// defaultParticles must be assigned, while the textures are optional.
-		afterContactDefaultParticles.startColor = (collider.gameObject.renderer).material.color;
+		afterContactDefaultParticles.startColor = collider.gameObject.renderer.material.color;
 		afterContactDefaultParticles.Play();
 		defaultParticles.Stop();
 		
-		burstParticles.startColor = (collider.gameObject.renderer).material.color;
+		burstParticles.startColor = collider.gameObject.renderer.material.color;
 		burstParticles.Play();
 		playerWindZone = null;
 	}

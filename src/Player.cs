@@ -1258,7 +1258,7 @@ public class Player : Blob
 					MasterAudio.FireCustomEvent ("Respawn");
 				}
 				if (Camera.main)
-					((CameraScrolling)Camera.main.GetComponent<CameraScrolling>()).target = null;
+					Camera.main.GetComponent<CameraScrolling>().target = null;
 			}
 		}
 		
@@ -1283,7 +1283,7 @@ public class Player : Blob
 			// spawnPoint1. A checkpoint placed exactly at the origin would be treated the same
 			// way.
 			if (latestCheckpoint != Vector3.zero) {
-				if(lastCollidedObject && ((GameObject)lastCollidedObject).GetComponent<ParticleCheckpoint>()) {
+				if(lastCollidedObject && lastCollidedObject.GetComponent<ParticleCheckpoint>()) {
 					lastCollidedObject.GetComponent<ParticleCheckpoint>().burstParticles.Play ();
 				}
 				transform.position = latestCheckpoint;
@@ -1647,7 +1647,7 @@ public class Player : Blob
 				// A rock does not kill you if a teammate or you are pulling it, or if you pulled
 				// it before; in last-touch games only the last toucher is spared.
 				if (isAlive && tagString == "Projectile") {
-					Rock rockScript = ((Rock)collider.transform.parent.GetComponent("Rock"));
+					Rock rockScript = (Rock)collider.transform.parent.GetComponent("Rock");
 					bool canClearDeath = false;
 					for (int i = 0; i < rockScript.whosPullingMe.Count; i++) {
 						if ((rockScript.whosPullingMe[i].playerScript.team == team && GameController.instance.isTeam) || rockScript.whosPullingMe[i].playerScript ==  this)

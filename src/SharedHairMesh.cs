@@ -77,7 +77,7 @@ public class SharedHairMesh {
 
 				this.vertices[j + i * verticesPerLayer] = new Vector3(v.x, v.y, 0f);
 				// uv.y is the layer fraction; with a single layer this divides by zero.
-				texCoords[j + i * verticesPerLayer] = new Vector2(0, ((float)i) / ((float)(numLayers - 1)));
+				texCoords[j + i * verticesPerLayer] = new Vector2(0, (float)i / (numLayers - 1));
 
 				oldV = v;
 			}
@@ -93,7 +93,7 @@ public class SharedHairMesh {
 		for(int z = 0; z < verticesPerLayer; z++) {
 			// Averaged so every layer shares the same uv.x at the same index, e.g. running totals
 			// of 2 and 4 over two layers give 3.
-			distancesByLayer[z] /= ((float)numLayers); // average all the distances, good enough
+			distancesByLayer[z] /= numLayers; // average all the distances, good enough
 		}
 		for(int z = numLayers - 1; z >= 0; z--) {
 			for(int j = 0; j < verticesPerLayer; j++) {

@@ -57,7 +57,7 @@ public class StickyCirclePassthrough : MonoBehaviour {
 				
 				// Ball radius is the sphere collider's radius plus 10%, e.g. 2 becomes 2.2. The
 				// cast requires a SphereCollider here.
-				ball = new Ball(this.gameObject, ((SphereCollider)(collider)).radius * 1.1f);
+				ball = new Ball(this.gameObject, ((SphereCollider)collider).radius * 1.1f);
 				metaballRenderer.addBall(ball);
 				metaballRenderer.addQuad(transform.FindChild("Quad").gameObject);
 				transform.FindChild("Quad").gameObject.SetActive(true);

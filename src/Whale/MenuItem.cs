@@ -302,7 +302,7 @@ namespace Whale {
 
 			// Selection is driven by the menu's current item; any other item drops its highlight
 			// below.
-			if(menu && menu.currentItem == (MenuItem) this && menu.selectEnabled ){
+			if(menu && menu.currentItem == this && menu.selectEnabled ){
 
 				if(!isSelected){
 					justBecameSelected();
