@@ -24,9 +24,6 @@ public class FixedAspectTexturedQuad : Quad {
 		Vector2[] uv = new Vector2[(uDiv + 1)*(vDiv + 1)];
 		int uvIndex = 0;
 		
-		float xPercentage = width / uDiv;
-		float yPercentage = height / vDiv;
-		
 		for(int v = 0; v < vDiv + 1; v++) {
 			for(int u = 0; u < uDiv + 1; u++) {
 				// Assign ratios to uv set

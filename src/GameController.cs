@@ -824,8 +824,7 @@ public class GameController : MonoBehaviour {
 			{
 
 				localPlayer.killedText.color = playerThatKilled.playerColor;
-				float random = UnityEngine.Random.value;
-				if(random > .5f)
+				if(UnityEngine.Random.value > .5f)
 				{
 					localPlayer.killedText.text = "OW!";
 				}
@@ -1653,7 +1652,6 @@ public class GameController : MonoBehaviour {
 		{
 			return 0;
 		}
-		int numPlayers = 0;
 		int numTeam1 = 0;
 		int numTeam2 = 0;
 		foreach(Player player in players)
@@ -1666,7 +1664,6 @@ public class GameController : MonoBehaviour {
 			{
 				numTeam2++;
 			}
-			numPlayers++;
 		}
 		//Tie or team 1 has less people
 		if(numTeam1 > numTeam2)

@@ -260,14 +260,12 @@ public class GhostController : MonoBehaviour
 	}
 	public	IEnumerator playHighScoreRecording ()
 	{
-		IEnumerator result = playRecording (highScoreGhost, highScoreRecording);
-		return result;
+		return playRecording (highScoreGhost, highScoreRecording);
 	}
 
 	public	IEnumerator playHighScoreHookRecording ()
 	{
-		IEnumerator result = playHookRecording (highScoreGhost, highScoreRecording);
-		return result;
+		return playHookRecording (highScoreGhost, highScoreRecording);
 	}
 	/// <summary>
 	/// Moves the ghost by interpolating between consecutive frames on each fixed update, honouring

@@ -43,7 +43,6 @@ public class Gun : MonoBehaviour
 
 			player.metaballRenderer.addQuad (blobQuad);
 		}
-		float oldZ = transform.localPosition.z;
 		
 		transform.localPosition =
 			new Vector3 (gunArm.localPosition.x * 2,

@@ -113,7 +113,6 @@ public class MeshHairTrigger : MonoBehaviour {
 				meshHair.colorAnimationStartTimes[vertexIndex] = time;
 
 				// set color
-				Color currentColor = meshHair.colorTint[vertexIndex];
 				meshHair.colorTint[vertexIndex] = lastCollidingColor;
 			}
 

@@ -307,8 +307,7 @@ public class MetaballRenderer : MonoBehaviour
             EncodeFloatRGBA((p.position.x-parentPosition.x)/max_wh, ref batchData[dataIndex]);
             EncodeFloatRGBA((p.position.y-parentPosition.y)/max_wh, ref batchData[dataIndex+1]);
             EncodeFloatRGBA(p.radius/max_wh, ref batchData[dataIndex+2]);
-            Color col = p.color;
-            batchData[dataIndex+3] = col;
+            batchData[dataIndex+3] = p.color;
         }
 
         particleCount++;

@@ -241,19 +241,11 @@ public class Player : Blob
 			// A player not set up through init by other code initialises itself here, and one that
 			// is not a ghost as local player 0.
 			if (!isGhostPlayer) localPlayers = new Player[1];
-			NetworkViewID _00 = NetworkViewID.unassigned;
-			NetworkViewID _01 = NetworkViewID.unassigned;
-			NetworkViewID _02 = NetworkViewID.unassigned;
-			NetworkViewID _03 = NetworkViewID.unassigned;
-			NetworkViewID _04 = NetworkViewID.unassigned;
-			NetworkViewID _05 = NetworkViewID.unassigned;
-			NetworkViewID _06 = NetworkViewID.unassigned;
-			NetworkViewID _07 = NetworkViewID.unassigned;
-			Color         _08 = new Color(
+			Color savedColor = new Color(
 				PlayerPrefs.GetFloat("colorR", Random.value),
 				PlayerPrefs.GetFloat("colorG", Random.value),
 				PlayerPrefs.GetFloat("colorB", Random.value));
-			init(Network.player, _00, _08, _01, _02, _03, _04, _05, _06, _07, 0);
+			init(Network.player, NetworkViewID.unassigned, savedColor, NetworkViewID.unassigned, NetworkViewID.unassigned, NetworkViewID.unassigned, NetworkViewID.unassigned, NetworkViewID.unassigned, NetworkViewID.unassigned, NetworkViewID.unassigned, 0);
 		}
 		
 		if (GameController.instance) {

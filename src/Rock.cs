@@ -179,7 +179,6 @@ public class Rock : MonoBehaviour {
 				}
 
 				Vector3 pullVelocity = Vector3.zero;
-				Vector3 shooterVelocity = Vector3.zero;
 				for (int i = 0; i < whosPullingMe.Count; i++) {
 					// Each puller adds a unit vector towards itself, so two pullers on opposite
 					// sides cancel out.

@@ -20,7 +20,6 @@ public class WidescreenBars : MonoBehaviour {
     IEnumerator waitThenAnimate() {
         yield return new WaitForSeconds(delay);
         float displacement = 0f;
-        float start = Time.time;
 
 	    float topStartY = top.transform.localPosition.y;
 	    float bottomStartY = bottom.transform.localPosition.y;
