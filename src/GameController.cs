@@ -472,8 +472,8 @@ public class GameController : MonoBehaviour {
 		}
 		yield return new WaitForSeconds(.02f);
 		Debug.Log("Registeringhostintrnqwer");
-		Debug.Log(PlayerPrefs.GetString("selectedLevel") + "-" + PlayerPrefs.GetInt("gameType") + "-" + PlayerPrefs.GetInt("gameGoesUntil") + "-" + PlayerPrefs.GetInt("isTeam") + "-" + PlayerPrefs.GetInt("maxPlayers") + "-" + players.Count + "-" + 3);
-		MasterServer.RegisterHost(NetworkManager.gameName, PlayerPrefs.GetString("multiplayerGameName"), PlayerPrefs.GetString("selectedLevel") + "-" + PlayerPrefs.GetInt("gameType") + "-" + PlayerPrefs.GetInt("gameGoesUntil") + "-" + PlayerPrefs.GetInt("isTeam") + "-" + PlayerPrefs.GetInt("maxPlayers") + "-" + players.Count + "-" + 3);
+		Debug.Log(PlayerPrefs.GetString("selectedLevel") + "-" + PlayerPrefs.GetInt("gameType") + "-" + PlayerPrefs.GetInt("gameGoesUntil") + "-" + PlayerPrefs.GetInt("isTeam") + "-" + PlayerPrefs.GetInt("maxPlayers") + "-" + players.Count + "-" + GlobalPersistent.VERSION);
+		MasterServer.RegisterHost(NetworkManager.gameName, PlayerPrefs.GetString("multiplayerGameName"), PlayerPrefs.GetString("selectedLevel") + "-" + PlayerPrefs.GetInt("gameType") + "-" + PlayerPrefs.GetInt("gameGoesUntil") + "-" + PlayerPrefs.GetInt("isTeam") + "-" + PlayerPrefs.GetInt("maxPlayers") + "-" + players.Count + "-" + GlobalPersistent.VERSION);
 	}
 
 	[RPC]

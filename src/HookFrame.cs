@@ -37,17 +37,17 @@ public struct HookFrame {
     public HookFrame(byte[] data, int offset) {
         // Reads 24 bytes from offset: five floats, then whichHook as an int.
         this.t = System.BitConverter.ToSingle(data, offset);
-        offset += 4;
+        offset += FLOAT_SIZE;
         this.x = System.BitConverter.ToSingle(data, offset);
-        offset += 4;
+        offset += FLOAT_SIZE;
         this.y = System.BitConverter.ToSingle(data, offset);
-        offset += 4;
+        offset += FLOAT_SIZE;
         this.vx = System.BitConverter.ToSingle(data, offset);
-        offset += 4;
+        offset += FLOAT_SIZE;
         this.vy = System.BitConverter.ToSingle(data, offset);
-        offset += 4;
+        offset += FLOAT_SIZE;
         this.whichHook = System.BitConverter.ToInt32(data, offset);
-        offset += 4;
+        offset += INT_SIZE;
     }
 
     // Deserialize from a string

@@ -91,7 +91,7 @@ public class Lobby : MonoBehaviour {
 						continue;
 					
 					int version;
-					if(!int.TryParse(splitData[6], out version) || version != 3)
+					if(!int.TryParse(splitData[6], out version) || version != GlobalPersistent.VERSION)
 						continue;
 					
 					int connectedPlayers;

@@ -80,18 +80,18 @@ public class NetworkManager : MonoBehaviour {
 	public void registerHost () {
 		if (PlayerPrefs.GetInt("isTeamOnly") == 1) {
 				Debug.Log(PlayerPrefs.GetString("selectedLevel") + "-" + PlayerPrefs.GetInt("gameType") + "-" + PlayerPrefs.GetInt("gameGoesUntil") + "-" + PlayerPrefs.GetInt("isTeamOnly") + "-" + PlayerPrefs.GetInt("maxPlayers")
-				                                   + "-" + Mathf.Max(InputManager.Devices.Count, 1) + "-" + 3);
+				                                   + "-" + Mathf.Max(InputManager.Devices.Count, 1) + "-" + GlobalPersistent.VERSION);
 
 			MasterServer.RegisterHost(gameName, PlayerPrefs.GetString("multiplayerGameName"), 
 			                          PlayerPrefs.GetString("selectedLevel") + "-" + PlayerPrefs.GetInt("gameType") + "-" + PlayerPrefs.GetInt("gameGoesUntil") + "-" + PlayerPrefs.GetInt("isTeamOnly") + "-" + PlayerPrefs.GetInt("maxPlayers")
-				                                   + "-" + Mathf.Max(InputManager.Devices.Count, 1) + "-" + 3);
+				                                   + "-" + Mathf.Max(InputManager.Devices.Count, 1) + "-" + GlobalPersistent.VERSION);
 		} else {
 			Debug.Log("Registering host here");
 			Debug.Log(PlayerPrefs.GetString("selectedLevel") + "-" + PlayerPrefs.GetInt("gameType") + "-" + PlayerPrefs.GetInt("gameGoesUntil") + "-" + PlayerPrefs.GetInt("isTeam") + "-" + PlayerPrefs.GetInt("maxPlayers")
-			          + "-" + Mathf.Max(InputManager.Devices.Count, 1) + "-" + 3);
+			          + "-" + Mathf.Max(InputManager.Devices.Count, 1) + "-" + GlobalPersistent.VERSION);
 			MasterServer.RegisterHost(gameName, PlayerPrefs.GetString("multiplayerGameName"),
 			                          PlayerPrefs.GetString("selectedLevel") + "-" + PlayerPrefs.GetInt("gameType") + "-" + PlayerPrefs.GetInt("gameGoesUntil") + "-" + PlayerPrefs.GetInt("isTeam") + "-" + PlayerPrefs.GetInt("maxPlayers")
-				                                   + "-" + Mathf.Max(InputManager.Devices.Count, 1) + "-" + 3);
+				                                   + "-" + Mathf.Max(InputManager.Devices.Count, 1) + "-" + GlobalPersistent.VERSION);
 
 		}
 	}
@@ -194,7 +194,7 @@ public class NetworkManager : MonoBehaviour {
 	/// is refused. Only the server closes the connection.
 	/// </summary>
 	[RPC] public void initPlayer(NetworkPlayer networkPlayer, NetworkViewID playerNetID, bool fromServer, NetworkViewID hookNetID1, NetworkViewID hookNetID2, NetworkViewID weaponArmID1, NetworkViewID weaponArmID2, NetworkViewID handleID1, NetworkViewID handleID2, NetworkViewID handleID3, float r, float g, float b, int loadedLevel, int playerNumber, int numLocalPlayers, int version) {
-		if (version != 3 || gameController.players.Count + numLocalPlayers > gameController.maxPlayers || gameController.gameStarted || gameController.startedCountdown) {
+		if (version != GlobalPersistent.VERSION || gameController.players.Count + numLocalPlayers > gameController.maxPlayers || gameController.gameStarted || gameController.startedCountdown) {
 			if (Network.isServer) {
 				Network.CloseConnection(networkPlayer, true);
 			}
@@ -205,7 +205,7 @@ public class NetworkManager : MonoBehaviour {
 			networkView.RPC("tellPlayerToChangeLevel",networkPlayer, Application.loadedLevel);
 			return;
 		}
-		GameObject playerObject = Instantiate(Resources.Load("Player"), new Vector3(-666, -666, -666), Quaternion.identity) as GameObject;
+		GameObject playerObject = Instantiate(Resources.Load("Player"), Player.vector666, Quaternion.identity) as GameObject;
 		playerObject.GetComponent<Player>().init(networkPlayer, playerNetID, new Color(r,g,b),
 		                                         			hookNetID1, hookNetID2, weaponArmID1, weaponArmID2, handleID1, handleID2, handleID3, playerNumber);
 		// More than one input device means players on this machine share a screen.
@@ -273,10 +273,10 @@ public class NetworkManager : MonoBehaviour {
 			// In networked games a buffered RPC reaches this peer and every later joiner.
 			if (GameController.instance == null || (GameController.instance && GameController.instance.isLocalOnly)) {
 				initPlayer(Network.player, viewID, isServer, hookID1, hookID2, weaponArmID1, weaponArmID2, handleID1, handleID2, handleID3,
-							playerColorModified.r, playerColorModified.g, playerColorModified.b, Application.loadedLevel, i, Mathf.Max(InputManager.Devices.Count, 1), 3);
+							playerColorModified.r, playerColorModified.g, playerColorModified.b, Application.loadedLevel, i, Mathf.Max(InputManager.Devices.Count, 1), GlobalPersistent.VERSION);
 			} else {
 				networkView.RPC("initPlayer", RPCMode.AllBuffered, Network.player, viewID, isServer, hookID1, hookID2, weaponArmID1, weaponArmID2, handleID1, handleID2, handleID3, 
-					playerColorModified.r, playerColorModified.g, playerColorModified.b, Application.loadedLevel, i, Mathf.Max(InputManager.Devices.Count, 1), 3);
+					playerColorModified.r, playerColorModified.g, playerColorModified.b, Application.loadedLevel, i, Mathf.Max(InputManager.Devices.Count, 1), GlobalPersistent.VERSION);
 			}
 
 

@@ -57,34 +57,34 @@ public struct PlayerFrame {
     /// </summary>
     public PlayerFrame(byte[] data, int offset) {
         this.t = System.BitConverter.ToSingle(data, offset);
-        offset += 4;
+        offset += FLOAT_SIZE;
         this.x = System.BitConverter.ToSingle(data, offset);
-        offset += 4;
+        offset += FLOAT_SIZE;
         this.y = System.BitConverter.ToSingle(data, offset);
-        offset += 4;
+        offset += FLOAT_SIZE;
         // x and y are zeroed to match the two-float rotation stored by copyBytes.
         this.rotation.x = 0;
         this.rotation.y = 0;
         this.rotation.z = System.BitConverter.ToSingle(data, offset);
-        offset += 4;
+        offset += FLOAT_SIZE;
         this.rotation.w = System.BitConverter.ToSingle(data, offset);
-        offset += 4;
+        offset += FLOAT_SIZE;
         this.redHandleX = System.BitConverter.ToSingle(data, offset);
-        offset += 4;
+        offset += FLOAT_SIZE;
         this.redHandleY = System.BitConverter.ToSingle(data, offset);
-        offset += 4;
+        offset += FLOAT_SIZE;
         this.blueHandleX = System.BitConverter.ToSingle(data, offset);
-        offset += 4;
+        offset += FLOAT_SIZE;
         this.blueHandleY = System.BitConverter.ToSingle(data, offset);
-        offset += 4;
+        offset += FLOAT_SIZE;
         this.redGunArmX = System.BitConverter.ToSingle(data, offset);
-        offset += 4;
+        offset += FLOAT_SIZE;
         this.redGunArmY = System.BitConverter.ToSingle(data, offset);
-        offset += 4;
+        offset += FLOAT_SIZE;
         this.blueGunArmX = System.BitConverter.ToSingle(data, offset);
-        offset += 4;
+        offset += FLOAT_SIZE;
         this.blueGunArmY = System.BitConverter.ToSingle(data, offset);
-        offset += 4;
+        offset += FLOAT_SIZE;
     }
 
     /// <summary>

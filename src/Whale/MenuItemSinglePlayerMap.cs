@@ -46,7 +46,7 @@ public class MenuItemSinglePlayerMap : MenuItem
             // CampaignMode is deleted so the next map choice goes back to the direct path.
             PlayerPrefs.DeleteKey("CampaignMode");
 			PlayerPrefs.SetString("selectedLevel", value);
-			PlayerPrefs.SetInt("gameType", 3);
+			PlayerPrefs.SetInt("gameType", (int)GameType.Race);
 			PlayerPrefs.SetInt("isTeamOnly", 0);
 			PlayerPrefs.Save();
 				
