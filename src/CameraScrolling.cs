@@ -393,7 +393,7 @@ public class CameraScrolling : MonoBehaviour {
   /// </summary>
   public void moveTo(Vector3 target) {
     RaycastHit hit;
-    bool hasMoved = false;
+    bool hasTriggerLimits = false;
 
     if(Physics.Linecast(target + Vector3.forward*200, target, out hit, 1 << LayerMask.NameToLayer("CameraTrigger"))) {
       CameraTrigger camTrigger = hit.collider.GetComponent<CameraTrigger>();
@@ -402,14 +402,14 @@ public class CameraScrolling : MonoBehaviour {
         realRight = camTrigger.right;
         realTop = camTrigger.top;
         realBottom = camTrigger.bottom;
-        hasMoved = true;
+        hasTriggerLimits = true;
       }
       curX = camTrigger.influenceDirection.x;
       curY = camTrigger.influenceDirection.y;
       target += camTrigger.influenceDirection;
     }
 
-    if (!hasMoved) {
+    if (!hasTriggerLimits) {
       realLeft = left;
       realRight = right;
       realTop = top;

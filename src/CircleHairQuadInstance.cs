@@ -143,23 +143,23 @@ public class CircleHairQuadInstance : MonoBehaviour {
 			
 			for(int j = 0; j < uDiv; j++){
 				
-				int ul = i*(uDiv+1) + j;
-				// ur is the same column on the next row, one row of uDiv+1 vertices further on.
+				int lower = i*(uDiv+1) + j;
+				// upper is the same column on the next row, one row of uDiv+1 vertices further on.
 				// Each cell becomes two triangles.
-				int ur = ul+uDiv+1;
+				int upper = lower+uDiv+1;
 				
-				triangles[t] = ul;
+				triangles[t] = lower;
 				t++;
-				triangles[t] = ur;
+				triangles[t] = upper;
 				t++;
-				triangles[t] = ul+1;
+				triangles[t] = lower+1;
 				t++;
 				
-				triangles[t] = ul+1;
+				triangles[t] = lower+1;
 				t++;
-				triangles[t] = ur;
+				triangles[t] = upper;
 				t++;
-				triangles[t] = ur+1;
+				triangles[t] = upper+1;
 				t++;
 				
 			}

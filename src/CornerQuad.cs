@@ -104,14 +104,14 @@ public class CornerQuad : MonoBehaviour {
         // Row-major: vertex (x, y) sits at y*(uDiv+1)+x, and index+uDiv+1 is the vertex one row up
         // in +y. With uDiv 2, cell 0 gives (0,3,1) and (1,3,4).
         int index = (ti * (uDiv + 1)) + tj;
-        int rightLower = index + (uDiv + 1);
+        int upper = index + (uDiv + 1);
 
         // The winding is clockwise seen from -z, the side Unity renders as front, facing a camera
         // at z = -10.
         triangles[t] = index;
         t++;
 
-        triangles[t] = rightLower;
+        triangles[t] = upper;
         t++;
 
         triangles[t] = (index + 1);
@@ -120,10 +120,10 @@ public class CornerQuad : MonoBehaviour {
         triangles[t] = (index + 1);
         t++;
 
-        triangles[t] = rightLower;
+        triangles[t] = upper;
         t++;
 
-        triangles[t] = (rightLower + 1);
+        triangles[t] = (upper + 1);
         t++;
       }
     }

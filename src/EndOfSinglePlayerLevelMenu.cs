@@ -29,7 +29,7 @@ public class EndOfSinglePlayerLevelMenu : MonoBehaviour
 	private Vector3 star3OutlineOriginalScale;
 	
 	
-	private Whale.MenuItem item1;
+	private Whale.MenuItem firstItem;
 	
 	private LevelProperties levelProperties;
 	private MeshRenderer menuBackgroundRenderer;
@@ -112,13 +112,13 @@ public class EndOfSinglePlayerLevelMenu : MonoBehaviour
 		
 		if(Application.loadedLevelName == "BossLevel")
 		{
-			item1 = endOfSinglePlayerLevelMenu.transform.parent.FindChild("MenuItem1").GetComponent<Whale.MenuItem>();
+			firstItem = endOfSinglePlayerLevelMenu.transform.parent.FindChild("MenuItem1").GetComponent<Whale.MenuItem>();
 			
 			titleText.text = "You win!!!";
 		}
 		else
 		{
-			item1 = endOfSinglePlayerLevelMenu.transform.parent.FindChild("MenuItem0").GetComponent<Whale.MenuItem>();
+			firstItem = endOfSinglePlayerLevelMenu.transform.parent.FindChild("MenuItem0").GetComponent<Whale.MenuItem>();
 		}
 	}
 	
@@ -183,12 +183,12 @@ public class EndOfSinglePlayerLevelMenu : MonoBehaviour
 			
 			menuBackgroundRenderer.enabled = true;	
 			
-			endOfSinglePlayerLevelMenu.currentItem = item1;
+			endOfSinglePlayerLevelMenu.currentItem = firstItem;
 			endOfSinglePlayerLevelMenu.updateTarget();
 			
-			// Here numStars holds a rank: 1 is the best band, 3 the worst, and 4 means none is
+			// Here starRank holds a rank: 1 is the best band, 3 the worst, and 4 means none is
 			// stored.
-			int numStars = PlayerPrefs.GetInt("numStars_" + Application.loadedLevelName, 4);
+			int starRank = PlayerPrefs.GetInt("numStars_" + Application.loadedLevelName, 4);
 			
 			// Times above time3 store rank 4: no stars.
 			if (gameController.finalGameTime <= levelProperties.time1)
@@ -208,20 +208,20 @@ public class EndOfSinglePlayerLevelMenu : MonoBehaviour
 				PlayerPrefs.SetInt("numStars_" + Application.loadedLevelName, 4);
 			}
 			
-			numStars = PlayerPrefs.GetInt("numStars_" + Application.loadedLevelName, 4);
+			starRank = PlayerPrefs.GetInt("numStars_" + Application.loadedLevelName, 4);
 			
 			// 4 - rank turns the rank into a star count (rank 1 gives 3 stars), and only a higher
 			// count than the saved best is kept.
-			if(4 - numStars > PlayerPrefs.GetInt("topNumStars_" + Application.loadedLevelName, 0))
+			if(4 - starRank > PlayerPrefs.GetInt("topNumStars_" + Application.loadedLevelName, 0))
 			{
 				Debug.Log("SET");
-				PlayerPrefs.SetInt("topNumStars_" + Application.loadedLevelName, 4 - numStars);
+				PlayerPrefs.SetInt("topNumStars_" + Application.loadedLevelName, 4 - starRank);
 			}
 			
 			PlayerPrefs.SetInt("levelCompleted_" + Application.loadedLevelName, 1);
 			
 			// Rank 1 plays three stars, rank 2 two and rank 3 one; an unset rank of 4 plays none.
-			if(numStars == 1)
+			if(starRank == 1)
 			{   
 				StartCoroutine(startStars(3));
 				
@@ -229,12 +229,12 @@ public class EndOfSinglePlayerLevelMenu : MonoBehaviour
 					GameObject.Find("TimeToBeatStatic").SetActive(false);
 			}
 			
-			if(numStars == 2)
+			if(starRank == 2)
 			{   
 				StartCoroutine(startStars(2));
 			}
 			
-			if(numStars == 3)
+			if(starRank == 3)
 			{   
 				StartCoroutine(startStars(1));
 			}
@@ -243,7 +243,7 @@ public class EndOfSinglePlayerLevelMenu : MonoBehaviour
 		}
 		else if(!gameController.gameOver && endOfSinglePlayerLevelMenuGameObject.activeSelf)
 		{
-			endOfSinglePlayerLevelMenu.currentItem = item1;
+			endOfSinglePlayerLevelMenu.currentItem = firstItem;
 			endOfSinglePlayerLevelMenu.updateTarget();
 			
 			endOfSinglePlayerLevelMenuGameObject.SetActive(false);

@@ -13,16 +13,16 @@ public class FinalBurstWhenAllRocksLightUp : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
         // if Any rock is not lit up, do not go on
-        bool allRocksAreLit = false;
+        bool anyRockUnlit = false;
 	    // The flag turns true at the first sprite whose renderer is disabled. The burst runs only
 	    // when none is disabled.
 	    for (int i = 0; i < rockSprites.Length; i++) {
-            if (allRocksAreLit) break;
-            if (!rockSprites[i].renderer.enabled) allRocksAreLit = true;
+            if (anyRockUnlit) break;
+            if (!rockSprites[i].renderer.enabled) anyRockUnlit = true;
         }
 
         //if they are all lit up, the awaken ritual has started
-        if (!allRocksAreLit && !hasAlreadyFinalBurst) {
+        if (!anyRockUnlit && !hasAlreadyFinalBurst) {
             MasterAudio.FireCustomEvent("Final light up rock");
             // This makes the burst fire once per scene.
             hasAlreadyFinalBurst = true;

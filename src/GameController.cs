@@ -652,15 +652,15 @@ public class GameController : MonoBehaviour {
 			{
 				// Adds up the dynamic points of everyone on the player's team; it holds points,
 				// not a head count.
-				int playerCount = 0;
+				int teamPoints = 0;
 				for(int i = 0; i < players.Count; i++)
 				{
 					if(players[i].team == player.team)
 					{
-						playerCount += players[i].dynamicPoints;
+						teamPoints += players[i].dynamicPoints;
 					}
 				}
-				teamDynamicPoints[player.team] = playerCount;
+				teamDynamicPoints[player.team] = teamPoints;
 				scoreBoard.updateScoreForTeam(player.team, teamDynamicPoints[player.team]);
 			}
 		}
@@ -1174,7 +1174,7 @@ public class GameController : MonoBehaviour {
 	}
 
 	//Run from player script on all computers, from host
-	public void endGame(Player winnerLoser)
+	public void endGame(Player winner)
 	{
 		// A forever game has no end; even the unready calls below are skipped.
 		if(foreverGame)
@@ -1204,7 +1204,7 @@ public class GameController : MonoBehaviour {
 			pauseMenuClosed();
 		}
 		gameEndTime = Time.time;
-		winnerPlayer = winnerLoser;
+		winnerPlayer = winner;
 
 		if(gameType == GameType.Race)
 		{
@@ -1243,7 +1243,7 @@ public class GameController : MonoBehaviour {
 							if(holderAboveUs <= finalGameTime)
 							{
 								PlayerPrefs.SetFloat("highScore" + (i) + Application.loadedLevelName, finalGameTime);
-								PlayerPrefs.SetString("highScoreName" + i + Application.loadedLevelName, winnerLoser.playerName);
+								PlayerPrefs.SetString("highScoreName" + i + Application.loadedLevelName, winner.playerName);
 								localPlayerRank = i;
 							}
 							else
@@ -1257,7 +1257,7 @@ public class GameController : MonoBehaviour {
 						else
 						{
 							PlayerPrefs.SetFloat("highScore" + i + Application.loadedLevelName, finalGameTime);
-							PlayerPrefs.SetString("highScoreName" + i + Application.loadedLevelName, winnerLoser.playerName);
+							PlayerPrefs.SetString("highScoreName" + i + Application.loadedLevelName, winner.playerName);
 							localPlayerRank = i;
 		
 							bestTimeText.gameObject.SetActive(true);
@@ -1284,7 +1284,7 @@ public class GameController : MonoBehaviour {
 			{
 				// Someone on the winner's team loses in free-for-all unless they are the winner;
 				// in team play the whole team wins.
-				if(Player.localPlayers[i].team != winnerLoser.team || (!isTeam && Player.localPlayers[i] != winnerLoser))
+				if(Player.localPlayers[i].team != winner.team || (!isTeam && Player.localPlayers[i] != winner))
 				{
 					MasterAudio.FireCustomEvent("Loser");
 					Player.localPlayers[i].winText.text = "Loser!";	

@@ -68,14 +68,14 @@ public class GameRecorder : MonoBehaviour
 
 		
 	}
-	bool bReleased = true;
+	bool xReleased = true;
 	void Update ()
 	{
 		if (debug) {
 			if (GameController.instance && !GameController.instance.pauseMenuOpen) {
-				// bReleased makes one press toggle once; holding the button does not flip
+				// xReleased makes one press toggle once; holding the button does not flip
 				// recording every frame.
-				if (bReleased && buttons.isButtonDown ("x")) {
+				if (xReleased && buttons.isButtonDown ("x")) {
 					if (!isRecording) {
 						startRecording ();
 					} else {
@@ -83,7 +83,7 @@ public class GameRecorder : MonoBehaviour
 						writeRecordingsToDisk ();
 					}
 				}
-				bReleased = !buttons.isButtonDown ("x");
+				xReleased = !buttons.isButtonDown ("x");
 			}
 		}
 	}

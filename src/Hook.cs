@@ -378,10 +378,10 @@ public class Hook: MonoBehaviour {
 	}
 	
 	[RPC]
-	public void attachToRockNetworked(NetworkViewID notRockNetID) {
+	public void attachToRockNetworked(NetworkViewID rockNetID) {
 		// This is a linear search by view ID; with no match nothing attaches.
 		foreach (Rock rock in FindObjectsOfType(typeof(Rock))) {	
-			if (rock.networkView.viewID == notRockNetID) attachToRock(rock);
+			if (rock.networkView.viewID == rockNetID) attachToRock(rock);
 		}
 	}
 	

@@ -140,9 +140,9 @@ public class MenuSelect : MonoBehaviour {
 			
 			if(hits.Length > 0)
 			{
-				foreach(RaycastHit ray in hits)
+				foreach(RaycastHit hit in hits)
 				{
-					MenuItem possibleItem = ray.collider.gameObject.GetComponent<MenuItem>();
+					MenuItem possibleItem = hit.collider.gameObject.GetComponent<MenuItem>();
 					if(possibleItem)
 					{
 						if(currentItem != possibleItem && isSubMenuSelect == possibleItem.isSubMenuItem)

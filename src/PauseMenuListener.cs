@@ -43,18 +43,18 @@ public class PauseMenuListener : MonoBehaviour
             // which relies on the deferred Destroy.
             Destroy(pauseMenu.transform.parent.FindChild("MenuItem1").gameObject);
 
-            MenuItem menuItemRestart = pauseMenu.transform.parent.FindChild("MenuItem2").GetComponent<MenuItem>();
+            MenuItem menuItemOptions = pauseMenu.transform.parent.FindChild("MenuItem2").GetComponent<MenuItem>();
             MenuItem menuItemQuitMap = pauseMenu.transform.parent.FindChild("MenuItem3").GetComponent<MenuItem>();
             // MenuItem2 becomes the selection. With only two entries left, up and down on each
             // point to the other, so navigation wraps; in single player MenuItem0 is kept below.
-            pauseMenu.startItem = pauseMenu.currentItem = menuItemRestart;
+            pauseMenu.startItem = pauseMenu.currentItem = menuItemOptions;
             pauseMenu.updateTarget();
 
             //just move after destroying previous item
-            menuItemRestart.up = menuItemQuitMap;
-            menuItemRestart.down = menuItemQuitMap;
-            menuItemQuitMap.up = menuItemRestart;
-            menuItemQuitMap.down = menuItemRestart;
+            menuItemOptions.up = menuItemQuitMap;
+            menuItemOptions.down = menuItemQuitMap;
+            menuItemQuitMap.up = menuItemOptions;
+            menuItemQuitMap.down = menuItemOptions;
 
             // In single player MenuItem0 stays, first and between MenuItem3 and MenuItem2.
             if (GameController.instance.isSinglePlayer)
@@ -63,8 +63,8 @@ public class PauseMenuListener : MonoBehaviour
                 pauseMenu.startItem = pauseMenu.currentItem = menuItemLastCheckpoint;
                 pauseMenu.updateTarget();
                 menuItemLastCheckpoint.up = menuItemQuitMap;
-                menuItemLastCheckpoint.down = menuItemRestart;
-                menuItemRestart.up = menuItemLastCheckpoint;
+                menuItemLastCheckpoint.down = menuItemOptions;
+                menuItemOptions.up = menuItemLastCheckpoint;
                 menuItemQuitMap.down = menuItemLastCheckpoint;
             }
         }
