@@ -32,14 +32,14 @@ public class GhostMenu : MonoBehaviour
 		}
 		
 		
-		hallal();
+		buildRows();
 	}
 	
 	/// <summary>
 	/// Builds rows linked up and down as a list; the first and last rows wrap to Back, and Refresh
 	/// points at both ends.
 	/// </summary>
-	void hallal()
+	void buildRows()
 	{
 		if(folders.Length > 0)
 		{

@@ -144,15 +144,15 @@ public class MeshHairNew : MonoBehaviour {
 		int[] unmanagedTriangles = new int[((totalVertices * 2) - vertices[0].Count - vertices[numLayers - 1].Count) * 3];
 		int trianglesIndex = 0;
 
-		int tempTotalVertices = 0;
+		int layerStartIndex = 0;
 		for(int currentSet = 0; currentSet < numLayers - 1; currentSet++) {
 			int t1 = 0;
 			int t2 = 0;
 			// Walks both neighbouring layers together, always stepping the side whose next vertex
 			// is nearer along the path, so trimmed layers with fewer points still stitch up.
 			while(t1 < vertices[currentSet].Count - 1 || t2 < vertices[currentSet + 1].Count - 1) {
-				int v1 = tempTotalVertices + t1;
-				int v2 = tempTotalVertices + vertices[currentSet].Count + t2;
+				int v1 = layerStartIndex + t1;
+				int v2 = layerStartIndex + vertices[currentSet].Count + t2;
 				int v3;
 				if(t1 + 1 < pathDistances[currentSet].Count && (t2 + 1 >= pathDistances[currentSet + 1].Count || pathDistances[currentSet][t1 + 1] < pathDistances[currentSet + 1][t2 + 1])) {
 					v3 = v1 + 1;
@@ -166,7 +166,7 @@ public class MeshHairNew : MonoBehaviour {
 				unmanagedTriangles[trianglesIndex + 2] = v2;
 				trianglesIndex += 3;
 			}
-			tempTotalVertices += vertices[currentSet].Count;
+			layerStartIndex += vertices[currentSet].Count;
 		}
 
 		meshFilter.sharedMesh.triangles = unmanagedTriangles;

@@ -335,10 +335,10 @@ public class MetaballRenderer : MonoBehaviour
         }
     }
 
-    public void removeParticle(int i, int i2)
+    public void removeParticle(int i, int dataOffset)
     {
         // An offset past the packed data means the index is already out of range.
-        if (i2 >= dataIndex) return;
+        if (dataOffset >= dataIndex) return;
 
         // Swap-remove: the last ball and its four texels move into the freed slot so the data
         // stays packed.
@@ -346,10 +346,10 @@ public class MetaballRenderer : MonoBehaviour
 
         // Remove by replacing with previous
         if (!useShitRenderer) {
-            batchData[i2]   = batchData[dataIndex-FLOATS_PER_METABALL];
-            batchData[i2+1] = batchData[dataIndex-FLOATS_PER_METABALL+1];
-            batchData[i2+2] = batchData[dataIndex-FLOATS_PER_METABALL+2];
-            batchData[i2+3] = batchData[dataIndex-FLOATS_PER_METABALL+3];
+            batchData[dataOffset]   = batchData[dataIndex-FLOATS_PER_METABALL];
+            batchData[dataOffset+1] = batchData[dataIndex-FLOATS_PER_METABALL+1];
+            batchData[dataOffset+2] = batchData[dataIndex-FLOATS_PER_METABALL+2];
+            batchData[dataOffset+3] = batchData[dataIndex-FLOATS_PER_METABALL+3];
         }
         
         // Reduce count

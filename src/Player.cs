@@ -149,8 +149,8 @@ public class Player : Blob
 	
 	//screen messages for kill score
 	private GameObject singlePlayerSpawn;
-	private Vector3 tempV;
-	private Vector2 posTemp;
+	private Vector3 armPosition;
+	private Vector2 aimDirection;
 	public float lastKillTime = 0;
 	public bool activePlayer = true;
 	public float killTextScreenTime = 1.2f;
@@ -830,12 +830,12 @@ public class Player : Blob
 				}
 				updateKillTouch();
 				 // Handle Touches, keyboard, or joystick button presses!
-				bool foundRed = false, foundBlue = false;
+				bool redWasUp = false, blueWasUp = false;
 				if (!redButtonWasPressed) {
-					foundRed = true;
+					redWasUp = true;
 				}
 				if (!blueButtonWasPressed) {
-					foundBlue = true;
+					blueWasUp = true;
 				}
 				// Both flags are rebuilt from scratch each frame from touches, pads, mouse and
 				// keys.
@@ -849,13 +849,13 @@ public class Player : Blob
 				            // touchIDs set in init.
 				            if (Input.touches[i].fingerId == hookScriptRed.touchID) {
 								redButtonWasPressed = true;
-				            	if (foundRed) {
+				            	if (redWasUp) {
 									redButtonWasPressedZeroTime = Time.realtimeSinceStartup;
 								}
 							}
 				            else if (Input.touches[i].fingerId == hookScriptBlue.touchID) {
 								blueButtonWasPressed = true;
-								if (foundBlue) {
+								if (blueWasUp) {
 									blueButtonWasPressedZeroTime = Time.realtimeSinceStartup;
 								}
 							}
@@ -865,7 +865,7 @@ public class Player : Blob
 								
 				if (!isMenuTemplate) {
 					if (controller && (controller.isButtonDown("leftBumper") || controller.getValue("leftTrigger") > 0.5f) || (mouseControlsOnly && Input.GetMouseButton(0)) || Input.GetKey(KeyCode.LeftControl)) {
-						if (foundRed) {
+						if (redWasUp) {
 							redButtonWasPressedZeroTime = Time.realtimeSinceStartup;
 						}
 						redButtonWasPressed = true;
@@ -873,7 +873,7 @@ public class Player : Blob
 					// With mouse-only controls, right or middle click, or shift with left click,
 					// fires blue.
 					if (controller && (controller.isButtonDown("rightBumper") || controller.getValue("rightTrigger") > 0.5f) || (mouseControlsOnly && (Input.GetMouseButton(1) || Input.GetMouseButton(2) || (Input.GetMouseButton(0) && (Input.GetKey(KeyCode.LeftShift) || Input.GetKey (KeyCode.RightShift))))) || Input.GetKey(KeyCode.RightControl)) {
-						if (foundBlue) {
+						if (blueWasUp) {
 							blueButtonWasPressedZeroTime = Time.realtimeSinceStartup;
 						}
 						blueButtonWasPressed = true;
@@ -961,21 +961,21 @@ public class Player : Blob
 					}
 				}
 				else if (hookScript.isAttachedToRock) {
-					Vector3 _tempV = hook.transform.position - handle.transform.position;
+					Vector3 handleToHook = hook.transform.position - handle.transform.position;
 					// The direction is normalised only beyond one unit, so the pull eases off as
 					// the handle nears the hook. At 0.5 units away the speed is 0.5 * pullSpeed.
-					if (_tempV.magnitude > 1) {
-						_tempV.Normalize();
+					if (handleToHook.magnitude > 1) {
+						handleToHook.Normalize();
 					}
 					// Rocks are reeled in at a tenth of the pull speed of other anchors.
-					handle.rigidbody.velocity = _tempV * pullSpeed * 0.1f;
+					handle.rigidbody.velocity = handleToHook * pullSpeed * 0.1f;
 				}
 				else {
-					Vector3 _tempV = hook.transform.position - handle.transform.position;
-					if (_tempV.magnitude > 1) {
-						_tempV.Normalize();
+					Vector3 handleToHook = hook.transform.position - handle.transform.position;
+					if (handleToHook.magnitude > 1) {
+						handleToHook.Normalize();
 					}
-					handle.rigidbody.velocity = _tempV * pullSpeed;
+					handle.rigidbody.velocity = handleToHook * pullSpeed;
 				}
 			} else if (hookScript.canFire && !hookScript.isShooting && Time.realtimeSinceStartup - buttonWasPressedZeroTime < timeSinceButtonPressToAttachWithinRadius) {
 				hookScript.fireOrAttach ();
@@ -1000,17 +1000,17 @@ public class Player : Blob
 		
 		if (mouseControlsOnly) {
 			 // mouse movements, left updates redGun(Red), right updates blueGun(blue)
-			posTemp = (Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition) - (Vector2)this.transform.position;
+			aimDirection = (Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition) - (Vector2)this.transform.position;
 		}
 		else if (controller) {
 			// The stick value is scaled by 1.25 so a full tilt along one axis alone exceeds the
 			// radius and gets normalised.
-			posTemp.Set(controller.getValue("rightJoystickHorizontal") * 1.25f, controller.getValue("rightJoystickVertical") * 1.25f);
+			aimDirection.Set(controller.getValue("rightJoystickHorizontal") * 1.25f, controller.getValue("rightJoystickVertical") * 1.25f);
 		}
 		else if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android) {
 			for (int i = 0; i < Input.touchCount; ++i) {
 				if (Input.touches[i].fingerId == hookScriptBlue.touchID) {
-					posTemp = (Vector2)Camera.main.ScreenToWorldPoint((Vector3)Input.touches[i].position) - (Vector2)this.transform.position;
+					aimDirection = (Vector2)Camera.main.ScreenToWorldPoint(Input.touches[i].position) - (Vector2)this.transform.position;
 					break;
 				}
 			}
@@ -1018,46 +1018,46 @@ public class Player : Blob
 		
 		// Aim is capped at one player radius; smaller joystick inputs place the arm closer in, so
 		// the arm moves along a disc around the body.
-		if (posTemp.magnitude > playerRadius) {
-			posTemp.Normalize();
+		if (aimDirection.magnitude > playerRadius) {
+			aimDirection.Normalize();
 		}
-		tempV.Set(this.transform.position.x + posTemp.x * playerRadius, this.transform.position.y + posTemp.y * playerRadius, 0);
-		blueGunArm.transform.position = tempV;
+		armPosition.Set(this.transform.position.x + aimDirection.x * playerRadius, this.transform.position.y + aimDirection.y * playerRadius, 0);
+		blueGunArm.transform.position = armPosition;
 		
 		if (mouseControlsOnly) {
 			 // mouse movements, left updates redGun(Red), right updates blueGun(blue)
-			posTemp = (Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition) - (Vector2)this.transform.position;
+			aimDirection = (Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition) - (Vector2)this.transform.position;
 		}
 		else if (controller) {
-			posTemp.Set(controller.getValue("leftJoystickHorizontal") * 1.25f, controller.getValue("leftJoystickVertical") * 1.25f);
+			aimDirection.Set(controller.getValue("leftJoystickHorizontal") * 1.25f, controller.getValue("leftJoystickVertical") * 1.25f);
 		}
 		else if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android) {
 			for (int i = 0; i < Input.touchCount; ++i) {
 				if (Input.touches[i].fingerId == hookScriptRed.touchID) {
-					posTemp = (Vector2)Camera.main.ScreenToWorldPoint((Vector3)Input.touches[i].position) - (Vector2)this.transform.position;
+					aimDirection = (Vector2)Camera.main.ScreenToWorldPoint(Input.touches[i].position) - (Vector2)this.transform.position;
 					break;
 				}
 			}
 		}
 		
-		if (posTemp.magnitude > playerRadius) {
-			posTemp.Normalize();
+		if (aimDirection.magnitude > playerRadius) {
+			aimDirection.Normalize();
 		}
-		tempV.Set(this.transform.position.x + posTemp.x * playerRadius, this.transform.position.y + posTemp.y * playerRadius, 0);
-		redGunArm.transform.position = tempV;
+		armPosition.Set(this.transform.position.x + aimDirection.x * playerRadius, this.transform.position.y + aimDirection.y * playerRadius, 0);
+		redGunArm.transform.position = armPosition;
 		
 		
 		// keep the two arms from pointing the same way
 		var deg = Vector3.Angle((this.transform.position - this.blueGunArm.transform.position), (this.transform.position - this.redGunArm.transform.position));
 		
 		// When the arms are less than 20 degrees apart and both extended, both move to the average
-		// direction; temp keeps red's old position for blue's calculation.
+		// direction; oldRedArmPosition keeps red's old position for blue's calculation.
 		if (deg < 20f && (Vector3.Magnitude(this.transform.position - this.blueGunArm.transform.position) > 0.5f) && (Vector3.Magnitude(this.transform.position - this.redGunArm.transform.position) > 0.5f)) {
-			Vector3 temp = redGunArm.transform.position;
+			Vector3 oldRedArmPosition = redGunArm.transform.position;
 			
 			// Both arms end up at the same point.
 			redGunArm.transform.position = this.transform.position - (((this.transform.position - this.blueGunArm.transform.position) + (this.transform.position - this.redGunArm.transform.position))/2);
-			blueGunArm.transform.position = this.transform.position - (((this.transform.position - this.blueGunArm.transform.position) + (this.transform.position - temp))/2);
+			blueGunArm.transform.position = this.transform.position - (((this.transform.position - this.blueGunArm.transform.position) + (this.transform.position - oldRedArmPosition))/2);
 		}
 	}
 	
@@ -1303,16 +1303,16 @@ public class Player : Blob
 			if ( gameController && (!gameController.isTeam || gameController.gameType == GameType.Kills) ) { // Random
 				transform.position = ((GameObject)spawnPoints[spawnIndex]).transform.position;
 				if (blackHole) {
-					Vector3 tempV = Vector3.Normalize(transform.position - blackHolePosition);
+					Vector3 awayFromBlackHole = Vector3.Normalize(transform.position - blackHolePosition);
 					if (!pullHandle.rigidbody.isKinematic) {
 						if (Random.value > 0.5f) {
 							// Gives a tangential push around the black hole, in a random
 							// direction, so the player starts orbiting instead of falling straight
 							// in.
-							pullHandle.rigidbody.velocity = new Vector3(tempV.y * 400f, -tempV.x * 400f);
+							pullHandle.rigidbody.velocity = new Vector3(awayFromBlackHole.y * 400f, -awayFromBlackHole.x * 400f);
 						}
 						else {
-							pullHandle.rigidbody.velocity = new Vector3(-tempV.y * 400f, tempV.x * 400f);
+							pullHandle.rigidbody.velocity = new Vector3(-awayFromBlackHole.y * 400f, awayFromBlackHole.x * 400f);
 						}
 					}
 				}
@@ -1461,7 +1461,7 @@ public class Player : Blob
 		// the respawn delay has elapsed.
 		rigidbody.isKinematic = true;
 		if (GameController.instance == null || (GameController.instance && (GameController.instance.isLocalOnly || networkView.isMine))) {
-			((CameraScrolling)Camera.main.GetComponent<CameraScrolling>()).target = null;
+			Camera.main.GetComponent<CameraScrolling>().target = null;
 		}
 		
 		// Parks the dead body far off the level so it cannot collide or trigger anything until
@@ -1581,43 +1581,43 @@ public class Player : Blob
 			Quaternion rotation = Quaternion.FromToRotation(Vector3.up, normal);
 			Transform t;
 			if (splatScale < 120) {
-				GameObject n3 = SplatPool.getSplat(2);
-				t = n3.transform;
+				GameObject splat = SplatPool.getSplat(2);
+				t = splat.transform;
 				t.position = contactP + Vector3.forward*11f;
 				t.rotation = rotation;
-				GameObject n3_shadow = SplatPool.getSplat(2);
-				t = n3_shadow.transform;
+				GameObject splatShadow = SplatPool.getSplat(2);
+				t = splatShadow.transform;
 				t.position = contactP -normal*0.5f - Vector3.forward*0.2f;
 				t.rotation = rotation;
 				
-				n3.renderer.sharedMaterial = splatMaterial3;
-				n3_shadow.renderer.sharedMaterial = splatMaterial3;
+				splat.renderer.sharedMaterial = splatMaterial3;
+				splatShadow.renderer.sharedMaterial = splatMaterial3;
 				
 			} else if (splatScale < 150) {
-				GameObject n3 = SplatPool.getSplat(1);
-				t = n3.transform;
+				GameObject splat = SplatPool.getSplat(1);
+				t = splat.transform;
 				t.position = contactP + Vector3.forward*11f;
 				t.rotation = rotation;
-				GameObject n3_shadow = SplatPool.getSplat(1);
-				t = n3_shadow.transform;
+				GameObject splatShadow = SplatPool.getSplat(1);
+				t = splatShadow.transform;
 				t.position = contactP - normal*0.8f - Vector3.forward*0.2f;
 				t.rotation = rotation;
 				
-				n3.renderer.sharedMaterial = splatMaterial2;
-				n3_shadow.renderer.sharedMaterial = splatMaterial2;
+				splat.renderer.sharedMaterial = splatMaterial2;
+				splatShadow.renderer.sharedMaterial = splatMaterial2;
 				
 			} else {
-				GameObject n3 = SplatPool.getSplat(0);
-				t = n3.transform;
+				GameObject splat = SplatPool.getSplat(0);
+				t = splat.transform;
 				t.position = contactP + Vector3.forward*11f;
 				t.rotation = rotation;
-				GameObject n3_shadow = SplatPool.getSplat(0);
-				t = n3_shadow.transform;
+				GameObject splatShadow = SplatPool.getSplat(0);
+				t = splatShadow.transform;
 				t.position = contactP - normal*1.2f - Vector3.forward*0.2f;
 				t.rotation = rotation;
 				
-				n3.renderer.sharedMaterial = splatMaterial1;
-				n3_shadow.renderer.sharedMaterial = splatMaterial1;
+				splat.renderer.sharedMaterial = splatMaterial1;
+				splatShadow.renderer.sharedMaterial = splatMaterial1;
 			}
 		}
 		// Collisions are passed on as triggers so solid Death or Score objects count too.

@@ -6,7 +6,7 @@ public class SetScreenPosition : MonoBehaviour {
 	public Vector3 relativeToBottomLeft;
 	public Vector3 relativeToBottomRight;
 	public bool useRight;
-	private Vector2 p;
+	private Vector2 cornerPosition;
 
 
 	void LateUpdate() {
@@ -14,13 +14,13 @@ public class SetScreenPosition : MonoBehaviour {
         if (!useRight) {
             // The view's half-height is orthographicSize and its half-width is aspect times that.
             // With size 5 and aspect 1.6, bottom-left is (-8, -5) before the offset.
-            p.x = -camera.aspect * camera.orthographicSize + relativeToBottomLeft.x;
-            p.y = -camera.orthographicSize + relativeToBottomLeft.y;
+            cornerPosition.x = -camera.aspect * camera.orthographicSize + relativeToBottomLeft.x;
+            cornerPosition.y = -camera.orthographicSize + relativeToBottomLeft.y;
         } else {
-            p.x = camera.aspect * camera.orthographicSize - relativeToBottomRight.x;
-            p.y = -camera.orthographicSize + relativeToBottomRight.y;
+            cornerPosition.x = camera.aspect * camera.orthographicSize - relativeToBottomRight.x;
+            cornerPosition.y = -camera.orthographicSize + relativeToBottomRight.y;
         }
-		// p is a Vector2, so z becomes 0. Corners assume the camera sits at the origin.
-		transform.position = p;
+		// cornerPosition is a Vector2, so z becomes 0. Corners assume the camera sits at the origin.
+		transform.position = cornerPosition;
 	}
 }

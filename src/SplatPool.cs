@@ -41,18 +41,18 @@ class SplatPool : MonoBehaviour
 		public static GameObject getSplat (int type)
 		{
 				// type must be in 0..numSplatTypes-1, and Awake must already have run.
-				GameObject obj = instance.splatPool [type, instance.currentSplatIndex [type]];
+				GameObject splat = instance.splatPool [type, instance.currentSplatIndex [type]];
 
 				
-				if (!obj) { //not loaded yet
+				if (!splat) { //not loaded yet
 						return null;
 				}
 		
-				obj.SetActive (true);
+				splat.SetActive (true);
 				instance.currentSplatIndex [type]++;
 				if (instance.currentSplatIndex [type] == instance.splatPoolSize) {//at end
 						instance.currentSplatIndex [type] = 0;
 				}
-				return obj;
+				return splat;
 		}
 }

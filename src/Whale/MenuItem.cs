@@ -29,8 +29,8 @@ namespace Whale {
 		private StickyCircle stickyCircle;
 		private StickyCirclePassthrough stickyCirclePassthrough;
 		
-		private Vector2 posTemp;
-		private Vector3 tempV;
+		private Vector2 aimDirection;
+		private Vector3 armPosition;
 		private bool isMenuTemplate;
 		
 		private GameObject meshHair1Ob, meshHair2Ob, meshHair3Ob, meshHair4Ob;
@@ -181,11 +181,11 @@ namespace Whale {
 							
 							// The unit direction puts the gun arms one unit from the player toward
 							// the target.
-							posTemp = target-menuItemPlayer.transform.position;
-							posTemp.Normalize();
-							tempV.Set(menuItemPlayer.transform.position.x + posTemp.x, menuItemPlayer.transform.position.y+ posTemp.y, 0);
-							menuItemPlayer.redGunArm.transform.position = tempV;
-							menuItemPlayer.blueGunArm.transform.position = tempV;
+							aimDirection = target-menuItemPlayer.transform.position;
+							aimDirection.Normalize();
+							armPosition.Set(menuItemPlayer.transform.position.x + aimDirection.x, menuItemPlayer.transform.position.y+ aimDirection.y, 0);
+							menuItemPlayer.redGunArm.transform.position = armPosition;
+							menuItemPlayer.blueGunArm.transform.position = armPosition;
 							
 							if((menu.currentItem && menu.currentItem.gameObject && menu.currentItem.gameObject.activeSelf && Calibration.positiveButtonPressedAny) 
 								|| Calibration.isMouseDownInCollider(collider)

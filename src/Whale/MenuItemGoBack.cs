@@ -27,18 +27,18 @@ namespace Whale{
 						menuItemPlayer.shouldHoldShooting = true;
 						menuItemPlayer.shouldHoldShootingZeroTime = Time.time;
 						
-						Vector2 posTemp;
+						Vector2 aimDirection;
 						
-						posTemp = stickyCircleObject.transform.position-menuItemPlayer.transform.position;
-						posTemp.Normalize();
-						Vector3 tempV  = new Vector3(menuItemPlayer.transform.position.x + posTemp.x*1.0f, menuItemPlayer.transform.position.y+ posTemp.y*1.0f, 0);
+						aimDirection = stickyCircleObject.transform.position-menuItemPlayer.transform.position;
+						aimDirection.Normalize();
+						Vector3 armPosition  = new Vector3(menuItemPlayer.transform.position.x + aimDirection.x*1.0f, menuItemPlayer.transform.position.y+ aimDirection.y*1.0f, 0);
 						
-						menuItemPlayer.redGunArm.transform.position = tempV;
-						menuItemPlayer.blueGunArm.transform.position = tempV;
+						menuItemPlayer.redGunArm.transform.position = armPosition;
+						menuItemPlayer.blueGunArm.transform.position = armPosition;
 						// Guns are placed with the arms so this frame already shows them pointing
 						// at the circle.
-						menuItemPlayer.redGun.transform.position = tempV;
-						menuItemPlayer.blueGun.transform.position = tempV;
+						menuItemPlayer.redGun.transform.position = armPosition;
+						menuItemPlayer.blueGun.transform.position = armPosition;
 						
 						menuItemPlayer.blueGunBall.update();
 						menuItemPlayer.redGunBall.update();
